@@ -1,0 +1,339 @@
+// Stand-in for the engine's animation components: Animator (current state per layer and a normalizedTime
+// that grows 1 per second of scaled time since Play) and the legacy Animation with its AnimationStates
+// (clips of 1 s unless the clip says otherwise). Times are worked out from Time.time when asked.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+
+    public struct AnimatorStateInfo
+    {
+        internal string stateName;
+        public int shortNameHash { get; internal set; }
+        public int fullPathHash { get; internal set; }
+        public int nameHash => fullPathHash;
+        public int tagHash => 0;
+        public float normalizedTime { get; internal set; }
+        public float length { get; internal set; }
+        public float speed { get; internal set; }
+        public float speedMultiplier => 1;
+        public bool loop => false;
+        /// <summary>True for the state's name or its path in the layer ("Base Layer.name").</summary>
+        public bool IsName(string name) => name == stateName || (stateName != null && name.EndsWith("." + stateName) && name.Length > stateName.Length + 1);
+        public bool IsTag(string tag) => false;
+    }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+        public float weight { get; internal set; }
+    }
+
+    /// <summary>Plays named states: it knows no state machine, so a state lasts until the next Play; its
+    /// normalizedTime grows by speed per second of scaled time (a state is 1 s long) and goes past 1.</summary>
+    public class Animator : Behaviour
+    {
+        sealed class Layer
+        {
+            public string state = "";
+            public float normalizedAtAnchor, anchor = Time.time, weight = 1;
+        }
+        static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
+
+        Owned<Layer[]> layers;
+        Owned<Dictionary<int, object>> parameters;
+        Owned<Dictionary<string, AnimationClip>> clips;
+        float speedValue = 1;
+        bool stopped;
+        RuntimeAnimatorController controller;
+
+        // A clone made by Instantiate starts afresh (no state, no parameters), as the engine's does.
+        Layer[] Layers => layers.Get(this, () => new[] { new Layer() });
+        Dictionary<int, object> Params => parameters.Get(this, () => new Dictionary<int, object>());
+        Layer LayerAt(int index)
+        {
+            var ls = Layers;
+            if (index < 0) index = 0;
+            if (index >= ls.Length)
+            {
+                var n = ls.Concat(Enumerable.Range(0, index + 1 - ls.Length).Select(_ => new Layer())).ToArray();
+                layers.Set(this, n);
+                ls = n;
+            }
+            return ls[index];
+        }
+        float Normalized(Layer l) => l.normalizedAtAnchor + (stopped ? 0 : (Time.time - l.anchor) * speedValue);
+        void Reanchor() { foreach (var l in Layers) { l.normalizedAtAnchor = Normalized(l); l.anchor = Time.time; } }
+
+        public static int StringToHash(string name)
+        {
+            var bytes = Encoding.UTF8.GetBytes(name);
+            int h = (int)Png.Crc32(bytes, 0, bytes.Length);
+            lock (hashNames) hashNames[h] = name;
+            return h;
+        }
+        static string NameOf(int hash) { lock (hashNames) return hashNames.TryGetValue(hash, out var n) ? n : hash.ToString(); }
+
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => controller;
+            set { controller = value; Rebind(); }
+        }
+        public float speed { get => speedValue; set { Reanchor(); speedValue = value; } }
+        public bool applyRootMotion { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public AnimatorUpdateMode updateMode { get; set; }
+        public bool keepAnimatorControllerStateOnDisable { get; set; }
+        public Avatar avatar { get; set; }
+        public bool isHuman => false;
+        public bool isInitialized => true;
+        public bool hasBoundPlayables => false;
+        public int layerCount => Layers.Length;
+        public int parameterCount => Params.Count;
+
+        public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
+        public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
+        /// <summary>Makes the state current from normalizedTime; without one, a state already current goes on and another starts at 0.</summary>
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            if (stopped) { stopped = false; foreach (var x in Layers) x.anchor = Time.time; }
+            var l = LayerAt(layer);
+            if (float.IsNegativeInfinity(normalizedTime) && l.state == stateName) return;
+            l.state = stateName;
+            l.normalizedAtAnchor = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime;
+            l.anchor = Time.time;
+        }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(NameOf(stateNameHash), layer, normalizedTime);
+        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) => Play(stateName, layer, fixedTime);
+        public void CrossFade(string stateName, float transitionDuration) => CrossFade(stateName, transitionDuration, -1, float.NegativeInfinity);
+        public void CrossFade(string stateName, float transitionDuration, int layer) => CrossFade(stateName, transitionDuration, layer, float.NegativeInfinity);
+        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
+        public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateNameHash, layer, normalizedTime);
+        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = float.NegativeInfinity) => Play(stateName, layer, fixedTime);
+        /// <summary>Moves every layer on by deltaTime seconds (times speed).</summary>
+        public void Update(float deltaTime) { foreach (var l in Layers) l.normalizedAtAnchor += deltaTime * speedValue; }
+        /// <summary>Back to no state at time 0, parameters cleared.</summary>
+        public void Rebind()
+        {
+            layers.Set(this, new[] { new Layer() });
+            parameters.Set(this, new Dictionary<int, object>());
+        }
+        /// <summary>Holds every layer at its time until the next Play (the older engine call).</summary>
+        public void Stop() { Reanchor(); stopped = true; }
+        public void StartPlayback() { }
+        public void StopPlayback() { }
+        public void StartRecording(int frameCount) { }
+        public void StopRecording() { }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            var l = LayerAt(layerIndex);
+            int hash = StringToHash(l.state);
+            return new AnimatorStateInfo
+            {
+                stateName = l.state, shortNameHash = hash, fullPathHash = StringToHash(GetLayerName(layerIndex) + "." + l.state),
+                normalizedTime = Normalized(l), length = 1, speed = speedValue,
+            };
+        }
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = "" };
+        public bool IsInTransition(int layerIndex) => false;
+        public bool HasState(int layerIndex, int stateID) => true;
+        /// <summary>One clip named after the current state (of 1 s).</summary>
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            string state = LayerAt(layerIndex).state;
+            var map = clips.Get(this, () => new Dictionary<string, AnimationClip>());
+            if (!map.TryGetValue(state, out var clip)) map[state] = clip = new AnimationClip { name = state };
+            return new[] { new AnimatorClipInfo { clip = clip, weight = 1 } };
+        }
+        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        public int GetCurrentAnimatorClipInfoCount(int layerIndex) => 1;
+        public string GetLayerName(int layerIndex) => layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;
+        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
+        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1 : LayerAt(layerIndex).weight;
+        public void SetLayerWeight(int layerIndex, float weight) => LayerAt(layerIndex).weight = weight;
+
+        T Get<T>(int id) => Params.TryGetValue(id, out var v) && v is T t ? t : default;
+        public void SetFloat(string name, float value) => Params[StringToHash(name)] = value;
+        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
+        public void SetFloat(int id, float value) => Params[id] = value;
+        public float GetFloat(string name) => Get<float>(StringToHash(name));
+        public float GetFloat(int id) => Get<float>(id);
+        public void SetInteger(string name, int value) => Params[StringToHash(name)] = value;
+        public void SetInteger(int id, int value) => Params[id] = value;
+        public int GetInteger(string name) => Get<int>(StringToHash(name));
+        public int GetInteger(int id) => Get<int>(id);
+        public void SetBool(string name, bool value) => Params[StringToHash(name)] = value;
+        public void SetBool(int id, bool value) => Params[id] = value;
+        public bool GetBool(string name) => Get<bool>(StringToHash(name));
+        public bool GetBool(int id) => Get<bool>(id);
+        /// <summary>Triggers are kept as set or reset flags; nothing consumes them.</summary>
+        public void SetTrigger(string name) => SetBool(name, true);
+        public void SetTrigger(int id) => SetBool(id, true);
+        public void ResetTrigger(string name) => SetBool(name, false);
+        public void ResetTrigger(int id) => SetBool(id, false);
+    }
+
+    public class Avatar : Object
+    {
+        protected Avatar() { }
+        public bool isValid => true;
+        public bool isHuman => false;
+    }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+    public enum AnimationBlendMode { Blend, Additive }
+    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
+
+    /// <summary>A clip's playing state in an Animation: its time moves by speed per second of scaled time while enabled.
+    /// Played once (or clamped), it stops at its end (or at 0 going backwards) and rewinds to 0; looping it goes on.</summary>
+    public sealed class AnimationState
+    {
+        readonly Animation owner;
+        float timeAtAnchor, anchor, speedValue = 1;
+        bool enabledValue;
+        WrapMode wrap;
+
+        internal AnimationState(Animation owner, AnimationClip clip, string name)
+        {
+            this.owner = owner; this.clip = clip; this.name = name;
+        }
+
+        public AnimationClip clip { get; }
+        public string name { get; set; }
+        public float weight { get; set; } = 1;
+        public int layer { get; set; }
+        public AnimationBlendMode blendMode { get; set; }
+        public float length => clip.length;
+        public WrapMode wrapMode
+        {
+            get => wrap;
+            set { Settle(); Reanchor(); wrap = value; }
+        }
+        WrapMode EffectiveWrap => wrap != WrapMode.Default ? wrap : owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip.wrapMode;
+        bool Loops => EffectiveWrap == WrapMode.Loop || EffectiveWrap == WrapMode.PingPong;
+
+        float Now() => timeAtAnchor + (enabledValue ? (Time.time - anchor) * speedValue : 0);
+        void Reanchor() { timeAtAnchor = Now(); anchor = Time.time; }
+        /// <summary>Stops and rewinds a state that has run out once time has moved on since the last change (as the engine
+        /// checks at its next update); clamped forever it stays at its end, still playing.</summary>
+        void Settle()
+        {
+            if (!enabledValue || Loops || Clamped) return;
+            float t = Now();
+            bool ended = Time.time > anchor && (speedValue > 0 ? t >= length : speedValue < 0 && t <= 0);
+            if (!ended) return;
+            enabledValue = false;
+            timeAtAnchor = 0; anchor = Time.time;
+        }
+        bool Clamped => EffectiveWrap == WrapMode.ClampForever;
+
+        public float time
+        {
+            get { Settle(); float t = Now(); return Clamped ? Mathf.Clamp(t, 0, length) : t; }
+            set { Settle(); timeAtAnchor = value; anchor = Time.time; }
+        }
+        public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
+        public float speed { get => speedValue; set { Settle(); Reanchor(); speedValue = value; } }
+        public bool enabled
+        {
+            get { Settle(); return enabledValue; }
+            set { Settle(); Reanchor(); enabledValue = value; }
+        }
+        internal void Rewind() { timeAtAnchor = 0; anchor = Time.time; }
+        public void AddMixingTransform(Transform mix, bool recursive = true) { }
+        public void RemoveMixingTransform(Transform mix) { }
+    }
+
+    /// <summary>The legacy animation component: named states, each playing a clip. A name it does not know
+    /// gets a blank clip of 1 s, so missing content still plays.</summary>
+    public class Animation : Behaviour, IEnumerable
+    {
+        Owned<List<AnimationState>> states;
+        AnimationClip clipValue;
+
+        // A clone made by Instantiate has the same clips, none playing.
+        List<AnimationState> States => states.Get(this, () => new List<AnimationState>(), l => l.Select(s => new AnimationState(this, s.clip, s.name)).ToList());
+
+        /// <summary>The default clip; a blank placeholder object's Animation has a blank one named after the object.</summary>
+        public AnimationClip clip
+        {
+            get
+            {
+                if (clipValue == null && gameObject != null && gameObject.IsPlaceholder) clipValue = new AnimationClip { name = gameObject.name };
+                return clipValue;
+            }
+            set => clipValue = value;
+        }
+        public bool playAutomatically { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+        public bool animatePhysics { get; set; }
+        public AnimationCullingType cullingType { get; set; }
+        public Bounds localBounds { get; set; }
+
+        /// <summary>The state of that name (made with a blank 1 s clip if there is none).</summary>
+        public AnimationState this[string name] => State(name);
+        AnimationState Find(string name) => States.FirstOrDefault(s => s.name == name);
+        AnimationState State(string name)
+        {
+            var s = Find(name);
+            if (s != null) return s;
+            var c = clip != null && clip.name == name ? clip : new AnimationClip { name = name };
+            s = new AnimationState(this, c, name);
+            States.Add(s);
+            return s;
+        }
+
+        public bool isPlaying => States.Any(s => s.enabled);
+        public bool IsPlaying(string name) => Find(name)?.enabled ?? false;
+
+        public bool Play() => Play(PlayMode.StopSameLayer);
+        public bool Play(PlayMode mode) => clip != null && Play(clip.name, mode);
+        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
+        /// <summary>Stops the other states and plays this one from its current time (a stopped state is at 0).</summary>
+        public bool Play(string animation, PlayMode mode)
+        {
+            var s = State(animation);
+            foreach (var o in States) if (o != s && o.enabled) { o.enabled = false; o.Rewind(); }
+            s.enabled = true;
+            return true;
+        }
+        public void CrossFade(string animation) => Play(animation);
+        public void CrossFade(string animation, float fadeLength) => Play(animation);
+        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
+        public void Blend(string animation, float targetWeight = 1, float fadeLength = 0.3f) => State(animation).enabled = true;
+        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
+        {
+            Play(animation, mode);
+            return State(animation);
+        }
+        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) => PlayQueued(animation, queue, mode);
+
+        /// <summary>Stops and rewinds every state.</summary>
+        public void Stop() { foreach (var s in States) { s.enabled = false; s.Rewind(); } }
+        public void Stop(string name) { var s = Find(name); if (s != null) { s.enabled = false; s.Rewind(); } }
+        public void Rewind() { foreach (var s in States) s.Rewind(); }
+        public void Rewind(string name) => Find(name)?.Rewind();
+        public void Sample() { }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            RemoveClip(newName);
+            States.Add(new AnimationState(this, clip, newName));
+        }
+        public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame = false) => AddClip(clip, newName);
+        public void RemoveClip(string clipName) => States.RemoveAll(s => s.name == clipName);
+        public void RemoveClip(AnimationClip clip) => States.RemoveAll(s => s.clip == clip);
+        public AnimationClip GetClip(string name) => Find(name)?.clip;
+        public int GetClipCount() => States.Count;
+        public IEnumerator GetEnumerator() => States.ToList().GetEnumerator();
+    }
+}
