@@ -144,8 +144,13 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) => (Component)typeof(GameObject).GetMethod(nameof(GetComponentInChildren), 1, new[] { typeof(bool) })
             .MakeGenericMethod(type).Invoke(this, new object[] { false });
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) =>
-            Engine.Hierarchy(this, includeInactive).SelectMany(g => g.components.Where(c => Alive(c)).OfType<T>()).ToArray();
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var found = Engine.Hierarchy(this, includeInactive).SelectMany(g => g.components.Where(c => Alive(c)).OfType<T>()).ToArray();
+            if (found.Length > 0 || !placeholder || IsAsset) return found;
+            var blank = Engine.BlankComponent(this, typeof(T));
+            return blank == null ? found : new[] { (T)(object)blank };
+        }
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game;
+using UnityEngine;
+
+namespace ZenmeNia
+{
+    /// <summary>
+    /// What loading a scene creates: its module and its scene manager, found by name so that a
+    /// scene becomes available once its files are in the build, and for the Map the building
+    /// buttons that no code creates (one per scene id, given only its sceneId).
+    /// </summary>
+    public static class CocoSceneTable
+    {
+        public class Entry
+        {
+            public CocoSceneID sceneID;
+            public Type module;
+            public Type manager;
+            public readonly List<Action<GameObject>> views = new List<Action<GameObject>>();
+
+            public bool IsAvailable
+            {
+                get { return module != null && manager != null; }
+            }
+        }
+
+        private static readonly Dictionary<CocoSceneID, Entry> entries = new Dictionary<CocoSceneID, Entry>();
+
+        static CocoSceneTable()
+        {
+            Add(CocoSceneID.Map, "Game.MapSceneModule", "Game.MapSceneManager");
+            Add(CocoSceneID.Dressup, "DressupSceneModule", "Game.DressupSceneManager");
+            Add(CocoSceneID.InstrumentShop, "InstrumentsSceneModule", "Game.InstrumentsSceneManager");
+            Add(CocoSceneID.Bath, "GameBathSceneModule", "Game.GameBathSceneManager");
+            Add(CocoSceneID.FixInstrument, "GameRepairShopSceneModule", "Game.GameRepairShopSceneManager");
+            Add(CocoSceneID.Coloring, "ZenmeNia.CocoSceneModuleBase", "Game.GameColoringSceneManager");
+            Add(CocoSceneID.Learn, "ZenmeNia.CocoSceneModuleBase", "Game.GameLearnSceneManager");
+            Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
+            Add(CocoSceneID.Show, "ZenmeNia.CocoSceneModuleBase", "Game.GameShowSceneManage");
+            Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
+            Add(CocoSceneID.Photo, "ZenmeNia.CocoSceneModuleBase", "Game.GamePhotoStudioSceneManager");
+
+            entries[CocoSceneID.Map].views.Add(managerObject =>
+            {
+                var uiParent = ((MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager))).uiParent;
+                foreach (var id in entries.Keys.Where(id => id != CocoSceneID.Map))
+                {
+                    CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
+                }
+            });
+        }
+
+        private static void Add(CocoSceneID sceneID, string module, string manager)
+        {
+            Type Find(string name) => typeof(CocoSceneTable).Assembly.GetType(name);
+            entries[sceneID] = new Entry { sceneID = sceneID, module = Find(module), manager = Find(manager) };
+        }
+
+        public static Entry Find(CocoSceneID sceneID)
+        {
+            Entry entry;
+            return entries.TryGetValue(sceneID, out entry) ? entry : null;
+        }
+
+        public static IEnumerable<CocoSceneID> SceneIDs
+        {
+            get { return entries.Keys; }
+        }
+
+        /// <summary>
+        /// Makes a blank object holding the view: its empty engine-object fields get blank
+        /// placeholders and configure runs before the view wakes.
+        /// </summary>
+        public static Component CreateView(Type type, string name, Transform parent, Action<Component> configure = null, Action<GameObject> children = null)
+        {
+            var go = Engine.CreatePlaceholder(name);
+            go.SetActive(false);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            var view = go.AddComponent(type);
+            Engine.FillPlaceholders(view);
+            configure?.Invoke(view);
+            children?.Invoke(go);
+            go.SetActive(true);
+            return view;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace ZenmeNia
+{
+    /// <summary>The framework's shorthands on transforms.</summary>
+    public static class CocoTransformExtensions
+    {
+        public static float GetWidth(this RectTransform rectTransform)
+        {
+            return rectTransform.rect.width;
+        }
+
+        public static float GetHeight(this RectTransform rectTransform)
+        {
+            return rectTransform.rect.height;
+        }
+    }
+}
