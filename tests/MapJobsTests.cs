@@ -41,7 +41,7 @@ public class MapJobsTests
     public void EntrancePlaysThenBuildingsFlyInThenTheGuideRuns()
     {
         using var game = new GameSession();
-        Assert.All(CocoRoot.GetInstance<CocoRoleControl>().GetLiveRoles(), r => Assert.True(r.gameObject.activeSelf));
+        Assert.All(CocoRoot.GetInstance<CocoRoleControl>().GetRoles(), r => Assert.True(r.gameObject.activeSelf));
         var trumpet = game.Find("TrumpetParent_Harmoney").transform.GetChild(0);
         Assert.StartsWith("trumpet_00", trumpet.name);
         Assert.NotNull(trumpet.GetComponent<Animator>());

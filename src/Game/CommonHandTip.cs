@@ -23,11 +23,6 @@ namespace Game
 
         private GameObject hand;
 
-        public bool IsShowing
-        {
-            get { return hand != null && hand.activeSelf; }
-        }
-
         private void Awake()
         {
             hand = new GameObject("Hand");

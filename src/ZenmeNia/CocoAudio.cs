@@ -135,12 +135,6 @@ namespace ZenmeNia
             }
         }
 
-        public static bool IsPlayingOnTarget(GameObject target)
-        {
-            AudioSource source = GetTargetSource(target, false);
-            return source != null && source.isPlaying;
-        }
-
         /// <summary>The audio source this class plays on for the target (added on first use).</summary>
         private static AudioSource GetTargetSource(GameObject target, bool create)
         {

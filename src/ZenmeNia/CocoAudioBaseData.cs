@@ -32,12 +32,6 @@ namespace ZenmeNia
             InitAudioDatas();
         }
 
-        public bool HasAudio(CocoAudioID audioID)
-        {
-            EnsureInited();
-            return m_AudioDatas.TryGetValue(audioID, out var names) && names.Length > 0;
-        }
-
         /// <summary>All clip names of the id; empty for None or an id without entry.</summary>
         public string[] GetAudioNames(CocoAudioID audioID)
         {

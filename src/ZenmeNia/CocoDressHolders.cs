@@ -63,10 +63,6 @@ namespace ZenmeNia
         public string id;
         public string path;
 
-        public Sprite LoadSprite()
-        {
-            return Resources.Load<Sprite>(path);
-        }
     }
 
     /// <summary>A dress item as one role's scene lists it: its place in its category and its lock.</summary>

@@ -12,12 +12,6 @@ namespace ZenmeNia
     {
         private readonly Dictionary<CocoDressItemHolder, List<GameObject>> m_ItemDict = new Dictionary<CocoDressItemHolder, List<GameObject>>();
 
-        /// <summary>Every item loaded so far, with its models.</summary>
-        public Dictionary<CocoDressItemHolder, List<GameObject>> ItemDict
-        {
-            get { return m_ItemDict; }
-        }
-
         /// <summary>
         /// Loads each listed item and calls back with the items just loaded. With a role id the
         /// items are looked up in that role's config first; ids the config lacks are skipped with
@@ -49,34 +43,6 @@ namespace ZenmeNia
             {
                 callback(loaded);
             }
-        }
-
-        /// <summary>Loads one item; returns its models (empty for an unknown id).</summary>
-        public List<GameObject> LoadItem(string itemId, Action<CocoDressItemHolder, List<GameObject>> callback = null)
-        {
-            var result = new List<GameObject>();
-            LoadItemDict(new List<string> { itemId }, dict =>
-            {
-                foreach (KeyValuePair<CocoDressItemHolder, List<GameObject>> pair in dict)
-                {
-                    result = pair.Value;
-                    if (callback != null)
-                    {
-                        callback(pair.Key, pair.Value);
-                    }
-                }
-            });
-            return result;
-        }
-
-        /// <summary>Destroys every loaded model.</summary>
-        public void UnloadAll()
-        {
-            foreach (List<GameObject> models in m_ItemDict.Values)
-            {
-                models.ForEach(model => Destroy(model));
-            }
-            m_ItemDict.Clear();
         }
 
         private static CocoDressItemHolder FindHolder(string itemId, string roleId)

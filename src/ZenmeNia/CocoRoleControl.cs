@@ -109,13 +109,6 @@ namespace ZenmeNia
             return roles.ToArray();
         }
 
-        /// <summary>The live main roles, in the order they were made (none are made).</summary>
-        public CocoRoleEntity[] GetLiveRoles()
-        {
-            m_MainRoles.RemoveAll(role => role == null);
-            return m_MainRoles.ToArray();
-        }
-
         /// <summary>The live main role with this id, or null.</summary>
         public CocoRoleEntity GetRole(string roleId)
         {
@@ -157,22 +150,6 @@ namespace ZenmeNia
         {
             List<string> ids;
             return m_DressRecords.TryGetValue(roleId, out ids) ? new List<string>(ids) : new List<string>();
-        }
-
-        public void SetDressRecord(string roleId, IEnumerable<string> itemIds)
-        {
-            m_DressRecords[roleId] = new List<string>(itemIds);
-        }
-
-        /// <summary>Destroys the live main roles (their dress stays kept).</summary>
-        public void DestroyRoles()
-        {
-            foreach (CocoRoleEntity role in GetLiveRoles())
-            {
-                Destroy(role.gameObject);
-            }
-            m_MainRoles.Clear();
-            CurRole = null;
         }
 
         private CocoRoleEntity CreateEntity(string roleId, string roleName, Transform parent)

@@ -156,11 +156,6 @@ namespace ZenmeNia
             return true;
         }
 
-        public bool HasDressItem(string itemId)
-        {
-            return GetDressItem(itemId) != null;
-        }
-
         public CocoDressItemModelSet GetDressItem(string itemId)
         {
             return m_Items.Find(item => item.ItemHolder.id == itemId);

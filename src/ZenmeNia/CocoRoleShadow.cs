@@ -42,11 +42,6 @@ namespace ZenmeNia
             UpdateFollow();
         }
 
-        public void DisableFollow()
-        {
-            IsFollowing = false;
-        }
-
         private void LateUpdate()
         {
             UpdateFollow();

@@ -64,11 +64,6 @@ namespace ZenmeNia
             return entries.TryGetValue(sceneID, out entry) ? entry : null;
         }
 
-        public static IEnumerable<CocoSceneID> SceneIDs
-        {
-            get { return entries.Keys; }
-        }
-
         /// <summary>
         /// Makes a blank object holding the view: its empty engine-object fields get blank
         /// placeholders and configure runs before the view wakes.

@@ -60,26 +60,6 @@ namespace ZenmeNia
             return StoreService.IsPurchased(GetProductId(storeID));
         }
 
-        /// <summary>
-        /// Asks the store to sell the item. onFinish gets whether it was bought; a purchase raises
-        /// the update-state signal.
-        /// </summary>
-        public void Buy(CocoStoreID storeID, Action<bool> onFinish = null)
-        {
-            StoreService.BuyItem(GetProductId(storeID)).Done(result =>
-            {
-                bool bought = result != null && result.success;
-                if (bought)
-                {
-                    NotifyStateChanged();
-                }
-                onFinish?.Invoke(bought);
-            }, error =>
-            {
-                onFinish?.Invoke(false);
-            });
-        }
-
         /// <summary>Raises the update-state signal (after a purchase, or when a test changed what is bought).</summary>
         public void NotifyStateChanged()
         {

@@ -91,11 +91,6 @@ namespace ZenmeNia
             }
         }
 
-        public bool IsPressed
-        {
-            get { return m_Pressed; }
-        }
-
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             m_Pressed = true;

@@ -22,11 +22,6 @@ namespace ZenmeNia
 
         public bool IsPlaying { get; private set; }
 
-        public int CurrentIndex
-        {
-            get { return m_Index; }
-        }
-
         private void Awake()
         {
             // GetComponents finds only what the object has (a single lookup on a blank placeholder would add one).
