@@ -8,3 +8,4 @@ namespace UI { internal static class NamespaceMarker { } }
 namespace Tweens { internal static class NamespaceMarker { } }
 namespace RepairShopUtil { internal static class NamespaceMarker { } }
 namespace RecordingStudioUtil { internal static class NamespaceMarker { } }
+namespace UnityEngine.Serialization { internal static class NamespaceMarker { } }

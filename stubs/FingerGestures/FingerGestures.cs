@@ -29,7 +29,6 @@ public abstract class ContinuousGesture : Gesture
 
 public class TapGesture : Gesture
 {
-    public int Taps { get; set; } = 1;
 }
 
 public class DragGesture : ContinuousGesture
@@ -51,7 +50,6 @@ public class PinchGesture : ContinuousGesture
 /// <summary>A single finger's event, filled from the pointer input.</summary>
 public abstract class FingerEvent
 {
-    public int FingerIndex { get; set; }
     public Vector2 Position { get; set; }
     public GameObject Selection { get; set; }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the LeanTween tweening library: tweens of position, scale, rotation, alpha and values that run on the player loop.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,7 +32,6 @@ public class LTDescr
     Action<float> setAlpha;
 
     public int id { get; }
-    public int uniqueId => id;
     public GameObject gameObject { get; }
     public float time { get; private set; }
     public float delay { get; private set; }
@@ -94,12 +92,6 @@ public class LTDescr
         pingPong = true;
         if (!repeatSet) loopCount = -1;
         return this;
-    }
-
-    public LTDescr setLoopPingPong(int legs)
-    {
-        pingPong = true;
-        return setRepeat(legs);
     }
 
     /// <summary>Plays the tween this many times (ping-pong: legs); -1 forever.</summary>
@@ -237,8 +229,6 @@ public static class LeanTween
     static LeanTweenRunner runner;
     static int lastId;
 
-    public static int tweensRunning => tweens.Count;
-
     public static LTDescr move(GameObject gameObject, Vector3 to, float time) => Add(LTDescr.Kind.Move, gameObject, to, time);
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time) => Add(LTDescr.Kind.MoveLocal, gameObject, to, time);
     public static LTDescr moveLocalX(GameObject gameObject, float to, float time) => Add(LTDescr.Kind.MoveLocalX, gameObject, new Vector3(to, 0, 0), time);
@@ -271,15 +261,6 @@ public static class LeanTween
 
     public static void pause(GameObject gameObject) { foreach (var t in tweens) if (Same(t, gameObject)) t.paused = true; }
     public static void resume(GameObject gameObject) { foreach (var t in tweens) if (Same(t, gameObject)) t.paused = false; }
-    public static bool isTweening(GameObject gameObject) => tweens.Any(t => Same(t, gameObject));
-
-    /// <summary>Drops every tween and the runner object (used when the engine resets).</summary>
-    public static void reset()
-    {
-        Remove(t => true);
-        if (runner != null) UnityEngine.Object.DestroyImmediate(runner.gameObject);
-        runner = null;
-    }
 
     static bool Same(LTDescr t, GameObject gameObject) => gameObject is not null && ReferenceEquals(t.gameObject, gameObject);
 

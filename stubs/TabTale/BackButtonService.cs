@@ -24,8 +24,6 @@ namespace TabTale
     {
         private readonly List<IBackButtonListener> listeners = new List<IBackButtonListener>();
 
-        public int listenerCount => listeners.Count;
-
         /// <summary>Adds the listener as the newest; adding it again moves it to the newest place.</summary>
         public void AddListener(IBackButtonListener listener)
         {

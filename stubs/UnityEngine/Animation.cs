@@ -9,25 +9,17 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
     public struct AnimatorStateInfo
     {
         internal string stateName;
         public int shortNameHash { get; internal set; }
         public int fullPathHash { get; internal set; }
-        public int nameHash => fullPathHash;
-        public int tagHash => 0;
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public float speed { get; internal set; }
-        public float speedMultiplier => 1;
         public bool loop => false;
         /// <summary>True for the state's name or its path in the layer ("Base Layer.name").</summary>
         public bool IsName(string name) => name == stateName || (stateName != null && name.EndsWith("." + stateName) && name.Length > stateName.Length + 1);
-        public bool IsTag(string tag) => false;
     }
 
     public struct AnimatorClipInfo
@@ -43,7 +35,7 @@ namespace UnityEngine
         sealed class Layer
         {
             public string state = "";
-            public float normalizedAtAnchor, anchor = Time.time, weight = 1;
+            public float normalizedAtAnchor, anchor = Time.time;
         }
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 
@@ -87,16 +79,6 @@ namespace UnityEngine
             set { controller = value; Rebind(); }
         }
         public float speed { get => speedValue; set { Reanchor(); speedValue = value; } }
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
-        public Avatar avatar { get; set; }
-        public bool isHuman => false;
-        public bool isInitialized => true;
-        public bool hasBoundPlayables => false;
-        public int layerCount => Layers.Length;
-        public int parameterCount => Params.Count;
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
@@ -111,12 +93,6 @@ namespace UnityEngine
             l.anchor = Time.time;
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(NameOf(stateNameHash), layer, normalizedTime);
-        public void PlayInFixedTime(string stateName, int layer = -1, float fixedTime = float.NegativeInfinity) => Play(stateName, layer, fixedTime);
-        public void CrossFade(string stateName, float transitionDuration) => CrossFade(stateName, transitionDuration, -1, float.NegativeInfinity);
-        public void CrossFade(string stateName, float transitionDuration, int layer) => CrossFade(stateName, transitionDuration, layer, float.NegativeInfinity);
-        public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) => Play(stateName, layer, normalizedTime);
-        public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(stateNameHash, layer, normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = float.NegativeInfinity) => Play(stateName, layer, fixedTime);
         /// <summary>Moves every layer on by deltaTime seconds (times speed).</summary>
         public void Update(float deltaTime) { foreach (var l in Layers) l.normalizedAtAnchor += deltaTime * speedValue; }
         /// <summary>Back to no state at time 0, parameters cleared.</summary>
@@ -127,10 +103,7 @@ namespace UnityEngine
         }
         /// <summary>Holds every layer at its time until the next Play (the older engine call).</summary>
         public void Stop() { Reanchor(); stopped = true; }
-        public void StartPlayback() { }
-        public void StopPlayback() { }
         public void StartRecording(int frameCount) { }
-        public void StopRecording() { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -142,9 +115,6 @@ namespace UnityEngine
                 normalizedTime = Normalized(l), length = 1, speed = speedValue,
             };
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = "" };
-        public bool IsInTransition(int layerIndex) => false;
-        public bool HasState(int layerIndex, int stateID) => true;
         /// <summary>One clip named after the current state (of 1 s).</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
@@ -153,45 +123,13 @@ namespace UnityEngine
             if (!map.TryGetValue(state, out var clip)) map[state] = clip = new AnimationClip { name = state };
             return new[] { new AnimatorClipInfo { clip = clip, weight = 1 } };
         }
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
-        public int GetCurrentAnimatorClipInfoCount(int layerIndex) => 1;
         public string GetLayerName(int layerIndex) => layerIndex <= 0 ? "Base Layer" : "Layer " + layerIndex;
-        public int GetLayerIndex(string layerName) => layerName == "Base Layer" ? 0 : -1;
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1 : LayerAt(layerIndex).weight;
-        public void SetLayerWeight(int layerIndex, float weight) => LayerAt(layerIndex).weight = weight;
 
         T Get<T>(int id) => Params.TryGetValue(id, out var v) && v is T t ? t : default;
         public void SetFloat(string name, float value) => Params[StringToHash(name)] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
-        public void SetFloat(int id, float value) => Params[id] = value;
-        public float GetFloat(string name) => Get<float>(StringToHash(name));
-        public float GetFloat(int id) => Get<float>(id);
-        public void SetInteger(string name, int value) => Params[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => Params[id] = value;
-        public int GetInteger(string name) => Get<int>(StringToHash(name));
-        public int GetInteger(int id) => Get<int>(id);
-        public void SetBool(string name, bool value) => Params[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => Params[id] = value;
-        public bool GetBool(string name) => Get<bool>(StringToHash(name));
-        public bool GetBool(int id) => Get<bool>(id);
-        /// <summary>Triggers are kept as set or reset flags; nothing consumes them.</summary>
-        public void SetTrigger(string name) => SetBool(name, true);
-        public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
-        public void ResetTrigger(int id) => SetBool(id, false);
-    }
-
-    public class Avatar : Object
-    {
-        protected Avatar() { }
-        public bool isValid => true;
-        public bool isHuman => false;
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend, Additive }
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
 
     /// <summary>A clip's playing state in an Animation: its time moves by speed per second of scaled time while enabled.
     /// Played once (or clamped), it stops at its end (or at 0 going backwards) and rewinds to 0; looping it goes on.</summary>
@@ -209,15 +147,8 @@ namespace UnityEngine
 
         public AnimationClip clip { get; }
         public string name { get; set; }
-        public float weight { get; set; } = 1;
         public int layer { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length => clip.length;
-        public WrapMode wrapMode
-        {
-            get => wrap;
-            set { Settle(); Reanchor(); wrap = value; }
-        }
         WrapMode EffectiveWrap => wrap != WrapMode.Default ? wrap : owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip.wrapMode;
         bool Loops => EffectiveWrap == WrapMode.Loop || EffectiveWrap == WrapMode.PingPong;
 
@@ -249,8 +180,6 @@ namespace UnityEngine
             set { Settle(); Reanchor(); enabledValue = value; }
         }
         internal void Rewind() { timeAtAnchor = 0; anchor = Time.time; }
-        public void AddMixingTransform(Transform mix, bool recursive = true) { }
-        public void RemoveMixingTransform(Transform mix) { }
     }
 
     /// <summary>The legacy animation component: named states, each playing a clip. A name it does not know
@@ -273,11 +202,7 @@ namespace UnityEngine
             }
             set => clipValue = value;
         }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool animatePhysics { get; set; }
-        public AnimationCullingType cullingType { get; set; }
-        public Bounds localBounds { get; set; }
 
         /// <summary>The state of that name (made with a blank 1 s clip if there is none).</summary>
         public AnimationState this[string name] => State(name);
@@ -306,32 +231,12 @@ namespace UnityEngine
             s.enabled = true;
             return true;
         }
-        public void CrossFade(string animation) => Play(animation);
-        public void CrossFade(string animation, float fadeLength) => Play(animation);
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
         public void Blend(string animation, float targetWeight = 1, float fadeLength = 0.3f) => State(animation).enabled = true;
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-        {
-            Play(animation, mode);
-            return State(animation);
-        }
-        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) => PlayQueued(animation, queue, mode);
 
         /// <summary>Stops and rewinds every state.</summary>
         public void Stop() { foreach (var s in States) { s.enabled = false; s.Rewind(); } }
-        public void Stop(string name) { var s = Find(name); if (s != null) { s.enabled = false; s.Rewind(); } }
-        public void Rewind() { foreach (var s in States) s.Rewind(); }
-        public void Rewind(string name) => Find(name)?.Rewind();
         public void Sample() { }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            RemoveClip(newName);
-            States.Add(new AnimationState(this, clip, newName));
-        }
-        public void AddClip(AnimationClip clip, string newName, int firstFrame, int lastFrame, bool addLoopFrame = false) => AddClip(clip, newName);
-        public void RemoveClip(string clipName) => States.RemoveAll(s => s.name == clipName);
-        public void RemoveClip(AnimationClip clip) => States.RemoveAll(s => s.clip == clip);
         public AnimationClip GetClip(string name) => Find(name)?.clip;
         public int GetClipCount() => States.Count;
         public IEnumerator GetEnumerator() => States.ToList().GetEnumerator();

@@ -5,27 +5,17 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public static Camera main =>
             Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>();
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public float aspect => (float)pixelWidth / pixelHeight;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         float PixelsPerUnit => Screen.height / (2f * orthographicSize);
 
         public Vector3 WorldToScreenPoint(Vector3 p)
@@ -38,8 +28,6 @@ namespace UnityEngine
             Vector3 c = transform.position;
             return new Vector3((p.x - Screen.width / 2f) / PixelsPerUnit + c.x, (p.y - Screen.height / 2f) / PixelsPerUnit + c.y, p.z);
         }
-        public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-        public Vector3 ViewportToWorldPoint(Vector3 p) => ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
         public Ray ScreenPointToRay(Vector3 p)
         {
             Vector3 w = ScreenToWorldPoint(p);
@@ -52,7 +40,6 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
     }
 
     public struct RaycastHit
@@ -61,7 +48,6 @@ namespace UnityEngine
         public Transform transform => collider?.transform;
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Rigidbody rigidbody => collider?.GetComponent<Rigidbody>();
     }
 
     public struct RaycastHit2D
@@ -72,13 +58,9 @@ namespace UnityEngine
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
-    public class Rigidbody : Component { public bool isKinematic { get; set; } public bool useGravity { get; set; } public Vector3 velocity { get; set; } }
-    public class Rigidbody2D : Component { public bool isKinematic { get; set; } public float gravityScale { get; set; } public Vector2 velocity { get; set; } }
-
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         protected virtual Vector3 LocalSize => Vector3.one;
         protected virtual Vector3 LocalCenter => Vector3.zero;
         public Bounds bounds
@@ -98,13 +80,6 @@ namespace UnityEngine
         protected override Vector3 LocalSize => size;
         protected override Vector3 LocalCenter => center;
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-        protected override Vector3 LocalSize => Vector3.one * radius * 2;
-        protected override Vector3 LocalCenter => center;
-    }
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -114,12 +89,10 @@ namespace UnityEngine
         protected override Vector3 LocalSize => new Vector3(radius * 2, height, radius * 2);
         protected override Vector3 LocalCenter => center;
     }
-    public class MeshCollider : Collider { }
 
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
         protected virtual Vector2 LocalSize => Vector2.one;
         public Bounds bounds
         {
@@ -127,13 +100,9 @@ namespace UnityEngine
         }
         public bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
     }
-    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; protected override Vector2 LocalSize => size; }
-    public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; protected override Vector2 LocalSize => Vector2.one * radius * 2; }
-    public class PolygonCollider2D : Collider2D { }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
         static IEnumerable<RaycastHit> Hits(Ray ray, float maxDistance, int layerMask) =>
             Engine.SceneObjects().Where(g => g.activeInHierarchy && (layerMask & (1 << g.layer)) != 0)
                   .SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled && c.HitsXY(ray.origin))
@@ -146,7 +115,6 @@ namespace UnityEngine
             hit = Hits(ray, maxDistance, layerMask).FirstOrDefault();
             return hit.collider != null;
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = -1) => Hits(ray, maxDistance, layerMask).ToArray();
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask = -1)
         {
             Vector3 d = end - start;
@@ -162,6 +130,5 @@ namespace UnityEngine
                           .SelectMany(g => g.GetComponents<Collider2D>()).FirstOrDefault(x => x.enabled && x.OverlapPoint(origin));
             return new RaycastHit2D { collider = c, point = origin };
         }
-        public static Collider2D OverlapPoint(Vector2 point) => Raycast(point, Vector2.zero).collider;
     }
 }

@@ -121,11 +121,6 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
         }
 
-        internal static void SendMessage(GameObject go, string method, object value, bool requireReceiver)
-        {
-            foreach (var c in go.components.OfType<MonoBehaviour>().ToList()) Call(c, method, value);
-        }
-
         internal static string IteratorMethodName(IEnumerator e)
         {
             string n = e.GetType().Name;

@@ -37,8 +37,6 @@ namespace UnityEngine
             if (t <= 0) Engine.destroyQueue.Add(obj);
             else Engine.delayedDestroy.Add((Time.time + t, obj));
         }
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowAssets) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -100,8 +98,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => Alive(this) && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
-        public bool CompareTag(string t) => tag == t;
         internal bool IsAsset => transform.root.gameObject.asset;
         internal bool IsPlaceholder => placeholder;
 
@@ -141,8 +137,6 @@ namespace UnityEngine
                 foreach (var c in go.components) if (Alive(c) && c is T t) return t;
             return placeholder ? (T)(object)Engine.BlankComponent(this, typeof(T)) : default;
         }
-        public Component GetComponentInChildren(Type type) => (Component)typeof(GameObject).GetMethod(nameof(GetComponentInChildren), 1, new[] { typeof(bool) })
-            .MakeGenericMethod(type).Invoke(this, new object[] { false });
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
@@ -165,12 +159,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string method, object value = null) => Engine.SendMessage(this, method, value, false);
-        public void BroadcastMessage(string method, object value = null)
-        {
-            foreach (var g in Engine.Hierarchy(this, false)) Engine.SendMessage(g, method, value, false);
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains('/'))
@@ -186,8 +174,6 @@ namespace UnityEngine
             return Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
         public static GameObject FindGameObjectWithTag(string tag) => Engine.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -197,20 +183,15 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
         public override string name { get => owner?.name; set { if (owner != null) owner.name = value; } }
-        public string tag { get => owner.tag; set => owner.tag = value; }
-        public bool CompareTag(string t) => owner.tag == t;
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
         public Component GetComponent(string type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string method, object value = null) => owner.SendMessage(method, value);
-        public void BroadcastMessage(string method, object value = null) => owner.BroadcastMessage(method, value);
     }
 
     public class Behaviour : Component
@@ -235,7 +216,6 @@ namespace UnityEngine
         internal bool awoken, started;
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<Engine.Invocation> invocations = new List<Engine.Invocation>();
-        public bool useGUILayout { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -262,19 +242,11 @@ namespace UnityEngine
         {
             foreach (var co in coroutines.ToArray()) if (co.root == routine) co.Stop();
         }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in coroutines.ToArray()) if (co.methodName == methodName) co.Stop();
-        }
         public void StopAllCoroutines() { foreach (var co in coroutines.ToArray()) co.Stop(); }
 
         public void Invoke(string methodName, float time) => invocations.Add(new Engine.Invocation(methodName, Time.time + time, -1));
         public void InvokeRepeating(string methodName, float time, float repeatRate) => invocations.Add(new Engine.Invocation(methodName, Time.time + time, repeatRate));
         public void CancelInvoke() => invocations.Clear();
-        public void CancelInvoke(string methodName) => invocations.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking() => invocations.Count > 0;
-        public bool IsInvoking(string methodName) => invocations.Any(i => i.method == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

@@ -15,16 +15,9 @@ namespace UnityEngine
         public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
         public float progress => 1f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Resources
@@ -74,9 +67,6 @@ namespace UnityEngine
             loaded[(path, type)] = result;
             return result;
         }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path) };
-        public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path) };
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
         public static void UnloadAsset(Object asset) { }
 

@@ -11,9 +11,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static void Advance(float dt)
@@ -45,22 +42,16 @@ namespace UnityEngine
         static bool mouseHeld, mouseDown, mouseUp;
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition { get; private set; }
-        public static bool anyKeyDown => keysDown.Count > 0 || mouseDown;
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
-        public static bool GetMouseButton(int button) => button == 0 && (mouseHeld || mouseUp);
         public static int touchCount => touch.HasValue ? 1 : 0;
         public static Touch GetTouch(int index) => index == 0 && touch.HasValue ? touch.Value : throw new ArgumentException("Index out of bounds.");
-        public static Touch[] touches => touch.HasValue ? new[] { touch.Value } : new Touch[0];
 
         /// <summary>The host presses a key: GetKeyDown is true during the next frame.</summary>
         public static void QueueKey(KeyCode key) => queuedKeys.Add(key);
         /// <summary>The host moves touch 0 / mouse button 0: Began (down), Moved (move) or Ended (up) at a screen point.</summary>
         public static void QueuePointer(TouchPhase phase, Vector2 screenPoint) => queuedPointer.Enqueue((phase, screenPoint));
-        public static bool HasQueuedInput => queuedKeys.Count > 0 || queuedPointer.Count > 0;
 
         internal static void BeginFrame()
         {
@@ -84,29 +75,19 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-
     public static class Debug
     {
         public static void Log(object message) => Engine.Print("[log] " + message);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Engine.Print("[warning] " + message);
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Engine.Print("[error] " + message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Engine.Print("[exception] " + e);
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void Assert(bool condition, string message = null) { if (!condition) LogError("Assertion failed: " + message); }
-        public static bool isDebugBuild => true;
     }
 
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
-
-    public enum SystemLanguage { English, Chinese, ChineseSimplified, ChineseTraditional, Japanese, French, German, Spanish, Unknown }
 
     public static class Application
     {
@@ -120,53 +101,20 @@ namespace UnityEngine
         public static string persistentDataPath => Folder("persistent");
         public static string temporaryCachePath => Folder("cache");
         public static string dataPath => Folder("data");
-        public static string streamingAssetsPath => Folder("streaming");
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static int targetFrameRate { get; set; } = 30;
-        public static string version => "1.0";
-        public static string identifier => "com.game.music";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static bool runInBackground { get; set; }
-        public static void OpenURL(string url) => Engine.Print("[url] " + url);
-        public static void Quit() => Engine.Print("[quit]");
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1024;
         public static int height { get; set; } = 768;
-        public static float dpi => 132;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
     }
-
-    public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute(int min = 3, int max = 3) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } public RequireComponent(Type t, Type u) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string item) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
-}
-
-namespace UnityEngine.Serialization
-{
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }

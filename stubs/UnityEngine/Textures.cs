@@ -7,22 +7,13 @@ using System.IO.Compression;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14, ETC_RGB4 = 34, ETC2_RGBA8 = 47, ASTC_RGBA_4x4 = 54 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, RGB565 = 4, ARGB4444 = 5, Default = 7, DefaultHDR = 9 }
-    public enum SpriteMeshType { FullRect, Tight }
 
     public class Texture : Object
     {
         internal int w = 1, h = 1;
         public virtual int width { get => w; set => w = value; }
         public virtual int height { get => h; set => h = value; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize => new Vector2(1f / width, 1f / height);
-        public IntPtr GetNativeTexturePtr() => IntPtr.Zero;
     }
 
     /// <summary>A texture whose pixels are kept (blank white until written); pixel (0, 0) is the bottom-left one.</summary>
@@ -43,51 +34,18 @@ namespace UnityEngine
 
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public int mipmapCount { get; private set; } = 1;
-        public bool isReadable => true;
         public override int width { get => w; set => throw new InvalidOperationException("Texture2D.width is read-only; use Resize"); }
         public override int height { get => h; set => throw new InvalidOperationException("Texture2D.height is read-only; use Resize"); }
-        public static Texture2D whiteTexture => Filled(4, 4, Color.white);
-        public static Texture2D blackTexture => Filled(4, 4, Color.black);
-        static Texture2D Filled(int w, int h, Color c) { var t = new Texture2D(w, h); t.SetPixels32(Fill(w * h, c)); return t; }
         static Color32[] Fill(int n, Color32 c) { var a = new Color32[n]; Array.Fill(a, c); return a; }
 
         Color32[] Pixels => pixels ??= Fill(w * h, Blank);
         bool HasAlpha => format != TextureFormat.RGB24 && format != TextureFormat.RGB565 && format != TextureFormat.DXT1 && format != TextureFormat.ETC_RGB4;
 
-        public Color GetPixel(int x, int y) => Pixels[Math.Clamp(y, 0, h - 1) * w + Math.Clamp(x, 0, w - 1)];
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * w), (int)(v * h));
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < w && y < h) Pixels[y * w + x] = color;
         }
-        public Color[] GetPixels() => GetPixels(0, 0, w, h);
-        public Color[] GetPixels(int miplevel) => GetPixels();
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = GetPixel(x + i, y + j);
-            return r;
-        }
-        public void SetPixels(Color[] colors) => SetPixels(0, 0, w, h, colors);
-        public void SetPixels(Color[] colors, int miplevel) => SetPixels(colors);
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-        }
-        public Color32[] GetPixels32() => (Color32[])Pixels.Clone();
-        public Color32[] GetPixels32(int miplevel) => GetPixels32();
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors.Length != w * h) throw new ArgumentException("Array size must be at least width*height");
-            pixels = (Color32[])colors.Clone();
-        }
-        public void SetPixels32(Color32[] colors, int miplevel) => SetPixels32(colors);
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-        public void Compress(bool highQuality) { }
 
         /// <summary>Reads from the active render texture: nothing is rendered, so the area becomes opaque black.</summary>
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
@@ -96,16 +54,6 @@ namespace UnityEngine
             for (int j = 0; j < (int)source.height; j++)
                 for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.black);
         }
-
-        public bool Resize(int width, int height) => Resize(width, height, format, mipmapCount > 1);
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            w = Math.Max(1, width); h = Math.Max(1, height);
-            this.format = format;
-            pixels = null;
-            return true;
-        }
-        public bool Reinitialize(int width, int height) => Resize(width, height);
 
         /// <summary>Decodes a PNG into the pixels; of a JPEG only the size is read (its pixels stay blank).</summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);
@@ -122,19 +70,9 @@ namespace UnityEngine
             w = pw; h = ph; pixels = null;
             return true;
         }
-        public bool LoadRawTextureData(byte[] data) => true;
-        public byte[] GetRawTextureData()
-        {
-            var b = new byte[w * h * 4];
-            for (int i = 0; i < w * h; i++) { var c = Pixels[i]; b[i * 4] = c.r; b[i * 4 + 1] = c.g; b[i * 4 + 2] = c.b; b[i * 4 + 3] = c.a; }
-            return b;
-        }
 
         /// <summary>A real PNG of the pixels: RGBA, or RGB for a format without alpha.</summary>
         public byte[] EncodeToPNG() => Png.Encode(w, h, Pixels, HasAlpha);
-        /// <summary>No JPEG encoder is kept: the image is written as a PNG.</summary>
-        public byte[] EncodeToJPG() => EncodeToPNG();
-        public byte[] EncodeToJPG(int quality) => EncodeToPNG();
 
         internal override Object CloneAsset()
         {
@@ -161,15 +99,8 @@ namespace UnityEngine
         public bool autoGenerateMips { get; set; } = true;
         public bool generateMips { get => autoGenerateMips; set => autoGenerateMips = value; }
         public bool isCubemap { get; set; }
-        public bool isPowerOfTwo { get; set; }
         bool created;
-        public bool Create() => created = true;
-        public bool IsCreated() => created;
         public void Release() => created = false;
-        public void DiscardContents() { }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
-        public static void ReleaseTemporary(RenderTexture temp) { temp?.Release(); }
     }
 
     /// <summary>A rectangle of a texture; pivot is in pixels from the rect's bottom-left corner.</summary>
@@ -180,26 +111,11 @@ namespace UnityEngine
         {
             this.texture = texture; this.rect = rect; pivot = pivotPixels; this.pixelsPerUnit = pixelsPerUnit;
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite(texture, rect, new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit) { name = texture?.name ?? "" };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            var s = Create(texture, rect, pivot, pixelsPerUnit);
-            s.border = border;
-            return s;
-        }
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
-        public Vector2 textureRectOffset => Vector2.zero;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
-        public bool packed => false;
         public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit, 0),
                                            new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
     }

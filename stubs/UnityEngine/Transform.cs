@@ -59,7 +59,6 @@ namespace UnityEngine
             bool nowActive = gameObject.activeInHierarchy;
             if (wasActive != nowActive) Engine.ActivationChanged(gameObject, nowActive);
         }
-        public void SetPositionAndRotation(Vector3 pos, Quaternion rot) { position = pos; rotation = rot; }
 
         public Transform Find(string path)
         {
@@ -75,7 +74,6 @@ namespace UnityEngine
         }
         public Transform FindChild(string path) => Find(path);
 
-        public int GetSiblingIndex() => parentValue == null ? 0 : parentValue.children.IndexOf(this);
         public void SetSiblingIndex(int i)
         {
             if (parentValue == null) return;
@@ -83,17 +81,12 @@ namespace UnityEngine
             parentValue.children.Insert(Math.Clamp(i, 0, parentValue.children.Count), this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
 
-        public void Translate(Vector3 d) => localPosition += d;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 euler) => localEulerAngles += euler;
         public void Rotate(Vector3 euler, Space space) => Rotate(euler);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => Rotate(axis * angle);
-        public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 target)
         {
             Vector3 d = target - position;
@@ -104,14 +97,10 @@ namespace UnityEngine
         }
         public Vector3 TransformPoint(Vector3 p) => position + Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p) => Unscale(p - position, lossyScale);
-        public Vector3 TransformDirection(Vector3 d) => d;
-        public Vector3 InverseTransformDirection(Vector3 d) => d;
     }
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -119,16 +108,5 @@ namespace UnityEngine
         public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
         public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
-        public enum Axis { Horizontal, Vertical }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) =>
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect; Vector3 s = lossyScale, p = position;
-            corners[0] = p + new Vector3(r.xMin * s.x, r.yMin * s.y);
-            corners[1] = p + new Vector3(r.xMin * s.x, r.yMax * s.y);
-            corners[2] = p + new Vector3(r.xMax * s.x, r.yMax * s.y);
-            corners[3] = p + new Vector3(r.xMax * s.x, r.yMin * s.y);
-        }
     }
 }

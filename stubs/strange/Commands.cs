@@ -14,7 +14,6 @@ namespace strange.extensions.command.api
         void Execute();
         void Retain();
         void Release();
-        void Fail();
     }
 }
 
@@ -46,9 +45,6 @@ namespace strange.extensions.command.impl
             retain = false;
             commandBinder?.Drop(this);
         }
-
-        /// <summary>Marks the command failed; later commands bound to the same signal are skipped for that dispatch.</summary>
-        public void Fail() => failed = true;
     }
 
     /// <summary>The commands run, in binding order, each time one signal type is dispatched.</summary>
@@ -110,8 +106,6 @@ namespace strange.extensions.command.impl
             return binding;
         }
 
-        public void Unbind<TSignal>() where TSignal : BaseSignal => Unbind(typeof(TSignal));
-
         public void Unbind(Type signalType)
         {
             if (!bindings.TryGetValue(signalType, out CommandBinding binding)) return;
@@ -120,9 +114,6 @@ namespace strange.extensions.command.impl
         }
 
         public bool HasBinding<TSignal>() => bindings.ContainsKey(typeof(TSignal));
-
-        /// <summary>Commands that called Retain() and have not yet called Release().</summary>
-        public int retainedCount => retained.Count;
 
         internal void Hold(Command c) => retained.Add(c);
         internal void Drop(Command c) => retained.Remove(c);

@@ -27,8 +27,6 @@ namespace strange.extensions.signal.impl
         /// <summary>The declared types of the values this signal dispatches, in order.</summary>
         public virtual Type[] GetTypes() => Type.EmptyTypes;
 
-        public int listenerCount => entries.Count;
-
         protected void Add(Delegate callback, bool once)
         {
             if (callback == null) return;
@@ -37,7 +35,7 @@ namespace strange.extensions.signal.impl
             entries.Add(new Entry { callback = callback, once = once });
         }
 
-        /// <summary>Removes the callback whether it was added with AddListener or AddOnce.</summary>
+        /// <summary>Removes the callback.</summary>
         protected void Remove(Delegate callback)
         {
             if (callback == null) return;
@@ -47,12 +45,6 @@ namespace strange.extensions.signal.impl
                 entries[i].removed = true;
                 entries.RemoveAt(i);
             }
-        }
-
-        public void RemoveAllListeners()
-        {
-            foreach (Entry e in entries) e.removed = true;
-            entries.Clear();
         }
 
         /// <summary>Calls <paramref name="invoke"/> for each live listener, then raises <see cref="dispatched"/>.</summary>
@@ -75,7 +67,6 @@ namespace strange.extensions.signal.impl
     public class Signal : BaseSignal
     {
         public void AddListener(Action callback) => Add(callback, false);
-        public void AddOnce(Action callback) => Add(callback, true);
         public void RemoveListener(Action callback) => Remove(callback);
         public void Dispatch() => Fire<Action>(l => l(), new object[0]);
     }
@@ -84,7 +75,6 @@ namespace strange.extensions.signal.impl
     {
         public override Type[] GetTypes() => new[] { typeof(T) };
         public void AddListener(Action<T> callback) => Add(callback, false);
-        public void AddOnce(Action<T> callback) => Add(callback, true);
         public void RemoveListener(Action<T> callback) => Remove(callback);
         public void Dispatch(T a) => Fire<Action<T>>(l => l(a), new object[] { a });
     }
@@ -93,7 +83,6 @@ namespace strange.extensions.signal.impl
     {
         public override Type[] GetTypes() => new[] { typeof(T), typeof(U) };
         public void AddListener(Action<T, U> callback) => Add(callback, false);
-        public void AddOnce(Action<T, U> callback) => Add(callback, true);
         public void RemoveListener(Action<T, U> callback) => Remove(callback);
         public void Dispatch(T a, U b) => Fire<Action<T, U>>(l => l(a, b), new object[] { a, b });
     }
@@ -102,7 +91,6 @@ namespace strange.extensions.signal.impl
     {
         public override Type[] GetTypes() => new[] { typeof(T), typeof(U), typeof(V) };
         public void AddListener(Action<T, U, V> callback) => Add(callback, false);
-        public void AddOnce(Action<T, U, V> callback) => Add(callback, true);
         public void RemoveListener(Action<T, U, V> callback) => Remove(callback);
         public void Dispatch(T a, U b, V c) => Fire<Action<T, U, V>>(l => l(a, b, c), new object[] { a, b, c });
     }
@@ -111,7 +99,6 @@ namespace strange.extensions.signal.impl
     {
         public override Type[] GetTypes() => new[] { typeof(T), typeof(U), typeof(V), typeof(W) };
         public void AddListener(Action<T, U, V, W> callback) => Add(callback, false);
-        public void AddOnce(Action<T, U, V, W> callback) => Add(callback, true);
         public void RemoveListener(Action<T, U, V, W> callback) => Remove(callback);
         public void Dispatch(T a, U b, V c, W d) => Fire<Action<T, U, V, W>>(l => l(a, b, c, d), new object[] { a, b, c, d });
     }
