@@ -161,7 +161,7 @@ public class MapJobsTests
         foreach (var open in new[] { "Dressup", "InstrumentShop", "Show", "Coloring", "RecordingStudio" })
             Assert.Equal(Color.white, Tint(open));
         StoreService.MarkPurchasedForTest("Learn");
-        CocoRoot.GetInstance<CocoStoreControl>().NotifyStateChanged();
+        CocoRoot.GetInstance<CocoStoreUpdateStateSignal>().Dispatch();
         Assert.Equal(Color.white, Tint("Learn"));
         Assert.Equal(grey, Tint("Bath"));
     }

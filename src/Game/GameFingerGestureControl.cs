@@ -5,7 +5,7 @@ namespace Game
 {
     /// <summary>
     /// Turns touch 0 (or mouse button 0) into finger down/up, tap and drag events for the scenes'
-    /// listeners; pinch and two-finger drag come from Pinch and TwoFingerDrag. Selection is the
+    /// listeners; a pinch comes from Pinch. Selection is the
     /// object the main camera's ray hits.
     /// </summary>
     public class GameFingerGestureControl : MonoBehaviour
@@ -82,17 +82,6 @@ namespace Game
             foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
             {
                 pinchListeners?.Invoke(new PinchGesture { Phase = phase, Position = center, StartPosition = center, FingerCount = 2, Delta = phase == ContinuousGesturePhase.Updated ? delta : 0, Gap = 100 + delta });
-            }
-        }
-
-        /// <summary>A two-finger drag by (dx, dy) screen pixels (from the host).</summary>
-        public void TwoFingerDrag(Vector2 move)
-        {
-            Vector2 center = new Vector2(Screen.width / 2f, Screen.height / 2f);
-            foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
-            {
-                Vector2 delta = phase == ContinuousGesturePhase.Updated ? move : Vector2.zero;
-                twoFingerDragListeners?.Invoke(new DragGesture { Phase = phase, Position = center + move, StartPosition = center, FingerCount = 2, DeltaMove = delta, TotalMove = move });
             }
         }
 

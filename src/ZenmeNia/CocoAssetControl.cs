@@ -12,7 +12,6 @@ namespace ZenmeNia
         public const string DressConfigPath = "config/dress_config";
 
         private CocoAssetConfigHolder m_ConfigHolder;
-        private static CocoAssetControl s_Fallback;
 
         public CocoAssetConfigHolder ConfigHolder
         {
@@ -35,20 +34,6 @@ namespace ZenmeNia
                 return new CocoAssetConfigHolder();
             }
             return CocoAssetConfigHolder.Parse(text.text);
-        }
-
-        /// <summary>The bound instance, or (with no binding, e.g. before the main controller runs) one shared instance.</summary>
-        public static CocoAssetControl Resolve()
-        {
-            if (strange.extensions.context.impl.Context.firstContext != null && CocoRoot.HasBinding<CocoAssetControl>())
-            {
-                return CocoRoot.GetInstance<CocoAssetControl>();
-            }
-            if (s_Fallback == null)
-            {
-                s_Fallback = new CocoAssetControl();
-            }
-            return s_Fallback;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace ZenmeNia
 
         private static CocoDressItemHolder FindHolder(string itemId, string roleId)
         {
-            CocoAssetConfigHolder config = CocoAssetControl.Resolve().ConfigHolder;
+            CocoAssetConfigHolder config = CocoPlay.CocoRoot.GetInstance<CocoAssetControl>().ConfigHolder;
             if (!string.IsNullOrEmpty(roleId))
             {
                 CocoRoleDressHolder roleHolder = config.GetRoleDressHolder(roleId);

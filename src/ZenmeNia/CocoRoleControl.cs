@@ -8,9 +8,8 @@ namespace ZenmeNia
     /// object. Each scene gets its own role objects (they are root-level or under a scene object,
     /// so they die with the scene); what lives on is each role's dress, kept by role id and put on
     /// again when the role is made in the next scene.
-    /// Main roles (one per role id; GetRoles makes one per config role, inactive, for the scene to
-    /// show) come from GetRoles / CreateRoles / GetOrCreateMainRole; temporary roles (video
-    /// playback, collection figures) from CreateTempRole, and are not kept.
+    /// Main roles (one per config role, made inactive for the scene to show) come from GetRoles;
+    /// temporary roles (video playback, collection figures) from CreateTempRole, and are not kept.
     /// </summary>
     public class CocoRoleControl : MonoBehaviour
     {
@@ -19,14 +18,11 @@ namespace ZenmeNia
         private readonly List<CocoRoleEntity> m_MainRoles = new List<CocoRoleEntity>();
         private readonly Dictionary<string, List<string>> m_DressRecords = new Dictionary<string, List<string>>();
         private Transform m_RoleParent;
-        private CocoAssetControl m_AssetControl;
         private List<string> m_RoleIds;
 
-        [Inject]
-        public CocoAssetControl AssetControl
+        private CocoAssetControl AssetControl
         {
-            get { return m_AssetControl ?? (m_AssetControl = CocoAssetControl.Resolve()); }
-            set { m_AssetControl = value; }
+            get { return CocoPlay.CocoRoot.GetInstance<CocoAssetControl>(); }
         }
 
         /// <summary>The role ids GetRoles makes, in order; by default the roles of the dress config.</summary>
@@ -40,7 +36,6 @@ namespace ZenmeNia
                 }
                 return m_RoleIds;
             }
-            set { m_RoleIds = value; }
         }
 
         /// <summary>The role the current scene works on.</summary>
@@ -57,36 +52,6 @@ namespace ZenmeNia
                 }
                 return m_RoleParent;
             }
-            set { m_RoleParent = value; }
-        }
-
-        /// <summary>
-        /// The main roles for a scene, in the order of the ids, under the parent (RoleParent when
-        /// null; it then becomes the RoleParent). A role that is alive already is moved there; a
-        /// new one starts inactive.
-        /// </summary>
-        public CocoRoleEntity[] CreateRoles(IEnumerable<string> roleIds, Transform parent = null)
-        {
-            if (parent != null)
-            {
-                RoleParent = parent;
-            }
-            var roles = new List<CocoRoleEntity>();
-            foreach (string roleId in roleIds)
-            {
-                CocoRoleEntity role = GetRole(roleId);
-                if (role == null)
-                {
-                    role = GetOrCreateMainRole(roleId, roleId);
-                    role.gameObject.SetActive(false);
-                }
-                else
-                {
-                    CocoLoad.SetParent(role, RoleParent, CocoLoad.TransStayOption.Non);
-                }
-                roles.Add(role);
-            }
-            return roles.ToArray();
         }
 
         /// <summary>
@@ -101,8 +66,12 @@ namespace ZenmeNia
                 CocoRoleEntity role = GetRole(roleId);
                 if (role == null)
                 {
-                    role = GetOrCreateMainRole(roleId, roleId);
+                    role = CreateEntity(roleId, roleId, RoleParent);
                     role.gameObject.SetActive(false);
+                    role.Dress.AddDressItems(GetDressRecord(roleId).ToArray());
+                    string id = roleId;
+                    role.Dress.Changed += dress => m_DressRecords[id] = dress.GetAllDressIds();
+                    m_MainRoles.Add(role);
                 }
                 roles.Add(role);
             }
@@ -114,21 +83,6 @@ namespace ZenmeNia
         {
             m_MainRoles.RemoveAll(role => role == null);
             return m_MainRoles.Find(role => role.RoleId == roleId);
-        }
-
-        /// <summary>The live main role with this id, or a new (active) one named roleName under RoleParent wearing its kept dress.</summary>
-        public CocoRoleEntity GetOrCreateMainRole(string roleId, string roleName)
-        {
-            CocoRoleEntity role = GetRole(roleId);
-            if (role != null)
-            {
-                return role;
-            }
-            role = CreateEntity(roleId, roleName, RoleParent);
-            role.Dress.AddDressItems(GetDressRecord(roleId).ToArray());
-            role.Dress.Changed += dress => m_DressRecords[roleId] = dress.GetAllDressIds();
-            m_MainRoles.Add(role);
-            return role;
         }
 
         /// <summary>
@@ -146,7 +100,7 @@ namespace ZenmeNia
         }
 
         /// <summary>The dress ids kept for a role (what its main role last wore).</summary>
-        public List<string> GetDressRecord(string roleId)
+        private List<string> GetDressRecord(string roleId)
         {
             List<string> ids;
             return m_DressRecords.TryGetValue(roleId, out ids) ? new List<string>(ids) : new List<string>();

@@ -240,7 +240,7 @@ namespace ZenmeNia
                 category = roleItem.category;
                 return roleItem.LinkedDressItemHolder;
             }
-            CocoDressItemHolder holder = CocoAssetControl.Resolve().ConfigHolder.GetDressItemHolder(itemId);
+            CocoDressItemHolder holder = CocoPlay.CocoRoot.GetInstance<CocoAssetControl>().ConfigHolder.GetDressItemHolder(itemId);
             category = holder != null ? holder.category : null;
             return holder;
         }

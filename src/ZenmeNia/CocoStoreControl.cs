@@ -1,4 +1,3 @@
-using System;
 using TabTale;
 
 namespace ZenmeNia
@@ -11,32 +10,7 @@ namespace ZenmeNia
     /// </summary>
     public class CocoStoreControl
     {
-        private StoreService m_StoreService;
-
-        [Inject]
-        public CocoStoreUpdateStateSignal updateStateSignal { get; set; }
-
-        /// <summary>The billing service: the bound StoreService, else an own one.</summary>
-        public StoreService StoreService
-        {
-            get
-            {
-                if (m_StoreService == null)
-                {
-                    m_StoreService = CocoPlay.CocoRoot.HasBinding<StoreService>()
-                        ? CocoPlay.CocoRoot.GetInstance<StoreService>()
-                        : new StoreService();
-                }
-                return m_StoreService;
-            }
-            set { m_StoreService = value; }
-        }
-
-        /// <summary>The product id under which a store id is sold.</summary>
-        public static string GetProductId(CocoStoreID storeID)
-        {
-            return storeID.ToString();
-        }
+        private readonly StoreService m_StoreService = new StoreService();
 
         public bool IsPurchased(CocoStoreID storeID)
         {
@@ -57,18 +31,7 @@ namespace ZenmeNia
 
         private bool IsBought(CocoStoreID storeID)
         {
-            return StoreService.IsPurchased(GetProductId(storeID));
-        }
-
-        /// <summary>Raises the update-state signal (after a purchase, or when a test changed what is bought).</summary>
-        public void NotifyStateChanged()
-        {
-            CocoStoreUpdateStateSignal signal = updateStateSignal;
-            if (signal == null && CocoPlay.CocoRoot.HasBinding<CocoStoreUpdateStateSignal>())
-            {
-                signal = CocoPlay.CocoRoot.GetInstance<CocoStoreUpdateStateSignal>();
-            }
-            signal?.Dispatch();
+            return m_StoreService.IsPurchased(storeID.ToString());
         }
     }
 }
