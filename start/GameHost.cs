@@ -49,6 +49,9 @@ public class GameHost
             case "pinch":
                 CocoRoot.GetInstance<GameFingerGestureControl>().Pinch(Number(1));
                 break;
+            case "pan":
+                CocoRoot.GetInstance<GameFingerGestureControl>().TwoFingerDrag(new Vector2(Number(1), Number(2)));
+                break;
             case "down":
             case "move":
             case "up":

@@ -261,8 +261,7 @@ namespace Game
 
             switch (key)
             {
-                // The close key is the bare popup name, while it is opened under the UIPrefabs/
-                // path. The ad and picker run here only when a save started the flow.
+                // The ad and picker run here only when a save started the flow.
                 case "Request_Album_Permission":
                     maskImg.SetActive(false);
                     if (this.isShowPaintPanelPopup)
@@ -968,7 +967,7 @@ namespace Game
                 Tool.selectedContentIndex = 0;
             }
 
-            if (currentTool.contents.Count >= 1 && currentTool.contents[Tool.selectedContentIndex] != null && currentTool.contents[Tool.selectedContentIndex].GetComponent<ToolContent>() != null)
+            if (currentTool.contents.Count >= 1 && (currentTool.contents[Tool.selectedContentIndex] == null || currentTool.contents[Tool.selectedContentIndex].GetComponent<ToolContent>() == null))
             {
                 Tool.selectedContentIndex = 0;
             }

@@ -5,7 +5,7 @@ namespace Game
 {
     /// <summary>
     /// Turns touch 0 (or mouse button 0) into finger down/up, tap and drag events for the scenes'
-    /// listeners; a pinch comes from Pinch. Selection is the
+    /// listeners; a pinch comes from Pinch, a two-finger drag from TwoFingerDrag. Selection is the
     /// object the main camera's ray hits.
     /// </summary>
     public class GameFingerGestureControl : MonoBehaviour
@@ -82,6 +82,17 @@ namespace Game
             foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
             {
                 pinchListeners?.Invoke(new PinchGesture { Phase = phase, Position = center, StartPosition = center, FingerCount = 2, Delta = phase == ContinuousGesturePhase.Updated ? delta : 0, Gap = 100 + delta });
+            }
+        }
+
+        /// <summary>A two-finger drag from the screen's centre by delta screen pixels (from the host).</summary>
+        public void TwoFingerDrag(Vector2 delta)
+        {
+            Vector2 center = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            foreach (var phase in new[] { ContinuousGesturePhase.Started, ContinuousGesturePhase.Updated, ContinuousGesturePhase.Ended })
+            {
+                Vector2 position = phase == ContinuousGesturePhase.Started ? center : center + delta;
+                twoFingerDragListeners?.Invoke(new DragGesture { Phase = phase, Position = position, StartPosition = center, FingerCount = 2, DeltaMove = phase == ContinuousGesturePhase.Updated ? delta : Vector2.zero, TotalMove = position - center });
             }
         }
 

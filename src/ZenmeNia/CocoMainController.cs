@@ -121,6 +121,9 @@ namespace ZenmeNia
         private static void RegisterPrefabs()
         {
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
+            Resources.RegisterPrefab("SelectPaintPanelPopup", go => go.AddComponent<SelectPicPopupView>());
+            Resources.RegisterPrefab("CleanPaintPopup", go => go.AddComponent<ColoringConfirmPopup>());
+            Resources.RegisterPrefab("SavePaintingPopup", go => go.AddComponent<ColoringConfirmPopup>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)
@@ -187,7 +190,7 @@ namespace ZenmeNia
             var go = Instantiate(prefab);
             go.name = popupName;
             var popup = go.GetComponent<CocoGenericPopupBase>() ?? go.AddComponent<CocoGenericPopupBase>();
-            popup.popupName = popupName;
+            popup.popupName = popupName.Substring(popupName.LastIndexOf('/') + 1);
             popups.Add(popup);
             Engine.Print("[popup] " + popupName + " shown");
             return go;

@@ -35,7 +35,7 @@ namespace ZenmeNia
             Add(CocoSceneID.InstrumentShop, "InstrumentsSceneModule", "Game.InstrumentsSceneManager");
             Add(CocoSceneID.Bath, "GameBathSceneModule", "Game.GameBathSceneManager");
             Add(CocoSceneID.FixInstrument, "GameRepairShopSceneModule", "Game.GameRepairShopSceneManager");
-            Add(CocoSceneID.Coloring, "ZenmeNia.CocoSceneModuleBase", "Game.GameColoringSceneManager");
+            Add(CocoSceneID.Coloring, "Game.GameColoringSceneModule", "Game.GameColoringSceneManager");
             Add(CocoSceneID.Learn, "ZenmeNia.CocoSceneModuleBase", "Game.GameLearnSceneManager");
             Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
             Add(CocoSceneID.Show, "ZenmeNia.CocoSceneModuleBase", "Game.GameShowSceneManage");
@@ -50,6 +50,73 @@ namespace ZenmeNia
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
                 }
             });
+            entries[CocoSceneID.Coloring].views.Add(CreateColoringViews);
+        }
+
+        /// <summary>
+        /// The Coloring scene's content: the drawing view (pan, zoom, pointer), the pictures and
+        /// their parts, the tools with their content templates, the thicknesses and the undo button.
+        /// </summary>
+        private static void CreateColoringViews(GameObject managerObject)
+        {
+            var manager = (GameColoringSceneManager)managerObject.GetComponent(typeof(GameColoringSceneManager));
+            var dragView = (DrawDragView)CreateView(typeof(DrawDragView), "DrawDragView", null);
+            dragView.gameObject.AddComponent<UIEvents>();
+            manager.drawingArea.SetParent(dragView.scaleObj.transform, false);
+            var alphas = new List<GameObject>();
+            CreateView(typeof(CharactersCanvas), "CharactersCanvas", dragView.scaleObj.transform, canvas =>
+            {
+                foreach (var pictureName in new[] { "Picture1", "Picture2", "Picture3" })
+                {
+                    var picture = new GameObject(pictureName);
+                    picture.SetActive(false);
+                    picture.transform.SetParent(canvas.transform, false);
+                    var parts = new GameObject("Parts");
+                    parts.transform.SetParent(picture.transform, false);
+                    foreach (var partName in new[] { "Hat", "Body" })
+                    {
+                        var part = new GameObject(partName);
+                        part.transform.SetParent(parts.transform, false);
+                        part.transform.localPosition = new Vector3(partName == "Hat" ? -1 : 1, 0, 0);
+                        part.AddComponent<SpriteRenderer>();
+                        part.AddComponent<Collider2D>();
+                        part.AddComponent<CharacterPart>();
+                    }
+                    var alpha = Engine.CreatePlaceholder(pictureName + "Alpha");
+                    alpha.transform.SetParent(picture.transform, false);
+                    alpha.SetActive(false);
+                    alphas.Add(alpha);
+                    ((CharactersCanvas)canvas).characters.Add(picture.transform);
+                }
+            });
+            manager.characterAplhaObjs = alphas.ToArray();
+
+            Tool CreateTool(string name, Tool.ToolType type, Tool.ToolFeature feature, params string[] contents)
+            {
+                var tool = (Tool)CreateView(typeof(Tool), name, managerObject.transform, view => { ((Tool)view).type = type; ((Tool)view).feature = feature; });
+                foreach (var contentName in contents)
+                {
+                    var content = CreateView(typeof(ToolContent), contentName, tool.transform);
+                    content.gameObject.AddComponent<UnityEngine.UI.Button>();
+                    content.gameObject.SetActive(false);
+                    tool.contents.Add(content.transform);
+                }
+                return tool;
+            }
+            manager.tools = new[]
+            {
+                CreateTool("PaintRollerTool", Tool.ToolType.PaintRoller, Tool.ToolFeature.Line, "Color"),
+                CreateTool("EraserTool", Tool.ToolType.Eraser, Tool.ToolFeature.Line, "Eraser"),
+                CreateTool("StampTool", Tool.ToolType.Stamp, Tool.ToolFeature.Stamp, "Star", "Heart"),
+                CreateTool("PaintingCanTool", Tool.ToolType.PaintingCan, Tool.ToolFeature.Fill, "Color"),
+            };
+            manager.currentTool = manager.tools[0];
+
+            var sizes = new[] { ("Thin", 0.1f), ("Medium", 0.2f), ("Thick", 0.4f) }.Select(size =>
+                (ThicknessSize)CreateView(typeof(ThicknessSize), size.Item1, managerObject.transform, view => ((ThicknessSize)view).value = size.Item2)).ToArray();
+            manager.thicknessSizeImages = sizes.Select(size => size.gameObject.AddComponent<UnityEngine.UI.Image>()).ToArray();
+            manager.currentThickness = sizes[1];
+            History.undoButton = (UnityEngine.UI.Button)CreateView(typeof(UnityEngine.UI.Button), "Undo", managerObject.transform);
         }
 
         private static void Add(CocoSceneID sceneID, string module, string manager)

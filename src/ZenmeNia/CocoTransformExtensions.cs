@@ -14,5 +14,10 @@ namespace ZenmeNia
         {
             return rectTransform.rect.height;
         }
+
+        public static void SetSize(this RectTransform rectTransform, Vector2 size)
+        {
+            rectTransform.sizeDelta = size;
+        }
     }
 }

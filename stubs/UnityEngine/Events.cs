@@ -15,6 +15,7 @@ namespace UnityEngine.Events
         protected readonly List<Delegate> listeners = new List<Delegate>();
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
+        public void RemoveAllListeners() => listeners.Clear();
         protected void Each<TD>(Action<TD> call) where TD : Delegate
         {
             foreach (var d in listeners.ToArray())
