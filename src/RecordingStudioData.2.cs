@@ -23,6 +23,9 @@ public class RecordingStudioData
     /// </summary>
     public static RecordingStudioData curRsData = null;
 
+    /// <summary>The loop length in seconds: every loop restarts, and a take stops, after it.</summary>
+    public float allMusicsLength = 8f;
+
     public string playerAnimPath
     {
         get
@@ -230,6 +233,7 @@ public class RecordingStudioData
 
     public void EnableRecordingBtnUi(bool pEnable)
     {
+        SetImageSprite(allMusicUiDic[RSInsType.recordStart], pEnable ? selectUiNameDic[RSInsType.recordStart] : normalUiNameDic[RSInsType.recordStart]);
     }
 
     public void EnableClapAudio(string pAudioName)

@@ -63,6 +63,11 @@ public class GameHost
             case "scene":
                 CocoMainController.EnterScene((CocoSceneID)Enum.Parse(typeof(CocoSceneID), words[1], true));
                 break;
+            case "ad":
+                var result = new TabTale.Publishing.LocationResult { success = true };
+                if (words[1] == "shown") CocoRoot.GetInstance<LocationShownSignal>().Dispatch(result);
+                else CocoRoot.GetInstance<LocationClosedSignal>().Dispatch(result);
+                break;
             case "tree":
                 Engine.Print(Engine.Tree().TrimEnd());
                 return true;

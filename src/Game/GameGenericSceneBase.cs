@@ -1,6 +1,7 @@
 using System.Collections;
 using strange.extensions.signal.impl;
 using TabTale;
+using TabTale.Publishing;
 using UnityEngine;
 using ZenmeNia;
 
@@ -37,6 +38,12 @@ namespace Game
 
         [Inject]
         public CocoMainController mainController { get; set; }
+
+        [Inject]
+        public LocationShownSignal locationShownSignal { get; set; }
+
+        [Inject]
+        public LocationClosedSignal locationClosedSignal { get; set; }
 
         protected CocoRoleEntity[] m_Roles;
 
@@ -144,6 +151,8 @@ namespace Game
             buttonClickSignal.AddListener(OnButtonClick);
             mainController.popupCloseSignal.AddListener(OnPopupClose);
             backButtonService.AddListener(this);
+            locationShownSignal.AddListener(OnLocationShown);
+            locationClosedSignal.AddListener(OnLocationClosed);
         }
 
         protected override void RemoveListeners()
@@ -151,7 +160,29 @@ namespace Game
             buttonClickSignal.RemoveListener(OnButtonClick);
             mainController.popupCloseSignal.RemoveListener(OnPopupClose);
             backButtonService.RemoveListener(this);
+            locationShownSignal.RemoveListener(OnLocationShown);
+            locationClosedSignal.RemoveListener(OnLocationClosed);
             base.RemoveListeners();
+        }
+
+        private void OnLocationShown(LocationResult result)
+        {
+            ProcessLocationShowEvent();
+        }
+
+        private void OnLocationClosed(LocationResult result)
+        {
+            ProcessLocationCloseEvent();
+        }
+
+        /// <summary>Something of the publisher (an ad) started showing over the scene.</summary>
+        protected virtual void ProcessLocationShowEvent()
+        {
+        }
+
+        /// <summary>What showed over the scene has closed.</summary>
+        protected virtual void ProcessLocationCloseEvent()
+        {
         }
 
         private void OnButtonClick(CocoUINormalButton button)

@@ -95,6 +95,9 @@ namespace ZenmeNia
             CocoRoot.BindValue(backButton);
             CocoRoot.BindValue<IRateUsService>(new RateUsService());
             CocoRoot.BindValue(new GameRecordStateModel());
+            CocoRoot.BindValue(new CommonVideoStateModel());
+            CocoRoot.Bind<LocationShownSignal>();
+            CocoRoot.Bind<LocationClosedSignal>();
             CocoRoot.Bind<CocoGlobalRecordModel>();
             CocoRoot.Bind<CommonRvStateModel>();
             CocoRoot.Bind<CocoDressStateModel>();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Game;
 using UnityEngine;
+using UnityEngine.Audio;
 
 namespace ZenmeNia
 {
@@ -42,6 +43,7 @@ namespace ZenmeNia
             Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
             Add(CocoSceneID.Photo, "ZenmeNia.CocoSceneModuleBase", "Game.GamePhotoStudioSceneManager");
 
+            entries[CocoSceneID.RecordingStudio].views.Add(AddRecordingStudioViews);
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
                 var uiParent = ((MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager))).uiParent;
@@ -50,6 +52,28 @@ namespace ZenmeNia
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
                 }
             });
+        }
+
+        /// <summary>
+        /// The studio's scene content that the code only finds by name: its audio sources go through
+        /// one mixer and the applause sources hold their cheering clips; the applause button and the
+        /// two turntables sit under the music camera.
+        /// </summary>
+        private static void AddRecordingStudioViews(GameObject managerObject)
+        {
+            Transform audios = managerObject.transform.Find("MusicAudioParent");
+            var mixerGroup = Resources.Load<AudioMixerGroup>("RecordingStudioMixer");
+            foreach (var source in new[] { "MusicClap", "MusicClapCheer", "MusicPiano", "MusicGuitar", "MusicTrumpet", "MusicDrums", "MusicLeftDisk", "MusicRightDisk", "MusicPlayer", "MusicBg" })
+            {
+                audios.Find(source).GetComponent<AudioSource>().outputAudioMixerGroup = mixerGroup;
+            }
+            audios.Find("MusicClap").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/button_click_cheering_01");
+            audios.Find("MusicClapCheer").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/button_click_cheering_02");
+
+            Transform musicCamera = ((RecordingStudioSceneManager)managerObject.GetComponent(typeof(RecordingStudioSceneManager))).musicCamera.transform;
+            CreateView(typeof(RecordingStudioClapControl), "RecordClap", musicCamera);
+            CreateView(typeof(RecordingStudioDiskControl), "LeftDisk", musicCamera, view => ((RecordingStudioDiskControl)view).isLeftDisk = true);
+            CreateView(typeof(RecordingStudioDiskControl), "RightDisk", musicCamera);
         }
 
         private static void Add(CocoSceneID sceneID, string module, string manager)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ZenmeNia
@@ -5,6 +6,34 @@ namespace ZenmeNia
     /// <summary>The framework's shorthands on transforms.</summary>
     public static class CocoTransformExtensions
     {
+        /// <summary>
+        /// The first node under the transform with this name, nearest levels first (inactive nodes
+        /// only with includeInactive); else what Find gives (a blank child inside a blank placeholder).
+        /// </summary>
+        public static Transform FindNode(this Transform root, string name, bool includeInactive = false)
+        {
+            var queue = new Queue<Transform>();
+            queue.Enqueue(root);
+            while (queue.Count > 0)
+            {
+                Transform node = queue.Dequeue();
+                for (int i = 0; i < node.childCount; i++)
+                {
+                    Transform child = node.GetChild(i);
+                    if (!includeInactive && !child.gameObject.activeSelf)
+                    {
+                        continue;
+                    }
+                    if (child.name == name)
+                    {
+                        return child;
+                    }
+                    queue.Enqueue(child);
+                }
+            }
+            return root.Find(name);
+        }
+
         public static float GetWidth(this RectTransform rectTransform)
         {
             return rectTransform.rect.width;

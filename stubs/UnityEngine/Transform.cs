@@ -19,7 +19,12 @@ namespace UnityEngine
         public Transform parent { get => parentValue; set => SetParent(value, true); }
         public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
+        /// <summary>Inside a blank placeholder a child that is not there is a blank one.</summary>
+        public Transform GetChild(int index)
+        {
+            while (gameObject.IsPlaceholder && index >= children.Count) Engine.BlankChild(gameObject, name + "_" + children.Count);
+            return children[index];
+        }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);

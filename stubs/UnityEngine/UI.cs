@@ -118,7 +118,14 @@ namespace UnityEngine.UI
             valueField = v;
             if (notify) onValueChanged.Invoke(v);
         }
-        public virtual void OnDrag(PointerEventData eventData) { }
+        /// <summary>A drag moves the value by the pointer's move along the slider over its length (100 units unless sized).</summary>
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            Vector2 size = transform is RectTransform rt ? rt.sizeDelta : new Vector2(100, 100);
+            float move = direction == Direction.LeftToRight || direction == Direction.RightToLeft ? eventData.delta.x / size.x : eventData.delta.y / size.y;
+            if (direction == Direction.RightToLeft || direction == Direction.TopToBottom) move = -move;
+            value += move * (max - min);
+        }
     }
 
     public abstract class LayoutGroup : UIBehaviour
