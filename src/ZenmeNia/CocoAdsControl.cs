@@ -30,5 +30,20 @@ namespace ZenmeNia
     /// <summary>The device plug-ins (photo album and the like); none is reachable here.</summary>
     public class CocoPluginManager
     {
+        /// <summary>Runs the routine on the main controller (the plug-in manager is no behaviour of its own).</summary>
+        public UnityEngine.Coroutine StartCoroutine(IEnumerator routine)
+        {
+            return CocoMainController.Instance.StartCoroutine(routine);
+        }
+
+        /// <summary>
+        /// Asks the device for the permission, showing the rationale; this machine has no permission
+        /// system, so it is granted at once.
+        /// </summary>
+        public IEnumerator RequestPermission(string permission, string rationale, Action<bool> callback)
+        {
+            callback(true);
+            yield break;
+        }
     }
 }

@@ -14,5 +14,12 @@ namespace ZenmeNia
         {
             return rectTransform.rect.height;
         }
+
+        public static void SetLocal_Y(this Transform transform, float y)
+        {
+            Vector3 position = transform.localPosition;
+            position.y = y;
+            transform.localPosition = position;
+        }
     }
 }

@@ -131,8 +131,13 @@ namespace UnityEngine.UI
         public Vector2 spacing { get; set; }
     }
 
+    /// <summary>Keeps its canvas rect at the screen's size, as a screen-space canvas at scale 1.</summary>
     public class CanvasScaler : UIBehaviour
     {
+        protected override void Awake()
+        {
+            ((RectTransform)transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+        }
     }
 
     public class Shadow : UIBehaviour
