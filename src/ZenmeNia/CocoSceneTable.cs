@@ -40,7 +40,7 @@ namespace ZenmeNia
             Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
             Add(CocoSceneID.Show, "ZenmeNia.CocoSceneModuleBase", "Game.GameShowSceneManage");
             Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
-            Add(CocoSceneID.Photo, "ZenmeNia.CocoSceneModuleBase", "Game.GamePhotoStudioSceneManager");
+            Add(CocoSceneID.Photo, "Game.GamePhotoStudioSceneModule", "Game.GamePhotoStudioSceneManager");
 
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
@@ -48,6 +48,20 @@ namespace ZenmeNia
                 foreach (var id in entries.Keys.Where(id => id != CocoSceneID.Map))
                 {
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
+                }
+            });
+            entries[CocoSceneID.Photo].views.Add(managerObject =>
+            {
+                var canvas = ((GamePhotoStudioSceneManager)managerObject.GetComponent(typeof(GamePhotoStudioSceneManager))).uiCanvas.transform;
+                for (int i = 0; i < 3; i++)
+                {
+                    int index = i;
+                    CreateView(typeof(GamePhotoBgImageView), "BgImage" + i, canvas, view => ((GamePhotoBgImageView)view).selfBgIndex = index);
+                }
+                for (int i = 0; i < 5; i++)
+                {
+                    int index = i;
+                    CreateView(typeof(GamePhotoBtnBearView), "BtnBear" + i, canvas, view => ((GamePhotoBtnBearView)view).index = index);
                 }
             });
         }
