@@ -147,7 +147,7 @@ public class MapJobsTests
         Assert.Contains("[input] Dressup does not take taps now", game.Output);
         game.Run("wait 3.5", "tap Dressup");
         Assert.Equal(CocoSceneID.Dressup, switched);
-        Assert.True(game.Printed("[scene] Dressup is not available yet"));
+        Assert.True(game.Printed("[scene] Dressup entered"));
     }
 
     [Fact]

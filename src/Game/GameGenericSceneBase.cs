@@ -40,6 +40,9 @@ namespace Game
 
         protected CocoRoleEntity[] m_Roles;
 
+        /// <summary>The button that leaves the scene once its task is done; hidden until then.</summary>
+        public GameObject nextButton;
+
         private bool sceneLeft;
 
         public GameGlobalData GlobalData
@@ -166,8 +169,37 @@ namespace Game
         {
         }
 
+        /// <summary>The back and next buttons leave the scene.</summary>
         protected virtual void OnButtonClickWithButtonId(CocoUINormalButton button, CocoUIButtonID buttonID)
         {
+            if (buttonID == CocoUIButtonID.Common_Back || buttonID == CocoUIButtonID.Common_Ok)
+                CocoMainController.EnterScene(BackSceneID);
+        }
+
+        /// <summary>The scene the back button goes to.</summary>
+        protected CocoSceneID BackSceneID
+        {
+            get { return CocoSceneID.Map; }
+        }
+
+        protected void SetNextButtonStatus(bool pEnable)
+        {
+            nextButton.SetActive(pEnable);
+        }
+
+        /// <summary>Turns the object about Y, over pTime seconds (0: at once), until it faces the target.</summary>
+        protected IEnumerator MakeTransFaceTarget(Transform pTrans, Transform pTarget, float pTime)
+        {
+            Vector3 pDir = pTarget.position - pTrans.position;
+            float pStartY = pTrans.eulerAngles.y;
+            float pEndY = Mathf.Atan2(pDir.x, pDir.z) * Mathf.Rad2Deg;
+            float pTurn = Mathf.Repeat(pEndY - pStartY + 180f, 360f) - 180f;
+            for (float t = 0; t < pTime; t += Time.deltaTime)
+            {
+                pTrans.eulerAngles = new Vector3(0, pStartY + pTurn * t / pTime, 0);
+                yield return null;
+            }
+            pTrans.eulerAngles = new Vector3(0, pEndY, 0);
         }
 
         protected virtual void OnPopupClose(string key)

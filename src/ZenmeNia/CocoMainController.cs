@@ -117,10 +117,12 @@ namespace ZenmeNia
             CocoRoot.BindValue<CocoGlobalData>(globalData);
         }
 
-        /// <summary>The popups whose views a job needs, in their plainest form: the view and no art.</summary>
+        /// <summary>The popups and buttons whose views a job needs, in their plainest form: the view and no art.</summary>
         private static void RegisterPrefabs()
         {
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
+            Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)

@@ -8,7 +8,7 @@ namespace ZenmeNia
     /// object. Each scene gets its own role objects (they are root-level or under a scene object,
     /// so they die with the scene); what lives on is each role's dress, kept by role id and put on
     /// again when the role is made in the next scene.
-    /// Main roles (one per config role, made inactive for the scene to show) come from GetRoles;
+    /// Main roles (one per config role, made inactive for the scene to show) come from GetRoles / GetOrCreateMainRole;
     /// temporary roles (video playback, collection figures) from CreateTempRole, and are not kept.
     /// </summary>
     public class CocoRoleControl : MonoBehaviour
@@ -66,12 +66,8 @@ namespace ZenmeNia
                 CocoRoleEntity role = GetRole(roleId);
                 if (role == null)
                 {
-                    role = CreateEntity(roleId, roleId, RoleParent);
+                    role = GetOrCreateMainRole(roleId, roleId);
                     role.gameObject.SetActive(false);
-                    role.Dress.AddDressItems(GetDressRecord(roleId).ToArray());
-                    string id = roleId;
-                    role.Dress.Changed += dress => m_DressRecords[id] = dress.GetAllDressIds();
-                    m_MainRoles.Add(role);
                 }
                 roles.Add(role);
             }
@@ -83,6 +79,21 @@ namespace ZenmeNia
         {
             m_MainRoles.RemoveAll(role => role == null);
             return m_MainRoles.Find(role => role.RoleId == roleId);
+        }
+
+        /// <summary>The live main role with this id, or a new (active) one named roleName under RoleParent wearing its kept dress.</summary>
+        public CocoRoleEntity GetOrCreateMainRole(string roleId, string roleName)
+        {
+            CocoRoleEntity role = GetRole(roleId);
+            if (role != null)
+            {
+                return role;
+            }
+            role = CreateEntity(roleId, roleName, RoleParent);
+            role.Dress.AddDressItems(GetDressRecord(roleId).ToArray());
+            role.Dress.Changed += dress => m_DressRecords[roleId] = dress.GetAllDressIds();
+            m_MainRoles.Add(role);
+            return role;
         }
 
         /// <summary>

@@ -50,6 +50,24 @@ namespace ZenmeNia
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
                 }
             });
+
+            // Dressup: a bear button per role in button order, the bear's tap and drag colliders, the
+            // background the camera pans over, and the next button (hidden until every bear is dressed).
+            entries[CocoSceneID.Dressup].views.Add(managerObject =>
+            {
+                var manager = (DressupSceneManager)managerObject.GetComponent(typeof(DressupSceneManager));
+                foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
+                {
+                    CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, manager.bearBtnsParent.transform, view => ((ComBtnView)view).btnData = data);
+                }
+                manager.tapColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.tapColliderTrans.gameObject.layer = LayerMask.NameToLayer("Water");
+                manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.bgUIParnet.AddComponent<BoxCollider>();
+                manager.bgUIParnet.layer = LayerMask.NameToLayer("Background");
+                manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
+                manager.nextButton.SetActive(false);
+            });
         }
 
         private static void Add(CocoSceneID sceneID, string module, string manager)

@@ -1,5 +1,5 @@
 // Stand-in for the engine's animation components: Animator (current state per layer and a normalizedTime
-// that grows 1 per second of scaled time since Play) and the legacy Animation with its AnimationStates
+// that grows 1 per second of scaled time since Play; the controller's data names the state that follows) and the legacy Animation with its AnimationStates
 // (clips of 1 s unless the clip says otherwise). Times are worked out from Time.time when asked.
 using System;
 using System.Collections;
@@ -28,8 +28,8 @@ namespace UnityEngine
         public float weight { get; internal set; }
     }
 
-    /// <summary>Plays named states: it knows no state machine, so a state lasts until the next Play; its
-    /// normalizedTime grows by speed per second of scaled time (a state is 1 s long) and goes past 1.</summary>
+    /// <summary>Plays named states: a state lasts until the next Play, or, once it has run (a state is 1 s
+    /// long), until the controller sends it on; its normalizedTime grows by speed per second of scaled time.</summary>
     public class Animator : Behaviour
     {
         sealed class Layer
@@ -60,6 +60,16 @@ namespace UnityEngine
                 ls = n;
             }
             return ls[index];
+        }
+        /// <summary>A state that has run its length goes on to the state the controller names, if any.</summary>
+        void Advance(Layer l)
+        {
+            string next;
+            while (controller != null && (next = controller.NextState(l.state)) != null && next != l.state && Normalized(l) >= 1)
+            {
+                l.state = next;
+                l.normalizedAtAnchor -= 1;
+            }
         }
         float Normalized(Layer l) => l.normalizedAtAnchor + (stopped ? 0 : (Time.time - l.anchor) * speedValue);
         void Reanchor() { foreach (var l in Layers) { l.normalizedAtAnchor = Normalized(l); l.anchor = Time.time; } }
@@ -108,6 +118,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var l = LayerAt(layerIndex);
+            Advance(l);
             int hash = StringToHash(l.state);
             return new AnimatorStateInfo
             {

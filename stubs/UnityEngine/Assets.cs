@@ -78,9 +78,23 @@ namespace UnityEngine
         public bool empty => true;
     }
 
-    /// <summary>An animator's state machine asset; the stand-in knows no states, only its name.</summary>
+    /// <summary>An animator's state machine asset: for each state, the state it goes on to when it ends, read
+    /// from resources/animator_controllers.json under the controller's name when first asked. A state with
+    /// no entry, with null or with its own name stays (holds or loops).</summary>
     public class RuntimeAnimatorController : Object
     {
         protected RuntimeAnimatorController() { }
+        Dictionary<string, string> nextStates;
+
+        internal string NextState(string state)
+        {
+            if (nextStates == null)
+            {
+                var file = Resources.Load<TextAsset>("animator_controllers");
+                var all = file == null ? null : System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(file.text);
+                nextStates = all != null && all.TryGetValue(name, out var states) ? states : new Dictionary<string, string>();
+            }
+            return nextStates.TryGetValue(state, out var next) ? next : null;
+        }
     }
 }
