@@ -66,6 +66,24 @@ namespace ZenmeNia
                     CreateView(typeof(GamePhotoBtnBearView), "BtnBear" + i, canvas, view => ((GamePhotoBtnBearView)view).index = index);
                 }
             });
+
+            // Dressup: a bear button per role in button order, the bear's tap and drag colliders, the
+            // background the camera pans over, and the next button (hidden until every bear is dressed).
+            entries[CocoSceneID.Dressup].views.Add(managerObject =>
+            {
+                var manager = (DressupSceneManager)managerObject.GetComponent(typeof(DressupSceneManager));
+                foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
+                {
+                    CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, manager.bearBtnsParent.transform, view => ((ComBtnView)view).btnData = data);
+                }
+                manager.tapColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.tapColliderTrans.gameObject.layer = LayerMask.NameToLayer("Water");
+                manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.bgUIParnet.AddComponent<BoxCollider>();
+                manager.bgUIParnet.layer = LayerMask.NameToLayer("Background");
+                manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
+                manager.nextButton.SetActive(false);
+            });
         }
 
         /// <summary>
