@@ -127,6 +127,7 @@ public class ColoringJobsTests
         game.Run("click Coloring_Save", "click Paintint_Save_Select");
         string shot = Directory.GetFiles(Application.temporaryCachePath, "shot_*.png").Single();
         Assert.Equal(File.ReadAllBytes(shot), File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));
+        Assert.True(game.Printed("[toast] Saved to your photos."));
         Assert.True(game.Printed("[popup] SavePaintingPopup closed"));
         game.Run("wait 1");
         Assert.Null(ZenmeNia.CocoMainController.TopPopup);
@@ -176,11 +177,12 @@ public class ColoringJobsTests
         {
             Application.platform = RuntimePlatform.LinuxPlayer;
         }
-        Assert.Contains(game.Output, l => l.StartsWith("[error] Picture not saved"));
+        Assert.Contains(game.Output, l => l.StartsWith("[error] saveImageToGallery"));
+        Assert.Contains("[toast] The picture could not be saved.\n", game.Output);
         Assert.Equal("Request_Album_Permission", ZenmeNia.CocoMainController.TopPopup.popupName);
         game.Run("click Popup_Close", "wait 0.1");
         Assert.Equal("SelectPaintPanelPopup", ZenmeNia.CocoMainController.TopPopup.popupName);
         game.Run("click Picture1", "click Coloring_Save", "click Paintint_Save_Select");
-        Assert.Equal(2, game.Output.Count(l => l.StartsWith("[error] Picture not saved")));
+        Assert.Equal(2, game.Output.Count(l => l.StartsWith("[error] saveImageToGallery")));
     }
 }

@@ -9,7 +9,7 @@ namespace Game
         {
             base.InitSignals();
             Bind<SaveImageSignal>();
-            BindCommand<SaveImageSignal, SaveImageCommand>();
+            BindCommand<SaveImageSignal, PhotoAlbumSaveImageCommand>();
         }
 
         protected override void CleanSignals()

@@ -1,6 +1,7 @@
 using System.Collections;
 using strange.extensions.signal.impl;
 using TabTale;
+using TabTale.Publishing;
 using UnityEngine;
 using ZenmeNia;
 
@@ -38,7 +39,16 @@ namespace Game
         [Inject]
         public CocoMainController mainController { get; set; }
 
+        [Inject]
+        public LocationShownSignal locationShownSignal { get; set; }
+
+        [Inject]
+        public LocationClosedSignal locationClosedSignal { get; set; }
+
         protected CocoRoleEntity[] m_Roles;
+
+        /// <summary>The button that leaves the scene once its task is done; hidden until then.</summary>
+        public GameObject nextButton;
 
         private bool sceneLeft;
 
@@ -144,6 +154,8 @@ namespace Game
             buttonClickSignal.AddListener(OnButtonClick);
             mainController.popupCloseSignal.AddListener(OnPopupClose);
             backButtonService.AddListener(this);
+            locationShownSignal.AddListener(OnLocationShown);
+            locationClosedSignal.AddListener(OnLocationClosed);
         }
 
         protected override void RemoveListeners()
@@ -151,7 +163,29 @@ namespace Game
             buttonClickSignal.RemoveListener(OnButtonClick);
             mainController.popupCloseSignal.RemoveListener(OnPopupClose);
             backButtonService.RemoveListener(this);
+            locationShownSignal.RemoveListener(OnLocationShown);
+            locationClosedSignal.RemoveListener(OnLocationClosed);
             base.RemoveListeners();
+        }
+
+        private void OnLocationShown(LocationResult result)
+        {
+            ProcessLocationShowEvent();
+        }
+
+        private void OnLocationClosed(LocationResult result)
+        {
+            ProcessLocationCloseEvent();
+        }
+
+        /// <summary>Something of the publisher (an ad) started showing over the scene.</summary>
+        protected virtual void ProcessLocationShowEvent()
+        {
+        }
+
+        /// <summary>What showed over the scene has closed.</summary>
+        protected virtual void ProcessLocationCloseEvent()
+        {
         }
 
         private void OnButtonClick(CocoUINormalButton button)
@@ -166,8 +200,37 @@ namespace Game
         {
         }
 
+        /// <summary>The back and next buttons leave the scene.</summary>
         protected virtual void OnButtonClickWithButtonId(CocoUINormalButton button, CocoUIButtonID buttonID)
         {
+            if (buttonID == CocoUIButtonID.Common_Back || buttonID == CocoUIButtonID.Common_Ok)
+                CocoMainController.EnterScene(BackSceneID);
+        }
+
+        /// <summary>The scene the back button goes to.</summary>
+        protected CocoSceneID BackSceneID
+        {
+            get { return CocoSceneID.Map; }
+        }
+
+        protected void SetNextButtonStatus(bool pEnable)
+        {
+            nextButton.SetActive(pEnable);
+        }
+
+        /// <summary>Turns the object about Y, over pTime seconds (0: at once), until it faces the target.</summary>
+        protected IEnumerator MakeTransFaceTarget(Transform pTrans, Transform pTarget, float pTime)
+        {
+            Vector3 pDir = pTarget.position - pTrans.position;
+            float pStartY = pTrans.eulerAngles.y;
+            float pEndY = Mathf.Atan2(pDir.x, pDir.z) * Mathf.Rad2Deg;
+            float pTurn = Mathf.Repeat(pEndY - pStartY + 180f, 360f) - 180f;
+            for (float t = 0; t < pTime; t += Time.deltaTime)
+            {
+                pTrans.eulerAngles = new Vector3(0, pStartY + pTurn * t / pTime, 0);
+                yield return null;
+            }
+            pTrans.eulerAngles = new Vector3(0, pEndY, 0);
         }
 
         protected virtual void OnPopupClose(string key)

@@ -15,12 +15,16 @@ namespace Game
 
     /// <summary>
     /// Saves the PNG at the injected ImagePath to the device gallery, then reports the result in a
-    /// toast.
+    /// toast and to SaveDone.
     /// </summary>
     public class PhotoAlbumSaveImageCommand : strange.extensions.command.impl.Command
     {
         [Inject]
         public string ImagePath { get; set; }
+
+        /// <summary>Hears whether the image was saved (the second value of SaveImageSignal).</summary>
+        [Inject]
+        public Action<bool> SaveDone { get; set; }
 
         #region Private
 
@@ -66,19 +70,9 @@ namespace Game
             bool res = false;
             if (granted)
             {
-                if (Application.platform == RuntimePlatform.Android)
-                {
-                    // The gallery title is the file name without its extension, for example
-                    // "/cache/shot_12.png" gives "shot_12".
-                    res = EtceteraAndroid.saveImageToGallery(ImagePath, Path.GetFileNameWithoutExtension(ImagePath));
-                }
-                else
-                {
-                    // Outside Android the save is simulated: after one second, success or failure
-                    // is picked at random with even odds.
-                    yield return new WaitForSeconds(1F);
-                    res = UnityEngine.Random.value < 0.5F;
-                }
+                // The gallery title is the file name without its extension, for example
+                // "/cache/shot_12.png" gives "shot_12".
+                res = EtceteraAndroid.saveImageToGallery(ImagePath, Path.GetFileNameWithoutExtension(ImagePath));
             }
             mProcessResult = res ? ProcessResult.ProcessSucceed : ProcessResult.ProcessFailed;
             string msg = string.Empty;
@@ -94,6 +88,7 @@ namespace Game
             }
             ShowPromptMessage(msg, 1.5f);
             GamePhotoStudioData.Instance.processSaveImage = false;
+            SaveDone(res);
         }
 
         private void PhotoAlbumSaveImageSucceed()

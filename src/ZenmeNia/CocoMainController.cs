@@ -95,6 +95,9 @@ namespace ZenmeNia
             CocoRoot.BindValue(backButton);
             CocoRoot.BindValue<IRateUsService>(new RateUsService());
             CocoRoot.BindValue(new GameRecordStateModel());
+            CocoRoot.BindValue(new CommonVideoStateModel());
+            CocoRoot.Bind<LocationShownSignal>();
+            CocoRoot.Bind<LocationClosedSignal>();
             CocoRoot.Bind<CocoGlobalRecordModel>();
             CocoRoot.Bind<CommonRvStateModel>();
             CocoRoot.Bind<CocoDressStateModel>();
@@ -117,13 +120,15 @@ namespace ZenmeNia
             CocoRoot.BindValue<CocoGlobalData>(globalData);
         }
 
-        /// <summary>The popups whose views a job needs, in their plainest form: the view and no art.</summary>
+        /// <summary>The popups and buttons whose views a job needs, in their plainest form: the view and no art.</summary>
         private static void RegisterPrefabs()
         {
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
             Resources.RegisterPrefab("SelectPaintPanelPopup", go => go.AddComponent<SelectPicPopupView>());
             Resources.RegisterPrefab("CleanPaintPopup", go => go.AddComponent<ColoringConfirmPopup>());
             Resources.RegisterPrefab("SavePaintingPopup", go => go.AddComponent<ColoringConfirmPopup>());
+            Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Game;
 using UnityEngine;
+using UnityEngine.Audio;
 
 namespace ZenmeNia
 {
@@ -40,8 +41,9 @@ namespace ZenmeNia
             Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
             Add(CocoSceneID.Show, "ZenmeNia.CocoSceneModuleBase", "Game.GameShowSceneManage");
             Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
-            Add(CocoSceneID.Photo, "ZenmeNia.CocoSceneModuleBase", "Game.GamePhotoStudioSceneManager");
+            Add(CocoSceneID.Photo, "Game.GamePhotoStudioSceneModule", "Game.GamePhotoStudioSceneManager");
 
+            entries[CocoSceneID.RecordingStudio].views.Add(AddRecordingStudioViews);
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
                 var uiParent = ((MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager))).uiParent;
@@ -51,6 +53,60 @@ namespace ZenmeNia
                 }
             });
             entries[CocoSceneID.Coloring].views.Add(CreateColoringViews);
+            entries[CocoSceneID.Photo].views.Add(managerObject =>
+            {
+                var canvas = ((GamePhotoStudioSceneManager)managerObject.GetComponent(typeof(GamePhotoStudioSceneManager))).uiCanvas.transform;
+                for (int i = 0; i < 3; i++)
+                {
+                    int index = i;
+                    CreateView(typeof(GamePhotoBgImageView), "BgImage" + i, canvas, view => ((GamePhotoBgImageView)view).selfBgIndex = index);
+                }
+                for (int i = 0; i < 5; i++)
+                {
+                    int index = i;
+                    CreateView(typeof(GamePhotoBtnBearView), "BtnBear" + i, canvas, view => ((GamePhotoBtnBearView)view).index = index);
+                }
+            });
+
+            // Dressup: a bear button per role in button order, the bear's tap and drag colliders, the
+            // background the camera pans over, and the next button (hidden until every bear is dressed).
+            entries[CocoSceneID.Dressup].views.Add(managerObject =>
+            {
+                var manager = (DressupSceneManager)managerObject.GetComponent(typeof(DressupSceneManager));
+                foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
+                {
+                    CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, manager.bearBtnsParent.transform, view => ((ComBtnView)view).btnData = data);
+                }
+                manager.tapColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.tapColliderTrans.gameObject.layer = LayerMask.NameToLayer("Water");
+                manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.bgUIParnet.AddComponent<BoxCollider>();
+                manager.bgUIParnet.layer = LayerMask.NameToLayer("Background");
+                manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
+                manager.nextButton.SetActive(false);
+            });
+        }
+
+        /// <summary>
+        /// The studio's scene content that the code only finds by name: its audio sources go through
+        /// one mixer and the applause sources hold their cheering clips; the applause button and the
+        /// two turntables sit under the music camera.
+        /// </summary>
+        private static void AddRecordingStudioViews(GameObject managerObject)
+        {
+            Transform audios = managerObject.transform.Find("MusicAudioParent");
+            var mixerGroup = Resources.Load<AudioMixerGroup>("RecordingStudioMixer");
+            foreach (var source in new[] { "MusicClap", "MusicClapCheer", "MusicPiano", "MusicGuitar", "MusicTrumpet", "MusicDrums", "MusicLeftDisk", "MusicRightDisk", "MusicPlayer", "MusicBg" })
+            {
+                audios.Find(source).GetComponent<AudioSource>().outputAudioMixerGroup = mixerGroup;
+            }
+            audios.Find("MusicClap").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/button_click_cheering_01");
+            audios.Find("MusicClapCheer").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/button_click_cheering_02");
+
+            Transform musicCamera = ((RecordingStudioSceneManager)managerObject.GetComponent(typeof(RecordingStudioSceneManager))).musicCamera.transform;
+            CreateView(typeof(RecordingStudioClapControl), "RecordClap", musicCamera);
+            CreateView(typeof(RecordingStudioDiskControl), "LeftDisk", musicCamera, view => ((RecordingStudioDiskControl)view).isLeftDisk = true);
+            CreateView(typeof(RecordingStudioDiskControl), "RightDisk", musicCamera);
         }
 
         /// <summary>
