@@ -37,6 +37,7 @@ namespace UnityEngine
         {
             Time.Advance(FrameSeconds);
             Input.BeginFrame();
+            if (pendingLoad != null) { var load = pendingLoad; pendingLoad = null; load(); }
             foreach (var mb in Live()) if (!mb.started && mb.isActiveAndEnabled && mb.awoken) { mb.started = true; Call(mb, "Start"); }
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate");
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
@@ -63,11 +64,17 @@ namespace UnityEngine
             allObjects.Clear(); behaviours.Clear(); coroutines.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
             Time.ResetClock(); Input.Clear(); Resources.Clear();
             CurrentScene = "";
+            pendingLoad = null;
         }
 
-        /// <summary>Loads a scene: every root object not kept by DontDestroyOnLoad is destroyed, the scene's
-        /// blank cameras are made, then build creates the scene's root objects.</summary>
-        public static void LoadScene(string sceneName, Action build)
+        static Action pendingLoad;
+
+        /// <summary>Loads a scene at the start of the next frame, as the engine does: every root object not kept
+        /// by DontDestroyOnLoad is destroyed, the scene's blank cameras are made, then build creates the
+        /// scene's root objects.</summary>
+        public static void LoadScene(string sceneName, Action build) => pendingLoad = () => Load(sceneName, build);
+
+        static void Load(string sceneName, Action build)
         {
             foreach (var go in allObjects.Where(g => g.transform.parent == null && !g.persistent && !g.destroyed).ToList()) DestroyNow(go);
             CurrentScene = sceneName;
