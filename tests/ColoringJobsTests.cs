@@ -124,7 +124,15 @@ public class ColoringJobsTests
         Assert.Equal(Color.white, game.Find("Body").GetComponent<SpriteRenderer>().color);
         Assert.False(game.Find("Undo").GetComponent<Button>().interactable);
 
-        game.Run("click Coloring_Save", "click Paintint_Save_Select");
+        Application.platform = RuntimePlatform.Android;
+        try
+        {
+            game.Run("click Coloring_Save", "click Paintint_Save_Select");
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.LinuxPlayer;
+        }
         string shot = Directory.GetFiles(Application.temporaryCachePath, "shot_*.png").Single();
         Assert.Equal(File.ReadAllBytes(shot), File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));
         Assert.True(game.Printed("[toast] Saved to your photos."));
@@ -168,21 +176,29 @@ public class ColoringJobsTests
     {
         using var game = AtPicture("Picture1");
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "Album"), "");
-        Application.platform = RuntimePlatform.IPhonePlayer;
+        Application.platform = RuntimePlatform.Android;
         try
         {
-            game.Run("click Coloring_Save", "click Paintint_Save_Select");
+            game.Run("click Coloring_Save", "click Paintint_Save_Select", "click Coloring_Save", "click Paintint_Save_Select");
+            Assert.Equal(2, game.Output.Count(l => l.StartsWith("[error] saveImageToGallery")));
+            Assert.Contains("[toast] The picture could not be saved.\n", game.Output);
+            Assert.Null(ZenmeNia.CocoMainController.TopPopup);
+
+            // Outside Android the save's own simulated result decides; on iPhone a failure asks for the album.
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            for (int i = 0; i < 40 && ZenmeNia.CocoMainController.TopPopup?.popupName != "Request_Album_Permission"; i++)
+            {
+                game.Run("click Coloring_Save", "click Paintint_Save_Select", "wait 1.1");
+                if (ZenmeNia.CocoMainController.TopPopup == null)
+                    game.Run("wait 2.5", "click Picture1");
+            }
         }
         finally
         {
             Application.platform = RuntimePlatform.LinuxPlayer;
         }
-        Assert.Contains(game.Output, l => l.StartsWith("[error] saveImageToGallery"));
-        Assert.Contains("[toast] The picture could not be saved.\n", game.Output);
         Assert.Equal("Request_Album_Permission", ZenmeNia.CocoMainController.TopPopup.popupName);
         game.Run("click Popup_Close", "wait 0.1");
         Assert.Equal("SelectPaintPanelPopup", ZenmeNia.CocoMainController.TopPopup.popupName);
-        game.Run("click Picture1", "click Coloring_Save", "click Paintint_Save_Select");
-        Assert.Equal(2, game.Output.Count(l => l.StartsWith("[error] saveImageToGallery")));
     }
 }

@@ -70,9 +70,19 @@ namespace Game
             bool res = false;
             if (granted)
             {
-                // The gallery title is the file name without its extension, for example
-                // "/cache/shot_12.png" gives "shot_12".
-                res = EtceteraAndroid.saveImageToGallery(ImagePath, Path.GetFileNameWithoutExtension(ImagePath));
+                if (Application.platform == RuntimePlatform.Android)
+                {
+                    // The gallery title is the file name without its extension, for example
+                    // "/cache/shot_12.png" gives "shot_12".
+                    res = EtceteraAndroid.saveImageToGallery(ImagePath, Path.GetFileNameWithoutExtension(ImagePath));
+                }
+                else
+                {
+                    // Outside Android the save is simulated: after one second, success or failure
+                    // is picked at random with even odds.
+                    yield return new WaitForSeconds(1F);
+                    res = UnityEngine.Random.value < 0.5F;
+                }
             }
             mProcessResult = res ? ProcessResult.ProcessSucceed : ProcessResult.ProcessFailed;
             string msg = string.Empty;
