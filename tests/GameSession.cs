@@ -22,6 +22,8 @@ public sealed class GameSession : IDisposable
         Engine.Output = Output.Add;
         if (seed != null)
             seed(new GameRecordStateModel());
+        // The collection data is made once a run, from that run's record.
+        typeof(GameCollectionData).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         Host.Boot();
     }
 

@@ -198,7 +198,7 @@ public class MapJobsTests
     [Theory]
     [InlineData("MapStore", "[popup] MainStorePopup shown")]
     [InlineData("MapTV", "[popup] CommonVideoUiPopup shown")]
-    [InlineData("MapCollection", "[scene] Collection is not available yet")]
+    [InlineData("MapCollection", "[scene] Collection entered")]
     public void NamedButtonsWorkOnlyAfterTheEntrance(string button, string result)
     {
         using var game = AtGuideStep(5);

@@ -12,9 +12,8 @@ namespace Game
         {
             base.InitSignals();
 
-            // Maps the album save signal to its command for this scene; CleanSignals unbinds it.
+            // Binds the album save signal for this scene (the save itself goes through SaveImageSignal); CleanSignals unbinds it.
             Bind<PhotoAlbumSaveImageSignal>();
-            BindCommand<PhotoAlbumSaveImageSignal, PhotoAlbumSaveImageCommand>();
         }
 
         protected override void CleanSignals()

@@ -2,22 +2,9 @@ using ZenmeNia;
 
 namespace Game
 {
-    /// <summary>The Coloring scene's module: one GameColoringData for the scene's views, and the picture save.</summary>
+    /// <summary>The Coloring scene's module: one GameColoringData for the scene's views (the picture save is app-wide).</summary>
     public class GameColoringSceneModule : CocoSceneModuleBase
     {
-        protected override void InitSignals()
-        {
-            base.InitSignals();
-            Bind<SaveImageSignal>();
-            BindCommand<SaveImageSignal, PhotoAlbumSaveImageCommand>();
-        }
-
-        protected override void CleanSignals()
-        {
-            base.CleanSignals();
-            Unbind<SaveImageSignal>();
-        }
-
         protected override void InitDatas()
         {
             base.InitDatas();

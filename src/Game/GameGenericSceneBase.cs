@@ -47,6 +47,9 @@ namespace Game
 
         protected CocoRoleEntity[] m_Roles;
 
+        /// <summary>The scene's bear in front, if any.</summary>
+        protected CocoRoleEntity m_CurRole;
+
         /// <summary>The button that leaves the scene once its task is done; hidden until then.</summary>
         public GameObject nextButton;
 

@@ -9,6 +9,7 @@ global using TallenorAudio = ZenmeNia.CocoAudio;
 global using TallenorFlurry = ZenmeNia.CocoFlurry;
 global using TallenorLoad = ZenmeNia.CocoLoad;
 global using TallenorWait = ZenmeNia.CocoWait;
+global using TallenorData = ZenmeNia.CocoData;
 global using TallenorMainController = ZenmeNia.CocoMainController;
 global using TallenorUIDragButton = ZenmeNia.CocoUIDragButton;
 global using TallenorStoreUpdateStateSignal = ZenmeNia.CocoStoreUpdateStateSignal;
@@ -23,6 +24,7 @@ global using TallenorDressItemHolder = ZenmeNia.CocoDressItemHolder;
 global using TallenorRoleDressItemHolder = ZenmeNia.CocoRoleDressItemHolder;
 global using TallenorDressItemModelSet = ZenmeNia.CocoDressItemModelSet;
 global using TallenorDressCoverLayer = ZenmeNia.CocoDressCoverLayer;
+global using TallenorGenericPopupBase = ZenmeNia.CocoGenericPopupBase;
 
 namespace TallenorPlay
 {

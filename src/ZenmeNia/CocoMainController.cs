@@ -102,6 +102,10 @@ namespace ZenmeNia
             CocoRoot.Bind<CommonRvStateModel>();
             CocoRoot.Bind<CocoDressStateModel>();
             CocoRoot.Bind<UpdateRvStatusSignal>();
+            CocoRoot.Bind<RequestRewardedAdsSignal>();
+            CocoRoot.Bind<RewardedAdResultSignal>();
+            // The one picture save, for every scene that saves (Coloring, Collection and Photo).
+            Context.firstContext.commandBinder.Bind<SaveImageSignal>().To<PhotoAlbumSaveImageCommand>();
             CocoRoot.Bind<CocoStoreUpdateStateSignal>();
             CocoRoot.Bind<CocoUIButtonClickSignal>();
             CocoRoot.Bind<CocoStoreControl>();
@@ -129,6 +133,21 @@ namespace ZenmeNia
             Resources.RegisterPrefab("SavePaintingPopup", go => go.AddComponent<ColoringConfirmPopup>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("Prefabs/Panel_CollectionFull", go => go.AddComponent<GameCollectionFullView>());
+            Resources.RegisterPrefab("UIPrefabs/PhotoStudio_Photo_Prefab", go =>
+            {
+                go.AddComponent<AppModalView>();
+                var view = go.AddComponent<PhotoStudioPhotoPrefabView>();
+                var close = new GameObject("mCloseBtnImage");
+                close.transform.SetParent(go.transform, false);
+                view.mCloseBtnImage = close.AddComponent<UnityEngine.UI.Image>();
+                close.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(view.prefabViewDisAppear);
+            });
+            // The wall models: a tap finds each by its collider.
+            foreach (var item in GameCollectionData.Instance.collectItems)
+            {
+                Resources.RegisterPrefab(item.modelPath, go => go.AddComponent<BoxCollider>().size = new Vector3(0.07f, 0.08f, 0.07f));
+            }
         }
 
         public static void EnterScene(CocoSceneID sceneID)

@@ -53,6 +53,7 @@ namespace ZenmeNia
                 }
             });
             entries[CocoSceneID.Coloring].views.Add(CreateColoringViews);
+            entries[CocoSceneID.Collection].views.Add(CreateCollectionViews);
             entries[CocoSceneID.Photo].views.Add(managerObject =>
             {
                 var canvas = ((GamePhotoStudioSceneManager)managerObject.GetComponent(typeof(GamePhotoStudioSceneManager))).uiCanvas.transform;
@@ -173,6 +174,39 @@ namespace ZenmeNia
             manager.thicknessSizeImages = sizes.Select(size => size.gameObject.AddComponent<UnityEngine.UI.Image>()).ToArray();
             manager.currentThickness = sizes[1];
             History.undoButton = (UnityEngine.UI.Button)CreateView(typeof(UnityEngine.UI.Button), "Undo", managerObject.transform);
+        }
+
+        /// <summary>
+        /// The Collection scene's content: a shadow under each of the 15 wall places, the plane that takes
+        /// the tap behind a shown bear (in front of the wall, hidden until a bear is shown), and the luck
+        /// bag under the main camera, whose bag button opens it and whose path has its three line points.
+        /// </summary>
+        private static void CreateCollectionViews(GameObject managerObject)
+        {
+            var manager = (GameCollectionSceneManage)managerObject.GetComponent(typeof(GameCollectionSceneManage));
+            var fields = typeof(GameCollectionSceneManage);
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            fields.GetField("Shadows", flags).SetValue(manager, Enumerable.Range(0, 15).Select(i => Blank("Shadow" + i, managerObject.transform)).ToArray());
+            var plane = (GameObject)fields.GetField("BearPlane", flags).GetValue(manager);
+            plane.AddComponent<BoxCollider>().center = new Vector3(0, 0, -1);
+            plane.SetActive(false);
+            CreateView(typeof(CollectionLuckBagControl), "LuckBag", Camera.main.transform, view =>
+            {
+                var bag = (CollectionLuckBagControl)view;
+                bag.luckBag.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(bag.StartReward);
+                bag.bgBtn.transform.SetParent(Blank("BgPanel", view.transform).transform, false);
+                for (int i = 0; i < 3; i++)
+                {
+                    Blank("Line" + i, bag.lineParent.transform);
+                }
+            });
+        }
+
+        private static GameObject Blank(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
         }
 
         private static void Add(CocoSceneID sceneID, string module, string manager)

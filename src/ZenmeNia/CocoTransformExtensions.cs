@@ -44,6 +44,11 @@ namespace ZenmeNia
             return rectTransform.rect.height;
         }
 
+        public static void SetWidth(this RectTransform rectTransform, float width)
+        {
+            rectTransform.sizeDelta = new Vector2(width, rectTransform.sizeDelta.y);
+        }
+
         public static void SetSize(this RectTransform rectTransform, Vector2 size)
         {
             rectTransform.sizeDelta = size;
@@ -54,6 +59,15 @@ namespace ZenmeNia
             Vector3 position = transform.localPosition;
             position.y = y;
             transform.localPosition = position;
+        }
+
+        /// <summary>Destroys every child of the transform (at the end of the frame).</summary>
+        public static void RemoveAllChildren(this Transform transform)
+        {
+            for (int i = transform.childCount - 1; i >= 0; i--)
+            {
+                Object.Destroy(transform.GetChild(i).gameObject);
+            }
         }
     }
 }

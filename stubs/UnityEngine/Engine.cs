@@ -38,16 +38,24 @@ namespace UnityEngine
             Time.Advance(FrameSeconds);
             Input.BeginFrame();
             if (pendingLoad != null) { var load = pendingLoad; pendingLoad = null; load(); }
-            foreach (var mb in Live()) if (!mb.started && mb.isActiveAndEnabled && mb.awoken) { mb.started = true; Call(mb, "Start"); }
+            RunStarts();
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "FixedUpdate");
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update");
             RunInvokes();
             RunCoroutines(Phase.Update);
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
+            RunStarts();
             RunCoroutines(Phase.EndOfFrame);
             foreach (var d in delayedDestroy.Where(d => d.at <= Time.time + 1e-4f).ToList()) { delayedDestroy.Remove(d); destroyQueue.Add(d.obj); }
             FlushDestroyed();
             Input.EndFrame();
+        }
+
+        /// <summary>Start for each awake behaviour that has not started: at the frame's start, and again before the
+        /// end-of-frame coroutines for those added during the frame, as the engine does.</summary>
+        static void RunStarts()
+        {
+            foreach (var mb in Live()) if (!mb.started && mb.isActiveAndEnabled && mb.awoken) { mb.started = true; Call(mb, "Start"); }
         }
 
         /// <summary>Runs frames for the given seconds of unscaled time (at least one frame).</summary>
@@ -88,7 +96,7 @@ namespace UnityEngine
             build?.Invoke();
         }
 
-        internal static IEnumerable<GameObject> SceneObjects() => allObjects.Where(g => !g.destroyed).ToList();
+        internal static IEnumerable<GameObject> SceneObjects() => allObjects.Where(g => !g.destroyed && !g.IsAsset).ToList();
         static List<MonoBehaviour> Live() => behaviours.Where(b => !b.destroyed).ToList();
 
         internal static IEnumerable<GameObject> Hierarchy(GameObject root, bool includeInactive)
@@ -257,6 +265,10 @@ namespace UnityEngine
             copy.asset = false;
             foreach (var pair in map.ToList())
                 if (pair.Key is Component from && pair.Value is Component to && from is not Transform) CopyFields(from, to, map);
+            // A prefab's button calls on its own components (added by its builder) are its saved calls: the clone keeps them, aimed at its own parts.
+            if (source.IsAsset)
+                foreach (var pair in map.ToList())
+                    if (pair.Key is UI.Button from && pair.Value is UI.Button to) from.onClick.CopyCallsTo(to.onClick, o => map.TryGetValue(o, out var m) ? m : null);
             if (parent != null) copy.transform.SetParent(parent, false);
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.rotation = rotation.Value;

@@ -16,6 +16,12 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) { int i = listeners.LastIndexOf(d); if (i >= 0) listeners.RemoveAt(i); }
         public void RemoveAllListeners() => listeners.Clear();
+        /// <summary>Adds to the other event each listener that is a method of an engine object that the map finds, aimed at what it maps to.</summary>
+        internal void CopyCallsTo(UnityEventBase other, Func<Object, Object> map)
+        {
+            foreach (var d in listeners)
+                if (d.Target is Object o && map(o) is Object to) other.Add(Delegate.CreateDelegate(d.GetType(), to, d.Method));
+        }
         protected void Each<TD>(Action<TD> call) where TD : Delegate
         {
             foreach (var d in listeners.ToArray())
