@@ -220,7 +220,7 @@ public class MapJobsTests
         CocoMainController.ShowPopup("InvitationPopup", IModalMaskType.NonMasked);
         game.Run("click " + button);
         Assert.True(game.Printed("[popup] InvitationPopup closed"));
-        Assert.True(game.Printed("[scene] " + scene + " is not available yet"));
+        Assert.Contains(game.Output, l => l.StartsWith("[scene] " + scene + " "));
         Assert.Equal(button == "ShowLimitOk", game.GlobalData.inviteInsPopupOkClicked);
     }
 

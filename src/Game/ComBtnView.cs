@@ -12,7 +12,8 @@ namespace Game
     /// announced after it is made; a bear button is given its data. A click on a bear or category
     /// dispatches comBtnSelectSignal; a click on an item puts it on the current bear and dispatches
     /// playAnimByCategorySignal, unless the item is locked (not free and all items not bought),
-    /// which opens the store. selectedImage shows while the current bear wears the item.
+    /// which opens the store. In the instrument shop a click on an item dispatches addInstrumentSignal and
+    /// itemClickedSignal instead. selectedImage shows while the current bear wears (or holds) the item.
     /// </summary>
     public class ComBtnView : GameView, IPointerClickHandler
     {
@@ -24,6 +25,13 @@ namespace Game
 
         [Inject]
         public CocoStoreControl storeControl { get; set; }
+
+        /// <summary>Bound in the instrument shop only: there an item is an instrument, not a dress item.</summary>
+        [Inject]
+        public InstrumentsData insData { get; set; }
+
+        [Inject]
+        public GameGlobalData gameGlobalData { get; set; }
 
         public ComBtnData btnData;
 
@@ -66,7 +74,9 @@ namespace Game
 
         private void RefreshItem()
         {
-            if (itemHolder != null)
+            if (itemHolder != null && insData != null)
+                selectedImage.SetActive(gameGlobalData.curRoleData.instrumentId == itemHolder.id);
+            else if (itemHolder != null)
                 selectedImage.SetActive(roleControl.CurRole != null && roleControl.CurRole.Dress.GetDressItem(itemHolder.id) != null);
         }
 
@@ -81,6 +91,13 @@ namespace Game
             if (itemHolder.lockType != DressLockType.FreeForAll && !storeControl.IsPurchased(CocoStoreID.AllItems))
             {
                 CocoMainController.Instance.ShowMainStorePopup(transform.position, CocoStoreID.AllItems);
+                return;
+            }
+            if (insData != null)
+            {
+                insData.addInstrumentSignal.Dispatch(itemHolder.LinkedDressItemHolder);
+                insData.itemClickedSignal.Dispatch(itemHolder.id);
+                comData.refresItemSignal.Dispatch();
                 return;
             }
             roleControl.CurRole.Dress.AddDressItem(itemHolder.id);

@@ -31,6 +31,9 @@ namespace Game
         public CocoAssetControl cocoAssetControl { get; set; }
 
         [Inject]
+        public CocoStoreControl storeControl { get; set; }
+
+        [Inject]
         public CocoUIButtonClickSignal buttonClickSignal { get; set; }
 
         [Inject]

@@ -233,7 +233,7 @@ namespace Game
 				Debug.LogError ("UpdateRoleData Role Id Empty");
 				return;
 			}
-			// This only saves to the record model. allRoleDataDic is not updated here.
+			allRoleDataDic [pRoleData.roleId] = pRoleData;
 			recordStateModel.UpdateRoleData (pRoleData.roleId, JsonMapper.ToJson (pRoleData));
 		}
 

@@ -207,11 +207,9 @@ namespace Game
 			curInsModel.transform.localEulerAngles = Vector3.zero;
 			stageParent.transform.localEulerAngles = Vector3.zero;
 
-			// The offset is chosen by a substring of the instrument animator's object name, so
-			// that name must contain the instrument keyword.
-			SetRoleAndInsOffset (curInsAnimtor.name);
+			SetRoleAndInsOffset (gameGlobalData.curRoleData.instrumentId);
 
-			string pAnimControllerPath = insData.GetPlayerAnimControllerByInsId (gameGlobalData.curRoleData.instrumentId);
+			string pAnimControllerPath = GameShowData.Instance.GetPlayerAnimControllerByInsId (gameGlobalData.curRoleData.instrumentId);
 			curAnimator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController> (pAnimControllerPath);
 
 			LeanTween.moveLocalX (stageParent, 0f, 0.4f).setEase (LeanTweenType.easeOutQuad);
@@ -302,7 +300,7 @@ namespace Game
 
 			GameObject pPrefab = Resources.Load <GameObject> ("CategoryUis/Instruments_Btn_Item");
 
-			var itemHolderDic = tallenorAssetControl.ConfigHolder.GetRoleDressHolder ("Cheer").GetSceneHolder ("common").CategoryItemHolderDic;
+			var itemHolderDic = cocoAssetControl.ConfigHolder.GetRoleDressHolder ("Cheer").GetSceneHolder ("common").CategoryItemHolderDic;
 			// Throws KeyNotFoundException if the category has no entry in the "Cheer" common
 			// holder.
 			List <TallenorRoleDressItemHolder> itemHolderList = itemHolderDic [pData.buttonName];
@@ -434,7 +432,7 @@ namespace Game
 							{
 								itemAnimator = t.AddComponent <Animator>();
 							}
-							string pInsAnimController = insData.GetInsAnimControllerByInsId (pInsId);
+							string pInsAnimController = GameShowData.Instance.GetInsAnimControllerByInsId (pInsId);
 							itemAnimator.runtimeAnimatorController = Resources.Load <RuntimeAnimatorController> (pInsAnimController);
 						});
 					}
@@ -470,7 +468,7 @@ namespace Game
 			SetRoleComplete (GlobalData.curRoleId);
 			curInsModel = AddInsModel (GlobalData.curRoleId, pHolder.id);
 
-			string pAnimControllerPath = insData.GetPlayerAnimControllerByInsId (gameGlobalData.curRoleData.instrumentId);
+			string pAnimControllerPath = GameShowData.Instance.GetPlayerAnimControllerByInsId (gameGlobalData.curRoleData.instrumentId);
 			curAnimator.runtimeAnimatorController = Resources.Load <RuntimeAnimatorController> (pAnimControllerPath);
 
 			SetRoleAndInsOffset (pHolder.id);

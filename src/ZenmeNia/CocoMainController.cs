@@ -126,6 +126,8 @@ namespace ZenmeNia
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Category", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Item", go => go.AddComponent<ComBtnView>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)

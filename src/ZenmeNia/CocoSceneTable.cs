@@ -84,6 +84,20 @@ namespace ZenmeNia
                 manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
                 manager.nextButton.SetActive(false);
             });
+
+            // InstrumentShop: a bear button per role in button order, the bear's drag collider and the
+            // next button (hidden until an instrument is picked).
+            entries[CocoSceneID.InstrumentShop].views.Add(managerObject =>
+            {
+                var manager = (InstrumentsSceneManager)managerObject.GetComponent(typeof(InstrumentsSceneManager));
+                foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
+                {
+                    CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, manager.bearBtnsParent.transform, view => ((ComBtnView)view).btnData = data);
+                }
+                manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
+                manager.nextButton.SetActive(false);
+            });
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the engine's UI components (UnityEngine.UI): graphics keep their values and draw nothing;
-// Button and Slider raise their events; layout components keep their settings and move nothing.
+// Button and Slider raise their events; a grid layout places its children in its cells, other layout
+// components keep their settings and move nothing.
 using System;
 using System.Linq;
 using UnityEngine.Events;
@@ -136,6 +137,23 @@ namespace UnityEngine.UI
     {
         public Vector2 cellSize { get; set; } = new Vector2(100, 100);
         public Vector2 spacing { get; set; }
+
+        /// <summary>After each frame's updates, as the engine's layout pass: the active children fill rows of
+        /// cells from the upper-left corner, as many to a row as the width holds (at least one).</summary>
+        void LateUpdate()
+        {
+            var rect = ((RectTransform)transform).rect;
+            int columns = Math.Max(1, (int)((rect.width + spacing.x) / (cellSize.x + spacing.x)));
+            int index = 0;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                var child = transform.GetChild(i);
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(rect.x + cellSize.x / 2 + index % columns * (cellSize.x + spacing.x),
+                    rect.y + rect.height - cellSize.y / 2 - index / columns * (cellSize.y + spacing.y), child.localPosition.z);
+                index++;
+            }
+        }
     }
 
     /// <summary>Keeps its canvas rect at the screen's size, as a screen-space canvas at scale 1.</summary>
