@@ -47,6 +47,12 @@ namespace Game
             get { return gameGlobalData; }
         }
 
+        /// <summary>The scene that was left to enter this one.</summary>
+        protected CocoSceneID BackSceneID
+        {
+            get { return gameGlobalData.FrontSceneID; }
+        }
+
         /// <summary>Closes the newest popup.</summary>
         protected Signal removePopupSignal
         {

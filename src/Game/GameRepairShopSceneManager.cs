@@ -561,7 +561,7 @@ namespace Game
 
 		/// <summary>
 		/// A missing item is skipped without error. Finish places the instrument for currentItemId,
-		/// not for tempItemId.
+		/// which is set to tempItemId (a debug key finishes an item that no click chose).
 		/// </summary>
 		private void RepairFinish(RepairShopItemId tempItemId)
 		{
@@ -569,6 +569,7 @@ namespace Game
 			{
 				enterRoomList.Remove(tempItemId);
 			}
+			currentItemId = tempItemId;
 			repairShopData.leaveRoomSinal.Dispatch();
 			Finish();
 		}

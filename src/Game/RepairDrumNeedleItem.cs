@@ -51,13 +51,13 @@ namespace Game
 			if(needleAnim_01.isPlaying && audioIndex01 < needle01AutioTime.Length 
 				&& needleAnim_01[prefX + needleAnimIndex_01].time > needle01AutioTime[audioIndex01]) {
 				audioIndex01++;
-				ZenmeNia.TallenorAudio.PlaySound("repair_bubble", false);
+				ZenmeNia.CocoAudio.PlaySound("repair_bubble", false);
 			}
 
 			if(needleAnim_02.isPlaying && audioIndex02 < needle02AutioTime.Length
 				&& needleAnim_02[prefX + needleAnimIndex_02].time > needle02AutioTime[audioIndex02]) {
 				audioIndex02++;
-				ZenmeNia.TallenorAudio.PlaySound("repair_bubble", false);
+				ZenmeNia.CocoAudio.PlaySound("repair_bubble", false);
 			}
 		}
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 namespace ZenmeNia
@@ -31,6 +32,32 @@ namespace ZenmeNia
         public void SetAutoSwithEnable(bool enable)
         {
             AutoSwitchEnabled = enable;
+        }
+
+        /// <summary>The scene's choice of the role's next clip.</summary>
+        public ISceneAnimationData SceneAnimData { get; private set; }
+
+        public void SetAnimationData(ISceneAnimationData data)
+        {
+            SceneAnimData = data;
+        }
+
+        /// <summary>Plays the clip's state on layer 0 from its start.</summary>
+        public void Play(CCAnimationData data)
+        {
+            Play(data.AnimName);
+        }
+
+        /// <summary>Plays the clip's state and runs until it has played one pass or another state took over.</summary>
+        public IEnumerator StartPlay(CCAnimationData data)
+        {
+            Play(data);
+            AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
+            while (info.IsName(data.AnimName) && info.normalizedTime < 1f)
+            {
+                yield return null;
+                info = animator.GetCurrentAnimatorStateInfo(0);
+            }
         }
 
         /// <summary>Plays the state on layer 0 from its start.</summary>

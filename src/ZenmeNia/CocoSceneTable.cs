@@ -50,6 +50,7 @@ namespace ZenmeNia
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
                 }
             });
+            entries[CocoSceneID.FixInstrument].views.Add(RepairShopSceneViews.Create);
         }
 
         private static void Add(CocoSceneID sceneID, string module, string manager)

@@ -14,5 +14,30 @@ namespace ZenmeNia
         {
             return rectTransform.rect.height;
         }
+
+        /// <summary>
+        /// The first descendant of that name, depth first (inactive ones only when includeInactive);
+        /// else what Find gives (a blank placeholder's blank child).
+        /// </summary>
+        public static Transform FindNode(this Transform root, string name, bool includeInactive = false)
+        {
+            return FindDescendant(root, name, includeInactive) ?? root.Find(name);
+        }
+
+        private static Transform FindDescendant(Transform root, string name, bool includeInactive)
+        {
+            for (int i = 0; i < root.childCount; i++)
+            {
+                Transform child = root.GetChild(i);
+                if (!includeInactive && !child.gameObject.activeSelf)
+                    continue;
+                if (child.name == name)
+                    return child;
+                Transform found = FindDescendant(child, name, includeInactive);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
     }
 }
