@@ -49,6 +49,9 @@ public class GameHost
             case "pinch":
                 CocoRoot.GetInstance<GameFingerGestureControl>().Pinch(Number(1));
                 break;
+            case "pan":
+                CocoRoot.GetInstance<GameFingerGestureControl>().TwoFingerDrag(new Vector2(Number(1), Number(2)));
+                break;
             case "down":
             case "move":
             case "up":
@@ -62,6 +65,11 @@ public class GameHost
                 break;
             case "scene":
                 CocoMainController.EnterScene((CocoSceneID)Enum.Parse(typeof(CocoSceneID), words[1], true));
+                break;
+            case "ad":
+                var result = new TabTale.Publishing.LocationResult { success = true };
+                if (words[1] == "shown") CocoRoot.GetInstance<LocationShownSignal>().Dispatch(result);
+                else CocoRoot.GetInstance<LocationClosedSignal>().Dispatch(result);
                 break;
             case "tree":
                 Engine.Print(Engine.Tree().TrimEnd());

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace ZenmeNia
@@ -25,21 +24,6 @@ namespace ZenmeNia
         {
             Ray ray = camera.ScreenPointToRay(screenPos);
             return ray.origin + ray.direction * ((posZ - ray.origin.z) / ray.direction.z);
-        }
-    }
-
-    /// <summary>Collider queries at a screen point.</summary>
-    public static class CCCollider
-    {
-        /// <summary>The T components on every collider under the screen point, nearest first.</summary>
-        public static List<T> GetComponents<T>(Camera camera, Vector3 screenPos) where T : Component
-        {
-            var list = new List<T>();
-            foreach (RaycastHit hit in Physics.RaycastAll(camera.ScreenPointToRay(screenPos)))
-            {
-                list.AddRange(hit.collider.GetComponents<T>());
-            }
-            return list;
         }
     }
 }

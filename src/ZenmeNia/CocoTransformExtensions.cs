@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ZenmeNia
@@ -5,6 +6,34 @@ namespace ZenmeNia
     /// <summary>The framework's shorthands on transforms.</summary>
     public static class CocoTransformExtensions
     {
+        /// <summary>
+        /// The first node under the transform with this name, nearest levels first (inactive nodes
+        /// only with includeInactive); else what Find gives (a blank child inside a blank placeholder).
+        /// </summary>
+        public static Transform FindNode(this Transform root, string name, bool includeInactive = false)
+        {
+            var queue = new Queue<Transform>();
+            queue.Enqueue(root);
+            while (queue.Count > 0)
+            {
+                Transform node = queue.Dequeue();
+                for (int i = 0; i < node.childCount; i++)
+                {
+                    Transform child = node.GetChild(i);
+                    if (!includeInactive && !child.gameObject.activeSelf)
+                    {
+                        continue;
+                    }
+                    if (child.name == name)
+                    {
+                        return child;
+                    }
+                    queue.Enqueue(child);
+                }
+            }
+            return root.Find(name);
+        }
+
         public static float GetWidth(this RectTransform rectTransform)
         {
             return rectTransform.rect.width;
@@ -15,29 +44,16 @@ namespace ZenmeNia
             return rectTransform.rect.height;
         }
 
-        /// <summary>
-        /// The first descendant of that name, depth first (inactive ones only when includeInactive);
-        /// else what Find gives (a blank placeholder's blank child).
-        /// </summary>
-        public static Transform FindNode(this Transform root, string name, bool includeInactive = false)
+        public static void SetSize(this RectTransform rectTransform, Vector2 size)
         {
-            return FindDescendant(root, name, includeInactive) ?? root.Find(name);
+            rectTransform.sizeDelta = size;
         }
 
-        private static Transform FindDescendant(Transform root, string name, bool includeInactive)
+        public static void SetLocal_Y(this Transform transform, float y)
         {
-            for (int i = 0; i < root.childCount; i++)
-            {
-                Transform child = root.GetChild(i);
-                if (!includeInactive && !child.gameObject.activeSelf)
-                    continue;
-                if (child.name == name)
-                    return child;
-                Transform found = FindDescendant(child, name, includeInactive);
-                if (found != null)
-                    return found;
-            }
-            return null;
+            Vector3 position = transform.localPosition;
+            position.y = y;
+            transform.localPosition = position;
         }
     }
 }

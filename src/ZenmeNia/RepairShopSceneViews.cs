@@ -98,11 +98,20 @@ namespace ZenmeNia
             });
         }
 
-        /// <summary>What a tool works on: a component with a collider, found under the tool's head.</summary>
+        /// <summary>
+        /// What a tool works on: a component with a collider, found under the tool's head. It is a
+        /// plain object (its empty fields filled), so a lookup of another tool's target type finds nothing.
+        /// </summary>
         private static T Target<T>(Transform room, string name, Action<T> configure, bool active = true) where T : Component
         {
-            var target = (T)CocoSceneTable.CreateView(typeof(T), name, room, view => configure((T)view), go => go.AddComponent<BoxCollider>());
-            target.gameObject.SetActive(active);
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(room, false);
+            var target = go.AddComponent<T>();
+            Engine.FillPlaceholders(target);
+            configure(target);
+            go.AddComponent<BoxCollider>();
+            go.SetActive(active);
             return target;
         }
 
