@@ -52,6 +52,7 @@ namespace ZenmeNia
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
                 }
             });
+            entries[CocoSceneID.FixInstrument].views.Add(RepairShopSceneViews.Create);
             entries[CocoSceneID.Coloring].views.Add(CreateColoringViews);
             entries[CocoSceneID.Photo].views.Add(managerObject =>
             {
