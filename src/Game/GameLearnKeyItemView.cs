@@ -187,9 +187,8 @@ namespace Game
 
         private void addVideoData(bool isDown)
         {
-            // Recording happens only while a song is set, and videoData must already exist at that
-            // point.
-            if (learnData.curSong == null) return;
+            // Recording happens only while a song is set and recorded (a replay records nothing).
+            if (learnData.curSong == null || learnData.videoData == null) return;
             LearnVideoOperateData tmpData = new LearnVideoOperateData();
             tmpData.isDown = isDown;
             tmpData.type = LearnVideoOperateType.KeyClick;

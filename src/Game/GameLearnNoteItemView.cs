@@ -146,7 +146,7 @@ namespace Game
                     && !learnData.isGuideing && !learnData.isAutoPlay)
                 {
                     isGuide = true;
-                    learnData.guidePos = ZenmeNia.TallenorMainController.UICamera.WorldToScreenPoint(transform.position);
+                    learnData.guidePos = ZenmeNia.CocoMainController.UICamera.WorldToScreenPoint(transform.position);
                     // Resumed in OnGuideHandelr when the guide is hidden.
                     LeanTween.pause(this.gameObject);
                     learnData.isGuideing = true;

@@ -7,14 +7,23 @@ namespace ZenmeNia
 {
     /// <summary>
     /// A popup shown by CocoMainController.ShowPopup: it hears the clicks of the buttons inside it
-    /// and closes on Popup_Close unless a subclass handles that button itself.
+    /// and closes on Popup_Close unless a subclass handles that button itself. While it shows, the
+    /// back key comes to it first and closes it unless a subclass handles the back key itself.
     /// </summary>
-    public class CocoGenericPopupBase : GameView
+    public class CocoGenericPopupBase : GameView, IBackButtonListener
     {
         public string popupName;
 
         [Inject]
         public CocoUIButtonClickSignal popupButtonClickSignal { get; set; }
+
+        [Inject]
+        public IBackButtonService popupBackButtonService { get; set; }
+
+        protected CocoMainController m_MainController
+        {
+            get { return CocoMainController.Instance; }
+        }
 
         protected override void Start()
         {
@@ -36,11 +45,13 @@ namespace ZenmeNia
         {
             base.AddListeners();
             popupButtonClickSignal.AddListener(OnPopupButtonClick);
+            popupBackButtonService.AddListener(this);
         }
 
         protected override void RemoveListeners()
         {
             popupButtonClickSignal.RemoveListener(OnPopupButtonClick);
+            popupBackButtonService.RemoveListener(this);
             base.RemoveListeners();
         }
 
@@ -72,6 +83,17 @@ namespace ZenmeNia
         protected virtual void ClosePopup()
         {
             CocoMainController.Instance.ClosePopup(this);
+        }
+
+        public bool HandleBackButtonPress()
+        {
+            return OnBackButtonPress();
+        }
+
+        protected virtual bool OnBackButtonPress()
+        {
+            CloseBtnClick();
+            return true;
         }
     }
 }

@@ -124,6 +124,10 @@ namespace ZenmeNia
         private static void RegisterPrefabs()
         {
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
+            Resources.RegisterPrefab("NoteItem", go => go.AddComponent<GameLearnNoteItemView>());
+            Resources.RegisterPrefab("KeyEffectItem", go => go.AddComponent<GameLearnKeyEffectItemView>());
+            Resources.RegisterPrefab("Panel_LearnEnd", go => LearnSceneViews.SetField(go.AddComponent<GameLearnEndView>(), "txtContents",
+                new[] { "txtAmazing", "txtVeryNice", "txtNiceTry", "txtTryAgain" }.Select(name => go.transform.Find(name).gameObject).ToArray()));
         }
 
         public static void EnterScene(CocoSceneID sceneID)

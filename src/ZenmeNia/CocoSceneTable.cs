@@ -37,13 +37,15 @@ namespace ZenmeNia
             Add(CocoSceneID.Bath, "GameBathSceneModule", "Game.GameBathSceneManager");
             Add(CocoSceneID.FixInstrument, "GameRepairShopSceneModule", "Game.GameRepairShopSceneManager");
             Add(CocoSceneID.Coloring, "ZenmeNia.CocoSceneModuleBase", "Game.GameColoringSceneManager");
-            Add(CocoSceneID.Learn, "ZenmeNia.CocoSceneModuleBase", "Game.GameLearnSceneManager");
+            Add(CocoSceneID.Learn, "Game.GameLearnSceneModule", "Game.GameLearnSceneManager");
             Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
             Add(CocoSceneID.Show, "ZenmeNia.CocoSceneModuleBase", "Game.GameShowSceneManage");
             Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
             Add(CocoSceneID.Photo, "ZenmeNia.CocoSceneModuleBase", "Game.GamePhotoStudioSceneManager");
 
             entries[CocoSceneID.RecordingStudio].views.Add(AddRecordingStudioViews);
+            entries[CocoSceneID.Learn].views.Add(LearnSceneViews.Create);
+            entries[CocoSceneID.Map].views.Add(LearnSceneViews.CreateMapTeaser);
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
                 var uiParent = ((MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager))).uiParent;

@@ -305,6 +305,7 @@ namespace UnityEngine
         {
             foreach (var f in AllFields(from.GetType()))
             {
+                if (f.DeclaringType == typeof(MonoBehaviour)) continue; // its coroutines and invocations are its own
                 bool engineOwned = f.DeclaringType.Namespace != null && f.DeclaringType.Namespace.StartsWith("UnityEngine");
                 if (!engineOwned && !Serialized(f)) continue;
                 object v = f.GetValue(from);

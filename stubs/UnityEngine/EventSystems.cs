@@ -1,5 +1,5 @@
 // Stand-in for the engine's UI event system (UnityEngine.EventSystems): UIBehaviour, EventSystem, the pointer
-// event data and handler interfaces.
+// event data and handler interfaces, and the EventTrigger component (pointer down and up).
 
 namespace UnityEngine.EventSystems
 {
@@ -78,4 +78,29 @@ namespace UnityEngine.EventSystems
     public interface ISelectHandler : IEventSystemHandler { }
     public interface IDeselectHandler : IEventSystemHandler { }
     public interface ISubmitHandler : IEventSystemHandler { }
+
+    public enum EventTriggerType { PointerDown = 2, PointerUp = 3 }
+
+    /// <summary>Calls the callbacks of its entries for the pointer event of their type, in the order added.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerDown;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public System.Collections.Generic.List<Entry> triggers { get; set; } = new System.Collections.Generic.List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var entry in triggers.ToArray())
+                if (entry.eventID == id) entry.callback.Invoke(eventData);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+    }
 }

@@ -1,0 +1,56 @@
+using System;
+using System.Reflection;
+using Game;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace ZenmeNia
+{
+    /// <summary>
+    /// The Learn scene's objects that no code creates, as the engine's scene holds them: a key per
+    /// NoteKey, pressed and released through its event trigger, the key focus and the next-note
+    /// marker, and the guide hand's frames; on the Map, the locked Learn teaser. Blank objects with
+    /// only the values that give them their identity.
+    /// </summary>
+    internal static class LearnSceneViews
+    {
+        public static void Create(GameObject managerObject)
+        {
+            Transform root = managerObject.transform;
+            foreach (NoteKey key in Enum.GetValues(typeof(NoteKey)))
+            {
+                if (key == NoteKey.None)
+                    continue;
+                CocoSceneTable.CreateView(typeof(GameLearnKeyItemView), "Key" + key, root, view =>
+                {
+                    var keyView = (GameLearnKeyItemView)view;
+                    keyView.key = key;
+                    var trigger = view.gameObject.AddComponent<EventTrigger>();
+                    foreach (bool isPress in new[] { true, false })
+                    {
+                        var entry = new EventTrigger.Entry { eventID = isPress ? EventTriggerType.PointerDown : EventTriggerType.PointerUp };
+                        entry.callback.AddListener(data => keyView.OnPressHandler(isPress));
+                        trigger.triggers.Add(entry);
+                    }
+                });
+            }
+            CocoSceneTable.CreateView(typeof(GameLearnBgFocusView), "KeyFocus", root);
+            CocoSceneTable.CreateView(typeof(GameLearnNoteTipView), "NoteTip", root);
+
+            var manager = (GameLearnSceneManager)managerObject.GetComponent(typeof(GameLearnSceneManager));
+            SetField(manager.guideView, "HandSprites", new[] { Resources.Load<Sprite>("learn_hand_01"), Resources.Load<Sprite>("learn_hand_02") });
+        }
+
+        public static void CreateMapTeaser(GameObject managerObject)
+        {
+            var manager = (MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager));
+            CocoSceneTable.CreateView(typeof(GameLearnRoleStatus), "LearnRoleStatus", manager.environmentParent.transform);
+        }
+
+        /// <summary>Sets a view's serialized private field, as the scene file does.</summary>
+        public static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+    }
+}
