@@ -38,6 +38,7 @@ namespace ZenmeNia
             CocoSceneTable.CreateView(typeof(GameLearnNoteTipView), "NoteTip", root);
 
             var manager = (GameLearnSceneManager)managerObject.GetComponent(typeof(GameLearnSceneManager));
+            Engine.FillPlaceholders(manager.guideView);
             SetField(manager.guideView, "HandSprites", new[] { Resources.Load<Sprite>("learn_hand_01"), Resources.Load<Sprite>("learn_hand_02") });
         }
 
