@@ -131,6 +131,10 @@ namespace ZenmeNia
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Category", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("NoteItem", go => go.AddComponent<GameLearnNoteItemView>());
+            Resources.RegisterPrefab("KeyEffectItem", go => go.AddComponent<GameLearnKeyEffectItemView>());
+            Resources.RegisterPrefab("Panel_LearnEnd", go => LearnSceneViews.SetField(go.AddComponent<GameLearnEndView>(), "txtContents",
+                new[] { "txtAmazing", "txtVeryNice", "txtNiceTry", "txtTryAgain" }.Select(name => go.transform.Find(name).gameObject).ToArray()));
         }
 
         public static void EnterScene(CocoSceneID sceneID)
