@@ -42,12 +42,14 @@ namespace Game {
 			base.AddListeners ();
 			bathData.setCompleteStateSignal.AddListener (SetCompleteState);
 			bathData.showHandTipAfterFiveSecondsSignal.AddListener (ShowHandTipToBear);
+			bathData.itemOnCompleteSignal.AddListener (ItemOnComplete);
 		}
 
 		protected override void RemoveListeners ()
 		{
 			bathData.setCompleteStateSignal.RemoveListener (SetCompleteState);
 			bathData.showHandTipAfterFiveSecondsSignal.RemoveListener (ShowHandTipToBear);
+			bathData.itemOnCompleteSignal.RemoveListener (ItemOnComplete);
 			base.RemoveListeners ();
 		}
 
@@ -75,6 +77,52 @@ namespace Game {
 					bathData.playToolAnimationSignal.Dispatch (itemId);
 					
 				}
+			}
+			if (itemId == BathItemId.Soap || itemId == BathItemId.Shower) {
+				WashBubbles (colliderList);
+			}
+		}
+
+		/// <summary>
+		/// Soap opens the bubbles it passes over and is done once every bubble is open. The shower
+		/// wets the body and washes open bubbles away, and is done once the soaped bear has none left.
+		/// </summary>
+		void WashBubbles (List<BathItemColliderObj> colliderList)
+		{
+			foreach (BathItemColliderObj tempColliderObj in colliderList) {
+				BathBubbleItem bubble = tempColliderObj.GetComponent<BathBubbleItem> ();
+				if (itemId == BathItemId.Shower && tempColliderObj.itemId == BathItemId.Body) {
+					bathData.addWaterAlphaSignal.Dispatch ();
+				} else if (bubble != null && itemId == BathItemId.Soap) {
+					bubble.OpenBubble ();
+				} else if (bubble != null && bubble.isOpen) {
+					bubble.CloseBubble ();
+				}
+			}
+			if (itemId == BathItemId.Soap && !bathData.isSoap && bathData.SoapCount >= FindObjectsOfType<BathBubbleItem> ().Length) {
+				bathData.isSoap = true;
+				bathData.itemOnCompleteSignal.Dispatch (itemId);
+			} else if (itemId == BathItemId.Shower && bathData.isSoap && !bathData.isShowerComplete && bathData.SoapCount == 0) {
+				bathData.isShowerComplete = true;
+				bathData.itemOnCompleteSignal.Dispatch (itemId);
+			}
+		}
+
+		void ItemOnComplete (BathItemId tempItemId)
+		{
+			// itemOnCompleteSignal is shared, so each tool ignores ids other than its own.
+			if ( itemId != tempItemId) {
+				return;
+			}
+			finishParticle.Play ();
+			CocoAudio.PlaySound("button_click_05", false);
+			// An already shown star means the item was completed before, so it is not completed
+			// twice.
+			if (!completeObj.activeSelf) {
+				isCanDragItem = false;
+				CompleteItem ();
+				OnCCDragEnd (null);
+				isFinish = true;
 			}
 		}
 

@@ -83,10 +83,10 @@ namespace Game {
 			// Picks two distinct leaf slots to leave empty. With six slots, four leaves are
 			// created.
 			var randomLeafIndexList = new List<int> ();
-			randomLeafIndexList.Add (Random.Range (0, bathLeafPath.Length - 1));
-			var randomIndex = Random.Range (0, bathLeafPath.Length - 1);
+			randomLeafIndexList.Add (Random.Range (0, bathLeafPath.Length));
+			var randomIndex = Random.Range (0, bathLeafPath.Length);
 			while (randomLeafIndexList.Contains (randomIndex)) {
-				randomIndex = Random.Range (0, bathLeafPath.Length - 1);
+				randomIndex = Random.Range (0, bathLeafPath.Length);
 			}
 			randomLeafIndexList.Add (randomIndex);
 			itemChilds = new List<GameObject> ();

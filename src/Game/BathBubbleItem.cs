@@ -58,6 +58,7 @@ namespace Game {
 				return;
 			}
 			if (!isOpen) {
+				bathData.SoapCount++;
 				CocoAudio.PlaySound("button_bubble_03");
 				playAnimation = true;
 				transform.localScale = Vector3.zero;

@@ -8,17 +8,6 @@ namespace Game {
 	public class BathDryButton : BathBasicItemButton {
 		private bool isCanPlayAudio = false;
 		private bool isPlayingAudio = false;
-		protected override void AddListeners ()
-		{
-			base.AddListeners ();
-			bathData.itemOnCompleteSignal.AddListener (DryOnComplete);
-		}
-
-		protected override void RemoveListeners ()
-		{
-			bathData.itemOnCompleteSignal.RemoveListener (DryOnComplete);
-			base.RemoveListeners ();
-		}
 		protected override void OnCCDragMove (UnityEngine.EventSystems.PointerEventData eventData)
 		{
 			if (!isCanDragItem) {
@@ -50,24 +39,6 @@ namespace Game {
 			if (!isCanPlayAudio && isPlayingAudio) {
 				isPlayingAudio = false;
 				CocoAudio.StopOnTarget(this.gameObject);
-			}
-		}
-
-		void DryOnComplete (BathItemId tempItemId)
-		{
-			// itemOnCompleteSignal is shared, so each tool ignores ids other than its own.
-			if ( itemId != tempItemId) {
-				return;
-			}
-			finishParticle.Play ();
-			CocoAudio.PlaySound("button_click_05", false);
-			// An already shown star means the item was completed before, so it is not completed
-			// twice.
-			if (!completeObj.activeSelf) {
-				isCanDragItem = false;
-				CompleteItem ();
-				OnCCDragEnd (null);
-				isFinish = true;
 			}
 		}
 	}

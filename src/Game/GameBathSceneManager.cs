@@ -312,6 +312,10 @@ namespace Game
 			bathData.playGlassAnimationSignal.AddListener(PlayBrokenGlassBack);
             bathData.countDownHandTipAfterFiveSecondsSignal.AddListener(CountDownHandTip);
             bathData.setRoleCompleteSignal.AddListener(SetRoleComplete);
+            bathData.addStainMatSignal.AddListener(AddStainMat);
+            bathData.addWaterMatSignal.AddListener(AddWaterMat);
+            bathData.addWaterAlphaSignal.AddListener(AddWaterAlpha);
+            bathData.reduceWaterAlphaSignal.AddListener(ReduceWaterAlpha);
         }
         //移除监听
         protected override void RemoveListeners()
@@ -324,8 +328,60 @@ namespace Game
 			bathData.playGlassAnimationSignal.RemoveListener (PlayBrokenGlassBack);
             bathData.countDownHandTipAfterFiveSecondsSignal.RemoveListener(CountDownHandTip);
             bathData.setRoleCompleteSignal.RemoveListener(SetRoleComplete);
+            bathData.addStainMatSignal.RemoveListener(AddStainMat);
+            bathData.addWaterMatSignal.RemoveListener(AddWaterMat);
+            bathData.addWaterAlphaSignal.RemoveListener(AddWaterAlpha);
+            bathData.reduceWaterAlphaSignal.RemoveListener(ReduceWaterAlpha);
             base.RemoveListeners();
             
+        }
+
+        // The current bear's bath materials on its body: the stain of its first wash, and the water
+        // of its dive (alpha 1) that the shower adds to and the dryer takes away, one step a move.
+        // Dried to nothing, the dryer's item is done.
+        private const float waterAlphaStep = 0.25f;
+
+        private void AddStainMat()
+        {
+            GetRoleMat("Bath_Stain");
+        }
+
+        private void AddWaterMat()
+        {
+            GetRoleMat("Bath_Water").color = new Color(1, 1, 1, 1);
+        }
+
+        private void AddWaterAlpha()
+        {
+            Material pWater = GetRoleMat("Bath_Water");
+            pWater.color = new Color(1, 1, 1, Mathf.Clamp(pWater.color.a + waterAlphaStep, 0, 1));
+        }
+
+        private void ReduceWaterAlpha()
+        {
+            Material pWater = GetRoleMat("Bath_Water");
+            if (pWater.color.a <= 0)
+            {
+                return;
+            }
+            pWater.color = new Color(1, 1, 1, Mathf.Clamp(pWater.color.a - waterAlphaStep, 0, 1));
+            if (pWater.color.a <= 0)
+            {
+                bathData.itemOnCompleteSignal.Dispatch(BathItemId.Dry);
+            }
+        }
+
+        private Material GetRoleMat(string pName)
+        {
+            Renderer pRenderer = roleControl.CurRole.Body.GetRenderer(CocoRoleRendererID.Body);
+            Material pMat = Array.Find(pRenderer.sharedMaterials, t => t.name == pName);
+            if (pMat == null)
+            {
+                pMat = new Material(Resources.Load<Material>(pName)) { name = pName };
+                List<Material> pMats = new List<Material>(pRenderer.sharedMaterials) { pMat };
+                pRenderer.sharedMaterials = pMats.ToArray();
+            }
+            return pMat;
         }
 
         protected override void PlayStart()
@@ -717,15 +773,15 @@ namespace Game
             else if (tempAni != null)
             {
                 Debug.LogError("CheckAnimationEnd");
-                if (!brokenGlassAnimation.Contains(currentPlayAnimation))
+                if (!brokenGlassAnimation.Contains(tempAni))
                 {
-                    brokenGlassAnimation.Add(currentPlayAnimation);
+                    brokenGlassAnimation.Add(tempAni);
                 }
                 // Counts distinct broken object names. The one-time hand tip appears when the
                 // third distinct name is recorded.
-                if (!this.tempBrokenAnimName.Contains(this.currentPlayAnimation.name))
+                if (!this.tempBrokenAnimName.Contains(tempAni.name))
                 {
-                    tempBrokenAnimName.Add(this.currentPlayAnimation.name);
+                    tempBrokenAnimName.Add(tempAni.name);
                     if (this.tempBrokenAnimName.Count == 3)
                     {
                         ShowHandTip();
@@ -793,9 +849,9 @@ namespace Game
             {
                 yield return new WaitForEndOfFrame();
             }
-            tempAni["Take 001"].speed = 1;
             if (tempAni != null)
             {
+                tempAni["Take 001"].speed = 1;
                 this.brokenGlassAnimation.Remove(tempAni);
                 if (!this.glassAnimation.Contains(tempAni))
                 {

@@ -125,6 +125,8 @@ namespace Game
         protected virtual void initCharacter()
         {
             m_Roles = roleControl.GetRoles();
+            // The scene works on the current bear, as this scene's role of it.
+            roleControl.CurRole = roleControl.GetRole(gameGlobalData.curRoleId);
         }
 
         protected virtual void cleanCharacter()

@@ -2,6 +2,7 @@
 // (CocoX, TallenorX): each type is written once under its Coco name and reached here by the others.
 // Some files import only CocoPlay or TallenorPlay, so the framework's namespace is reached from every file.
 global using ZenmeNia;
+global using Game;
 global using TallenorSceneID = ZenmeNia.CocoSceneID;
 global using TallenorStoreID = ZenmeNia.CocoStoreID;
 global using TallenorAudio = ZenmeNia.CocoAudio;

@@ -55,6 +55,15 @@ namespace ZenmeNia
 
         public bool TouchEnable { get; set; } = true;
 
+        /// <summary>
+        /// Whether a touch on the screen is taken by the UI: the mask of a popup that shows. The UI's
+        /// own buttons get their pointer events from the host directly.
+        /// </summary>
+        public bool IsUITouched
+        {
+            get { return isPopupShowing; }
+        }
+
         public CocoSceneModuleBase CurrentModule { get; private set; }
 
         public GameGenericSceneBase CurrentScene { get; private set; }
@@ -126,6 +135,24 @@ namespace ZenmeNia
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
+            // A leaf on the bear's head: the leaf holds its thorn, and the brush's collider sits below it.
+            for (int i = 1; i <= 6; i++)
+            {
+                Resources.RegisterPrefab("Prop/Bath_Leaf_0" + i, go =>
+                {
+                    var leaf = new GameObject("leaf");
+                    leaf.transform.SetParent(go.transform, false);
+                    var collider = new GameObject("collider");
+                    collider.transform.SetParent(leaf.transform, false);
+                    collider.AddComponent<BoxCollider>();
+                    collider.AddComponent<BathItemColliderObj>().itemId = BathItemId.Brush;
+                });
+            }
+            Resources.RegisterPrefab("Bath_Bubble", go =>
+            {
+                go.AddComponent<BoxCollider>();
+                go.AddComponent<GameBathBubbleItem>();
+            });
         }
 
         public static void EnterScene(CocoSceneID sceneID)

@@ -47,5 +47,13 @@ namespace ZenmeNia
                 common.GetCategoryItemHolders(CocoRoleDress.BasicCategory).ForEach(item => Dress.AddDressItem(item.id));
             }
         }
+
+        private void Update()
+        {
+            if (Animation != null)
+            {
+                Animation.Update();
+            }
+        }
     }
 }

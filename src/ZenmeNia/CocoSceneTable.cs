@@ -44,6 +44,7 @@ namespace ZenmeNia
             Add(CocoSceneID.Photo, "Game.GamePhotoStudioSceneModule", "Game.GamePhotoStudioSceneManager");
 
             entries[CocoSceneID.RecordingStudio].views.Add(AddRecordingStudioViews);
+            entries[CocoSceneID.Bath].views.Add(AddBathViews);
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
                 var uiParent = ((MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager))).uiParent;
@@ -72,10 +73,7 @@ namespace ZenmeNia
             entries[CocoSceneID.Dressup].views.Add(managerObject =>
             {
                 var manager = (DressupSceneManager)managerObject.GetComponent(typeof(DressupSceneManager));
-                foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
-                {
-                    CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, manager.bearBtnsParent.transform, view => ((ComBtnView)view).btnData = data);
-                }
+                AddBearButtons(manager.bearBtnsParent.transform);
                 manager.tapColliderTrans.gameObject.AddComponent<BoxCollider>();
                 manager.tapColliderTrans.gameObject.layer = LayerMask.NameToLayer("Water");
                 manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
@@ -84,6 +82,88 @@ namespace ZenmeNia
                 manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
                 manager.nextButton.SetActive(false);
             });
+        }
+
+        /// <summary>A bear button per role, in button order.</summary>
+        private static void AddBearButtons(Transform parent)
+        {
+            foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
+            {
+                CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, parent, view => ((ComBtnView)view).btnData = data);
+            }
+        }
+
+        /// <summary>
+        /// The bath's scene content: the bear buttons; the four tools at the screen's bottom edge (the
+        /// brush with a tip per leaf slot), their completion stars hidden; where the bear stands, its body, its water and three soap
+        /// bubbles (hidden); the three breakable objects with their break and restore particles and the
+        /// duck, each apart so a tap finds it; the rising bubbles. The camera stands 1 unit before the
+        /// bath on the side the bubbles rise on (z > 0, as in Dressup), as their tap reaches 10 units.
+        /// </summary>
+        private static void AddBathViews(GameObject managerObject)
+        {
+            var manager = (GameBathSceneManager)managerObject.GetComponent(typeof(GameBathSceneManager));
+            Transform parent = managerObject.transform;
+            Camera.main.transform.position = new Vector3(0, 0, 1);
+            AddBearButtons(manager.bearBtnsParent.transform);
+            foreach (var id in new[] { BathItemId.Brush, BathItemId.Soap, BathItemId.Shower, BathItemId.Dry })
+            {
+                Type type = id == BathItemId.Brush ? typeof(BathBrushButton) : id == BathItemId.Dry ? typeof(BathDryButton) : typeof(BathBasicItemButton);
+                CreateView(type, id.ToString(), parent, view =>
+                {
+                    ((BathBasicItemButton)view).itemId = id;
+                    ((BathBasicItemButton)view).completeObj.SetActive(false);
+                    view.transform.position = new Vector3(0, -5, 0);
+                    if (view is BathBrushButton brush)
+                        brush.tipObjs = Enumerable.Range(1, 6).Select(i => CreateView(typeof(BathBrushTip), "LeafTip" + i, parent).gameObject).ToArray();
+                });
+            }
+            Transform bath = Engine.CreatePlaceholder("Bath").transform;
+            bath.SetParent(parent, false);
+            AddCollider("BathBody", bath).AddComponent<BathItemColliderObj>().itemId = BathItemId.Body;
+            AddCollider("BathWater", bath).AddComponent<BathItemColliderObj>().itemId = BathItemId.Dry;
+            for (int i = 1; i <= 3; i++)
+            {
+                GameObject bubble = AddCollider("BathBubble" + i, AddObject("BathBubbleHolder" + i, bath).transform);
+                bubble.AddComponent<MeshRenderer>().enabled = false;
+                bubble.AddComponent<Animation>();
+                bubble.AddComponent<BathItemColliderObj>().itemId = BathItemId.Soap;
+                bubble.AddComponent<BathBubbleItem>().targetParentTrans = bath;
+            }
+            manager.glassAnimation = new List<Animation>();
+            var particles = new List<ParticleSystem>();
+            foreach (var (name, x, y) in new[] { ("boli", -5f, 2.5f), ("guanzi", 5f, 2.5f), ("beizi", 5f, -2.5f) })
+            {
+                GameObject glass = AddCollider(name, parent);
+                glass.transform.position = new Vector3(x, y, 0);
+                glass.AddComponent<Animation>().clip = new AnimationClip { name = "Take 001" };
+                glass.AddComponent<BathGlassAnimationView>().targetTrans = glass.transform;
+                manager.glassAnimation.Add(glass.GetComponent<Animation>());
+                particles.Add(AddObject(name + "_broken", glass.transform).AddComponent<ParticleSystem>());
+                particles.Add(AddObject(name + "_back", glass.transform).AddComponent<ParticleSystem>());
+            }
+            manager.brokenPar = new[] { particles[0], particles[2], particles[4] };
+            manager.brokenBackPar = new[] { particles[1], particles[3], particles[5] };
+            GameObject duck = AddCollider("Duck", parent);
+            duck.transform.position = new Vector3(-5, -2.5f, 0);
+            duck.AddComponent<Animation>();
+            duck.AddComponent<BathDuckItem>().duckTrans = duck.transform;
+            CreateView(typeof(GameBathBubbleControl), "Bubbles", parent, view => ((GameBathBubbleControl)view).bubbleObj = Resources.Load<GameObject>("Bath_Bubble"));
+        }
+
+        /// <summary>A blank object under the parent, with a box collider.</summary>
+        private static GameObject AddCollider(string name, Transform parent)
+        {
+            var go = AddObject(name, parent);
+            go.AddComponent<BoxCollider>();
+            return go;
+        }
+
+        private static GameObject AddObject(string name, Transform parent)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
         }
 
         /// <summary>

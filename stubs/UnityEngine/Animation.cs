@@ -1,5 +1,5 @@
 // Stand-in for the engine's animation components: Animator (current state per layer and a normalizedTime
-// that grows 1 per second of scaled time since Play; the controller's data names the state that follows) and the legacy Animation with its AnimationStates
+// that grows 1 per state length (1 s unless the controller's data says otherwise) of scaled time since Play; the controller's data names the state that follows) and the legacy Animation with its AnimationStates
 // (clips of 1 s unless the clip says otherwise). Times are worked out from Time.time when asked.
 using System;
 using System.Collections;
@@ -29,7 +29,7 @@ namespace UnityEngine
     }
 
     /// <summary>Plays named states: a state lasts until the next Play, or, once it has run (a state is 1 s
-    /// long), until the controller sends it on; its normalizedTime grows by speed per second of scaled time.</summary>
+    /// long unless the controller's data gives its length), until the controller sends it on; its normalizedTime grows by speed per second of scaled time.</summary>
     public class Animator : Behaviour
     {
         sealed class Layer
@@ -67,11 +67,14 @@ namespace UnityEngine
             string next;
             while (controller != null && (next = controller.NextState(l.state)) != null && next != l.state && Normalized(l) >= 1)
             {
+                float rest = (Normalized(l) - 1) * Length(l.state);
                 l.state = next;
-                l.normalizedAtAnchor -= 1;
+                l.normalizedAtAnchor = rest / Length(next);
+                l.anchor = Time.time;
             }
         }
-        float Normalized(Layer l) => l.normalizedAtAnchor + (stopped ? 0 : (Time.time - l.anchor) * speedValue);
+        float Length(string state) => controller != null ? controller.Length(state) : 1f;
+        float Normalized(Layer l) => l.normalizedAtAnchor + (stopped ? 0 : (Time.time - l.anchor) * speedValue / Length(l.state));
         void Reanchor() { foreach (var l in Layers) { l.normalizedAtAnchor = Normalized(l); l.anchor = Time.time; } }
 
         public static int StringToHash(string name)
@@ -104,7 +107,7 @@ namespace UnityEngine
         }
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(NameOf(stateNameHash), layer, normalizedTime);
         /// <summary>Moves every layer on by deltaTime seconds (times speed).</summary>
-        public void Update(float deltaTime) { foreach (var l in Layers) l.normalizedAtAnchor += deltaTime * speedValue; }
+        public void Update(float deltaTime) { foreach (var l in Layers) l.normalizedAtAnchor += deltaTime * speedValue / Length(l.state); }
         /// <summary>Back to no state at time 0, parameters cleared.</summary>
         public void Rebind()
         {
@@ -123,7 +126,7 @@ namespace UnityEngine
             return new AnimatorStateInfo
             {
                 stateName = l.state, shortNameHash = hash, fullPathHash = StringToHash(GetLayerName(layerIndex) + "." + l.state),
-                normalizedTime = Normalized(l), length = 1, speed = speedValue,
+                normalizedTime = Normalized(l), length = Length(l.state), speed = speedValue,
             };
         }
         /// <summary>One clip named after the current state (of 1 s).</summary>

@@ -84,17 +84,26 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         protected RuntimeAnimatorController() { }
-        Dictionary<string, string> nextStates;
+        Dictionary<string, (string next, float length)> states;
 
-        internal string NextState(string state)
+        /// <summary>Each state of this controller in resources/animator_controllers.json: the state it goes on to
+        /// (a name or null), or {"next": name, "length": seconds} for a state longer than 1 s.</summary>
+        (string next, float length) State(string state)
         {
-            if (nextStates == null)
+            if (states == null)
             {
+                states = new Dictionary<string, (string, float)>();
                 var file = Resources.Load<TextAsset>("animator_controllers");
-                var all = file == null ? null : System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(file.text);
-                nextStates = all != null && all.TryGetValue(name, out var states) ? states : new Dictionary<string, string>();
+                var all = file == null ? null : System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, System.Text.Json.JsonElement>>>(file.text);
+                if (all != null && all.TryGetValue(name, out var data))
+                    foreach (var kv in data)
+                        states[kv.Key] = kv.Value.ValueKind == System.Text.Json.JsonValueKind.Object
+                            ? (kv.Value.TryGetProperty("next", out var n) ? n.GetString() : null, kv.Value.TryGetProperty("length", out var l) ? l.GetSingle() : 1f)
+                            : (kv.Value.GetString(), 1f);
             }
-            return nextStates.TryGetValue(state, out var next) ? next : null;
+            return states.TryGetValue(state, out var s) ? s : (null, 1f);
         }
+        internal string NextState(string state) => State(state).next;
+        internal float Length(string state) => State(state).length;
     }
 }

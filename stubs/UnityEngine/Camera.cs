@@ -115,6 +115,7 @@ namespace UnityEngine
             hit = Hits(ray, maxDistance, layerMask).FirstOrDefault();
             return hit.collider != null;
         }
+        public static RaycastHit[] RaycastAll(Ray ray) => Hits(ray, float.PositiveInfinity, -1).ToArray();
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask = -1)
         {
             Vector3 d = end - start;
