@@ -14,11 +14,11 @@ namespace ZenmeNia
             animation.Play(clipName);
         }
 
-        /// <summary>Stops the clip and holds it at time.</summary>
-        public static void Sample(this Animation animation, float time, string clipName)
+        /// <summary>Stops the clip (the animation's own clip unless named) and holds it at time.</summary>
+        public static void Sample(this Animation animation, float time, string clipName = null)
         {
             animation.Stop();
-            animation[clipName].time = time;
+            animation[clipName ?? animation.clip.name].time = time;
             animation.Sample();
         }
     }
