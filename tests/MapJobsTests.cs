@@ -186,12 +186,12 @@ public class MapJobsTests
             game.GlobalData.insSceneEntered = true;
             game.Run("wait 3.5", "tap Show");
             Assert.False(game.Printed("[popup] Map_ShowLImitPopup shown"));
-            Assert.True(game.Printed("[scene] Show is not available yet"));
+            Assert.True(game.Printed("[scene] Show entered"));
         }
         using (var game = AtGuideStep(2))
         {
             game.Run("wait 3.5", "tap Show");
-            Assert.True(game.Printed("[scene] Show is not available yet"));
+            Assert.True(game.Printed("[scene] Show entered"));
         }
     }
 
@@ -211,16 +211,16 @@ public class MapJobsTests
     }
 
     [Theory]
-    [InlineData("InvitationOk", "Show")]
-    [InlineData("ShowLimitOk", "InstrumentShop")]
-    public void PopupOkButtonsCloseThePopupAndEnterTheirScene(string button, string scene)
+    [InlineData("InvitationOk", "[scene] Show entered")]
+    [InlineData("ShowLimitOk", "[scene] InstrumentShop is not available yet")]
+    public void PopupOkButtonsCloseThePopupAndEnterTheirScene(string button, string result)
     {
         using var game = AtGuideStep(5);
         game.Run("wait 3.5");
         CocoMainController.ShowPopup("InvitationPopup", IModalMaskType.NonMasked);
         game.Run("click " + button);
         Assert.True(game.Printed("[popup] InvitationPopup closed"));
-        Assert.True(game.Printed("[scene] " + scene + " is not available yet"));
+        Assert.True(game.Printed(result));
         Assert.Equal(button == "ShowLimitOk", game.GlobalData.inviteInsPopupOkClicked);
     }
 

@@ -4,12 +4,17 @@ using UnityEngine;
 namespace Game
 {
     /// <summary>The show signal of the hand tip: a tip type, a flag and the points it points at.</summary>
-    public class ComHandTipShowSignal : Signal<int, bool, Vector3[]>
+    public class GameHandTipShowSignal : Signal<int, bool, Vector3[]>
     {
         public void Dispatch(int tipType, bool flag, params Vector3[] points)
         {
             base.Dispatch(tipType, flag, points);
         }
+    }
+
+    /// <summary>The hide signal of the hand tip, by tip type.</summary>
+    public class GameHandTipHideSignal : Signal<int>
+    {
     }
 
     /// <summary>
@@ -18,8 +23,8 @@ namespace Game
     /// </summary>
     public class CommonHandTip : MonoBehaviour
     {
-        public static ComHandTipShowSignal showComHandTipSignal = new ComHandTipShowSignal();
-        public static Signal<int> hideComHandTipSignal = new Signal<int>();
+        public static GameHandTipShowSignal showComHandTipSignal = new GameHandTipShowSignal();
+        public static GameHandTipHideSignal hideComHandTipSignal = new GameHandTipHideSignal();
 
         private GameObject hand;
 

@@ -57,6 +57,17 @@ namespace Game
             get { return gameGlobalData; }
         }
 
+        protected CocoMainController m_MainController
+        {
+            get { return mainController; }
+        }
+
+        /// <summary>The app-wide record of this session.</summary>
+        protected CocoGlobalRecordModel GlobalRecordModel
+        {
+            get { return CocoRoot.GetInstance<CocoGlobalRecordModel>(); }
+        }
+
         /// <summary>Closes the newest popup.</summary>
         protected Signal removePopupSignal
         {
@@ -185,6 +196,26 @@ namespace Game
 
         /// <summary>What showed over the scene has closed.</summary>
         protected virtual void ProcessLocationCloseEvent()
+        {
+        }
+
+        private void OnApplicationPause(bool pauseStatus)
+        {
+            Pause(pauseStatus);
+        }
+
+        /// <summary>The app went to the background (true) or came back (false).</summary>
+        protected virtual void Pause(bool isPause)
+        {
+        }
+
+        private void OnApplicationQuit()
+        {
+            SendAppClosed();
+        }
+
+        /// <summary>The app is closing in this scene.</summary>
+        protected virtual void SendAppClosed()
         {
         }
 

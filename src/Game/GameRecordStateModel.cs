@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using LitJson;
 using UnityEngine;
 using ZenmeNia;
@@ -93,6 +94,12 @@ namespace Game
         {
             int num;
             return record.sceneEnter.TryGetValue(sceneId.ToString(), out num) ? num : 0;
+        }
+
+        /// <summary>All scene entries counted so far.</summary>
+        public int sceneEntryCount
+        {
+            get { return record.sceneEnter.Values.Sum(); }
         }
 
         public void AddSceneEnterNum(CocoSceneID sceneId)

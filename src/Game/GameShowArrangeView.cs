@@ -3,6 +3,7 @@ using UnityEngine;
 using ZenmeNia;
 using TabTale;
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 namespace Game{
 	/// <summary>

@@ -11,7 +11,10 @@ namespace Game
 		Expla,
 		Design,
 		LuckBag,
-		Game
+		Game,
+		Arrange,
+		Video,
+		Over
 	}
 	public enum StageDesignType
 	{
@@ -245,6 +248,7 @@ namespace Game
 			curSelectModels.Add (StageDesignType.Light, 0);
 
 			curSelectModels.Add (StageDesignType.Music, 0);
+			curSelectMusic = musicInfos [curSelectModels [StageDesignType.Music]];
 
 		}
 		/// <summary>

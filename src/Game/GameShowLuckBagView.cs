@@ -49,6 +49,8 @@ namespace Game
         private bool isCanOpenBag;
         private bool isCanFlyBear;
         private bool isStopHandTip;
+        private Coroutine handTipCoroutine;
+        private Coroutine showBearCoroutine;
 
         [Inject]
         public GameFingerGestureControl fingerGestureControl { get; set; }
@@ -74,7 +76,7 @@ namespace Game
             tipLine.SetActive(false);
 
             UICamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
-            StartCoroutine(ShowHandTip());
+            handTipCoroutine = StartCoroutine(ShowHandTip());
 
             soundManager.PlaySound(new List<string> { "button_click_011" }, SoundLayer.Main);
             
@@ -143,12 +145,12 @@ namespace Game
             if(isCanFlyBear)
             {
                 isCanFlyBear = false;
-                StartCoroutine(ShowBear());
+                showBearCoroutine = StartCoroutine(ShowBear());
             }
         
             isStopHandTip = true;
             handTipHideSignal.Dispatch(3);
-            StopCoroutine(ShowHandTip());
+            StopCoroutine(handTipCoroutine);
         }
 
         private void ProcessDragGesture(DragGesture pGesture)
@@ -191,7 +193,7 @@ namespace Game
 
             soundManager.PlaySound(new List<string> { "button_click_013" }, SoundLayer.Main);
 
-            StartCoroutine(ShowBear());
+            showBearCoroutine = StartCoroutine(ShowBear());
         }
 
         IEnumerator ShowBear()
@@ -256,7 +258,7 @@ namespace Game
             light02.SetActive(false);
             bearPs.gameObject.SetActive(false);
 
-            StopCoroutine(ShowBear());
+            StopCoroutine(showBearCoroutine);
 
             // The button is placed by the UI camera and the bear by the main camera. The button's
             // screen point is converted to the main camera's world space at depth 0.5 so the bear
@@ -304,7 +306,7 @@ namespace Game
             int currentChildNum = collectionData.GetCollectionCount(createChildIndex);
             collectionData.SetCollectionCount(createChildIndex, currentChildNum + 1);
 
-            CocoRoleEntity childRole = collectionData.CreateBear(itemData);
+            CocoRoleEntity childRole = collectionData.CreateBear(itemData, false);
             childRole.gameObject.SetActive(false);
 
             bear = childRole.gameObject;
@@ -345,7 +347,7 @@ namespace Game
             else if (isCanFlyBear)
             {
                 isCanFlyBear = false;
-                StartCoroutine(ShowBear());                
+                showBearCoroutine = StartCoroutine(ShowBear());                
             }
 
             return true;

@@ -83,6 +83,7 @@ namespace Game
          private GameObject oldBearParent = null;
 
         private bool mCurrentPause = false;
+        private Coroutine changeToGameCoroutine;
 
         public GameObject[] rainbows;
         public GameObject heart;
@@ -160,7 +161,7 @@ namespace Game
                 
                 if (showData.state == ShowState.Game)
                 {
-                    StartCoroutine(ChangeToGame());
+                    changeToGameCoroutine = StartCoroutine(ChangeToGame());
                 }
                 else if (showData.state == ShowState.Over)
                 {
@@ -173,7 +174,7 @@ namespace Game
         {
             base.OnPopupClose(key);
 
-			if(key.Equals("CommomVideoSaved"))
+			if(key.Equals("CommonVideoSavedPopup"))
 			{
                 GlobalData.showCompleted = true;
                 GlobalData.SetNextDailyTime();
@@ -365,7 +366,7 @@ namespace Game
                             CocoFlurry.LogEvent("Show_BearPlacing_Completed");
                         }
 
-                        StartCoroutine(ChangeToGame());
+                        changeToGameCoroutine = StartCoroutine(ChangeToGame());
                     }
                     break;
 
@@ -433,8 +434,8 @@ namespace Game
             btnMap.SetActive(false);
             btnPause.SetActive(true);
 
-            progress = progressParent.GetComponentInChildren<CocoUIProgressView>();
             progressParent.SetActive(true);
+            progress = progressParent.GetComponentInChildren<CocoUIProgressView>();
             progressParent.transform.SetLocal_Y(70);
             LeanTween.moveLocalY(progressParent, -70, 0.25f);
 
@@ -880,7 +881,7 @@ namespace Game
 
             // Timers, placements, design models and audio are released before returning roles to
             // their parent. UnloadUnusedAssets comes last so the dropped references can be freed.
-            StopCoroutine(ChangeToGame());
+            StopCoroutine(changeToGameCoroutine);
             showData.playBeginTime = 0;
             showData.ArrangeBearPosDict.Clear();
             allAudioClips.Clear();

@@ -8,6 +8,7 @@ global using TallenorAudio = ZenmeNia.CocoAudio;
 global using TallenorFlurry = ZenmeNia.CocoFlurry;
 global using TallenorLoad = ZenmeNia.CocoLoad;
 global using TallenorWait = ZenmeNia.CocoWait;
+global using TallenorData = ZenmeNia.CocoData;
 global using TallenorMainController = ZenmeNia.CocoMainController;
 global using TallenorUIDragButton = ZenmeNia.CocoUIDragButton;
 global using TallenorStoreUpdateStateSignal = ZenmeNia.CocoStoreUpdateStateSignal;

@@ -94,11 +94,14 @@ namespace ZenmeNia
             CocoRoot.BindValue<IBackButtonService>(backButton);
             CocoRoot.BindValue(backButton);
             CocoRoot.BindValue<IRateUsService>(new RateUsService());
-            CocoRoot.BindValue(new GameRecordStateModel());
+            var recordStateModel = new GameRecordStateModel();
+            recordStateModel.SetData("sessionNumber", recordStateModel.GetInt("sessionNumber") + 1);
+            CocoRoot.BindValue(recordStateModel);
             CocoRoot.BindValue(new CommonVideoStateModel());
             CocoRoot.Bind<LocationShownSignal>();
             CocoRoot.Bind<LocationClosedSignal>();
-            CocoRoot.Bind<CocoGlobalRecordModel>();
+            CocoRoot.Bind<CocoSceneInitFinishSignal>();
+            CocoRoot.BindValue(new CocoGlobalRecordModel { SessionNumber = recordStateModel.GetInt("sessionNumber") });
             CocoRoot.Bind<CommonRvStateModel>();
             CocoRoot.Bind<CocoDressStateModel>();
             CocoRoot.Bind<UpdateRvStatusSignal>();
@@ -126,6 +129,7 @@ namespace ZenmeNia
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("Panel_PuasePop", go => go.AddComponent<GamePausePopup>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)
@@ -161,6 +165,7 @@ namespace ZenmeNia
 
             globalData.FrontSceneID = globalData.CurSceneID;
             globalData.CurSceneID = sceneID;
+            CocoRoot.GetInstance<CocoGlobalRecordModel>().FunnelSceneCount++;
             Engine.Print("[scene] " + sceneID + " entered");
             Engine.LoadScene(sceneID.ToString(), () =>
             {

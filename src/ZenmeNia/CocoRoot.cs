@@ -12,7 +12,8 @@ namespace CocoPlay
     {
         public static InjectionBinder Binder => Context.firstContext.injectionBinder;
 
-        public static T GetInstance<T>() => (T)Binder.GetInstance(typeof(T));
+        /// <summary>The bound instance; only unnamed bindings exist, so the name is null.</summary>
+        public static T GetInstance<T>(object name = null) => (T)Binder.GetInstance(typeof(T));
 
         public static object GetInstance(Type type) => Binder.GetInstance(type);
 

@@ -26,5 +26,17 @@ namespace ZenmeNia
     {
         /// <summary>Set by the Map once the first-time guide flow has ended.</summary>
         public bool FirstTimeFlowOver { get; set; }
+
+        /// <summary>Seconds the app has run in this session.</summary>
+        public int GameDuration
+        {
+            get { return (int)UnityEngine.Time.unscaledTime; }
+        }
+
+        /// <summary>This session's number (1 at the first launch), counted in the record at start.</summary>
+        public int SessionNumber { get; set; }
+
+        /// <summary>The scenes entered in this session.</summary>
+        public int FunnelSceneCount { get; set; }
     }
 }

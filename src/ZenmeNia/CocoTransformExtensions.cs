@@ -44,6 +44,17 @@ namespace ZenmeNia
             return rectTransform.rect.height;
         }
 
+        public static void SetWidth(this RectTransform rectTransform, float width)
+        {
+            rectTransform.sizeDelta = new Vector2(width, rectTransform.sizeDelta.y);
+        }
+
+        public static void SetLocal_X(this Transform transform, float x)
+        {
+            Vector3 position = transform.localPosition;
+            transform.localPosition = new Vector3(x, position.y, position.z);
+        }
+
         public static void SetLocal_Y(this Transform transform, float y)
         {
             Vector3 position = transform.localPosition;

@@ -80,20 +80,31 @@ namespace UnityEngine
 
     /// <summary>An animator's state machine asset: for each state, the state it goes on to when it ends, read
     /// from resources/animator_controllers.json under the controller's name when first asked. A state with
-    /// no entry, with null or with its own name stays (holds or loops).</summary>
+    /// no entry, with null or with its own name stays (holds or loops). An asset loaded without a type is a
+    /// controller when the data names it.</summary>
     public class RuntimeAnimatorController : Object
     {
         protected RuntimeAnimatorController() { }
+        static Dictionary<string, Dictionary<string, string>> all;
         Dictionary<string, string> nextStates;
+
+        static Dictionary<string, Dictionary<string, string>> All
+        {
+            get
+            {
+                var file = all == null ? Resources.Load<TextAsset>("animator_controllers") : null;
+                if (all == null)
+                    all = file == null ? new Dictionary<string, Dictionary<string, string>>() : System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(file.text);
+                return all;
+            }
+        }
+
+        internal static bool Listed(string name) => All.ContainsKey(name);
 
         internal string NextState(string state)
         {
             if (nextStates == null)
-            {
-                var file = Resources.Load<TextAsset>("animator_controllers");
-                var all = file == null ? null : System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(file.text);
-                nextStates = all != null && all.TryGetValue(name, out var states) ? states : new Dictionary<string, string>();
-            }
+                nextStates = All.TryGetValue(name, out var states) ? states : new Dictionary<string, string>();
             return nextStates.TryGetValue(state, out var next) ? next : null;
         }
     }

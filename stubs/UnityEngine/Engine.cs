@@ -83,7 +83,7 @@ namespace UnityEngine
             main.transform.SetParent(rig.transform, false);
             main.transform.localPosition = new Vector3(0, 0, -10);
             main.AddComponent<Camera>();
-            var ui = new GameObject("UICamera");
+            var ui = new GameObject("UICamera") { tag = "UICamera" };
             ui.AddComponent<Camera>().orthographic = true;
             build?.Invoke();
         }

@@ -44,7 +44,7 @@ namespace UnityEngine
         /// <summary>The game's code registers a prefab at a path as a builder that adds the components a job needs.</summary>
         public static void RegisterPrefab(string path, Action<GameObject> builder) { prefabBuilders[path] = builder; loaded.Remove((path, typeof(GameObject))); }
 
-        public static Object Load(string path) => Load(path, typeof(GameObject));
+        public static Object Load(string path) => Load(path, RuntimeAnimatorController.Listed(Path.GetFileName(path)) ? typeof(RuntimeAnimatorController) : typeof(GameObject));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
         public static Object Load(string path, Type type)
         {

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace ZenmeNia
+{
+    /// <summary>Small helpers of the framework.</summary>
+    public static class CCTool
+    {
+        /// <summary>True or false, each half of the time.</summary>
+        public static bool RandomBool
+        {
+            get { return Random.Range(0, 2) == 0; }
+        }
+
+        /// <summary>The world point of the UI under a screen point (the UI camera's view).</summary>
+        public static Vector3 GetScreenToUIWorldPos(Vector3 screenPos)
+        {
+            return CocoMainController.UICamera.ScreenToWorldPoint(screenPos);
+        }
+    }
+}
