@@ -159,7 +159,9 @@ public class ShowJobsTests
     {
         using var game = InShow(3);
         Perform(game);
-        game.Run("wait 58.5", "click Popup_Close");
+        game.Run("wait 58.5");
+        Assert.Equal(ShowState.Video, Data.state);
+        game.Run("click Popup_Close");
         Assert.Equal(ShowState.LuckBag, Data.state);
         Assert.True(game.GlobalData.showCompleted);
         Assert.True(game.Record.nextDailyTime > System.DateTime.Now.AddHours(5));
