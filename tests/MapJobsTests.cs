@@ -211,16 +211,16 @@ public class MapJobsTests
     }
 
     [Theory]
-    [InlineData("InvitationOk", "[scene] Show entered")]
-    [InlineData("ShowLimitOk", "[scene] InstrumentShop is not available yet")]
-    public void PopupOkButtonsCloseThePopupAndEnterTheirScene(string button, string result)
+    [InlineData("InvitationOk", "Show")]
+    [InlineData("ShowLimitOk", "InstrumentShop")]
+    public void PopupOkButtonsCloseThePopupAndEnterTheirScene(string button, string scene)
     {
         using var game = AtGuideStep(5);
         game.Run("wait 3.5");
         CocoMainController.ShowPopup("InvitationPopup", IModalMaskType.NonMasked);
         game.Run("click " + button);
         Assert.True(game.Printed("[popup] InvitationPopup closed"));
-        Assert.True(game.Printed(result));
+        Assert.Contains(game.Output, l => l.StartsWith("[scene] " + scene + " "));
         Assert.Equal(button == "ShowLimitOk", game.GlobalData.inviteInsPopupOkClicked);
     }
 

@@ -15,12 +15,16 @@ namespace Game
 
     /// <summary>
     /// Saves the PNG at the injected ImagePath to the device gallery, then reports the result in a
-    /// toast.
+    /// toast and to SaveDone.
     /// </summary>
     public class PhotoAlbumSaveImageCommand : strange.extensions.command.impl.Command
     {
         [Inject]
         public string ImagePath { get; set; }
+
+        /// <summary>Hears whether the image was saved (the second value of SaveImageSignal).</summary>
+        [Inject]
+        public Action<bool> SaveDone { get; set; }
 
         #region Private
 
@@ -94,6 +98,7 @@ namespace Game
             }
             ShowPromptMessage(msg, 1.5f);
             GamePhotoStudioData.Instance.processSaveImage = false;
+            SaveDone(res);
         }
 
         private void PhotoAlbumSaveImageSucceed()

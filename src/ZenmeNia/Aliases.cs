@@ -2,12 +2,14 @@
 // (CocoX, TallenorX): each type is written once under its Coco name and reached here by the others.
 // Some files import only CocoPlay or TallenorPlay, so the framework's namespace is reached from every file.
 global using ZenmeNia;
+global using Game;
 global using TallenorSceneID = ZenmeNia.CocoSceneID;
 global using TallenorStoreID = ZenmeNia.CocoStoreID;
 global using TallenorAudio = ZenmeNia.CocoAudio;
 global using TallenorFlurry = ZenmeNia.CocoFlurry;
 global using TallenorLoad = ZenmeNia.CocoLoad;
 global using TallenorWait = ZenmeNia.CocoWait;
+global using TallenorRay = ZenmeNia.CocoRay;
 global using TallenorData = ZenmeNia.CocoData;
 global using TallenorMainController = ZenmeNia.CocoMainController;
 global using TallenorUIDragButton = ZenmeNia.CocoUIDragButton;

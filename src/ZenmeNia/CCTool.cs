@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 namespace ZenmeNia
@@ -5,10 +6,16 @@ namespace ZenmeNia
     /// <summary>Small helpers of the framework.</summary>
     public static class CCTool
     {
+        /// <summary>The time now in milliseconds since 1970 (UTC), e.g. to name a file.</summary>
+        public static long GetTime()
+        {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
+
         /// <summary>True or false, each half of the time.</summary>
         public static bool RandomBool
         {
-            get { return Random.Range(0, 2) == 0; }
+            get { return UnityEngine.Random.Range(0, 2) == 0; }
         }
 
         /// <summary>The world point of the UI under a screen point (the UI camera's view).</summary>

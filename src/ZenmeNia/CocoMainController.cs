@@ -127,8 +127,17 @@ namespace ZenmeNia
         private static void RegisterPrefabs()
         {
             Resources.RegisterPrefab("Map_ShowLImitPopup", go => go.AddComponent<MapLimitShowPopup>());
+            Resources.RegisterPrefab("SelectPaintPanelPopup", go => go.AddComponent<SelectPicPopupView>());
+            Resources.RegisterPrefab("CleanPaintPopup", go => go.AddComponent<ColoringConfirmPopup>());
+            Resources.RegisterPrefab("SavePaintingPopup", go => go.AddComponent<ColoringConfirmPopup>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Category", go => go.AddComponent<ComBtnView>());
             Resources.RegisterPrefab("CategoryUis/Du_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Category", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("NoteItem", go => go.AddComponent<GameLearnNoteItemView>());
+            Resources.RegisterPrefab("KeyEffectItem", go => go.AddComponent<GameLearnKeyEffectItemView>());
+            Resources.RegisterPrefab("Panel_LearnEnd", go => LearnSceneViews.SetField(go.AddComponent<GameLearnEndView>(), "txtContents",
+                new[] { "txtAmazing", "txtVeryNice", "txtNiceTry", "txtTryAgain" }.Select(name => go.transform.Find(name).gameObject).ToArray()));
             Resources.RegisterPrefab("Panel_PuasePop", go => go.AddComponent<GamePausePopup>());
         }
 
@@ -197,7 +206,7 @@ namespace ZenmeNia
             var go = Instantiate(prefab);
             go.name = popupName;
             var popup = go.GetComponent<CocoGenericPopupBase>() ?? go.AddComponent<CocoGenericPopupBase>();
-            popup.popupName = popupName;
+            popup.popupName = popupName.Substring(popupName.LastIndexOf('/') + 1);
             popups.Add(popup);
             Engine.Print("[popup] " + popupName + " shown");
             return go;

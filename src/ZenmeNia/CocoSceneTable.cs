@@ -36,14 +36,16 @@ namespace ZenmeNia
             Add(CocoSceneID.InstrumentShop, "InstrumentsSceneModule", "Game.InstrumentsSceneManager");
             Add(CocoSceneID.Bath, "GameBathSceneModule", "Game.GameBathSceneManager");
             Add(CocoSceneID.FixInstrument, "GameRepairShopSceneModule", "Game.GameRepairShopSceneManager");
-            Add(CocoSceneID.Coloring, "ZenmeNia.CocoSceneModuleBase", "Game.GameColoringSceneManager");
-            Add(CocoSceneID.Learn, "ZenmeNia.CocoSceneModuleBase", "Game.GameLearnSceneManager");
+            Add(CocoSceneID.Coloring, "Game.GameColoringSceneModule", "Game.GameColoringSceneManager");
+            Add(CocoSceneID.Learn, "Game.GameLearnSceneModule", "Game.GameLearnSceneManager");
             Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
             Add(CocoSceneID.Show, "Game.GameShowSceneModule", "Game.GameShowSceneManage");
             Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
             Add(CocoSceneID.Photo, "Game.GamePhotoStudioSceneModule", "Game.GamePhotoStudioSceneManager");
 
             entries[CocoSceneID.RecordingStudio].views.Add(AddRecordingStudioViews);
+            entries[CocoSceneID.Learn].views.Add(LearnSceneViews.Create);
+            entries[CocoSceneID.Map].views.Add(LearnSceneViews.CreateMapTeaser);
             entries[CocoSceneID.Show].views.Add(ShowSceneViews.Create);
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
@@ -53,6 +55,8 @@ namespace ZenmeNia
                     CreateView(typeof(MapSceneSwitchButton), id.ToString(), uiParent.transform, view => ((MapSceneSwitchButton)view).sceneId = id);
                 }
             });
+            entries[CocoSceneID.FixInstrument].views.Add(RepairShopSceneViews.Create);
+            entries[CocoSceneID.Coloring].views.Add(CreateColoringViews);
             entries[CocoSceneID.Photo].views.Add(managerObject =>
             {
                 var canvas = ((GamePhotoStudioSceneManager)managerObject.GetComponent(typeof(GamePhotoStudioSceneManager))).uiCanvas.transform;
@@ -85,6 +89,20 @@ namespace ZenmeNia
                 manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
                 manager.nextButton.SetActive(false);
             });
+
+            // InstrumentShop: a bear button per role in button order, the bear's drag collider and the
+            // next button (hidden until an instrument is picked).
+            entries[CocoSceneID.InstrumentShop].views.Add(managerObject =>
+            {
+                var manager = (InstrumentsSceneManager)managerObject.GetComponent(typeof(InstrumentsSceneManager));
+                foreach (ComBtnData data in CocoPlay.CocoRoot.GetInstance<CommonData>().allBearBtnDataList)
+                {
+                    CreateView(typeof(ComBtnView), "BearBtn_" + data.buttonName, manager.bearBtnsParent.transform, view => ((ComBtnView)view).btnData = data);
+                }
+                manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
+                manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
+                manager.nextButton.SetActive(false);
+            });
         }
 
         /// <summary>
@@ -107,6 +125,72 @@ namespace ZenmeNia
             CreateView(typeof(RecordingStudioClapControl), "RecordClap", musicCamera);
             CreateView(typeof(RecordingStudioDiskControl), "LeftDisk", musicCamera, view => ((RecordingStudioDiskControl)view).isLeftDisk = true);
             CreateView(typeof(RecordingStudioDiskControl), "RightDisk", musicCamera);
+        }
+
+        /// <summary>
+        /// The Coloring scene's content: the drawing view (pan, zoom, pointer), the pictures and
+        /// their parts, the tools with their content templates, the thicknesses and the undo button.
+        /// </summary>
+        private static void CreateColoringViews(GameObject managerObject)
+        {
+            var manager = (GameColoringSceneManager)managerObject.GetComponent(typeof(GameColoringSceneManager));
+            var dragView = (DrawDragView)CreateView(typeof(DrawDragView), "DrawDragView", null);
+            dragView.gameObject.AddComponent<UIEvents>();
+            manager.drawingArea.SetParent(dragView.scaleObj.transform, false);
+            var alphas = new List<GameObject>();
+            CreateView(typeof(CharactersCanvas), "CharactersCanvas", dragView.scaleObj.transform, canvas =>
+            {
+                foreach (var pictureName in new[] { "Picture1", "Picture2", "Picture3" })
+                {
+                    var picture = new GameObject(pictureName);
+                    picture.SetActive(false);
+                    picture.transform.SetParent(canvas.transform, false);
+                    var parts = new GameObject("Parts");
+                    parts.transform.SetParent(picture.transform, false);
+                    foreach (var partName in new[] { "Hat", "Body" })
+                    {
+                        var part = new GameObject(partName);
+                        part.transform.SetParent(parts.transform, false);
+                        part.transform.localPosition = new Vector3(partName == "Hat" ? -1 : 1, 0, 0);
+                        part.AddComponent<SpriteRenderer>();
+                        part.AddComponent<Collider2D>();
+                        part.AddComponent<CharacterPart>();
+                    }
+                    var alpha = Engine.CreatePlaceholder(pictureName + "Alpha");
+                    alpha.transform.SetParent(picture.transform, false);
+                    alpha.SetActive(false);
+                    alphas.Add(alpha);
+                    ((CharactersCanvas)canvas).characters.Add(picture.transform);
+                }
+            });
+            manager.characterAplhaObjs = alphas.ToArray();
+
+            Tool CreateTool(string name, Tool.ToolType type, Tool.ToolFeature feature, params string[] contents)
+            {
+                var tool = (Tool)CreateView(typeof(Tool), name, managerObject.transform, view => { ((Tool)view).type = type; ((Tool)view).feature = feature; });
+                foreach (var contentName in contents)
+                {
+                    var content = CreateView(typeof(ToolContent), contentName, tool.transform);
+                    content.gameObject.AddComponent<UnityEngine.UI.Button>();
+                    content.gameObject.SetActive(false);
+                    tool.contents.Add(content.transform);
+                }
+                return tool;
+            }
+            manager.tools = new[]
+            {
+                CreateTool("PaintRollerTool", Tool.ToolType.PaintRoller, Tool.ToolFeature.Line, "Color"),
+                CreateTool("EraserTool", Tool.ToolType.Eraser, Tool.ToolFeature.Line, "Eraser"),
+                CreateTool("StampTool", Tool.ToolType.Stamp, Tool.ToolFeature.Stamp, "Star", "Heart"),
+                CreateTool("PaintingCanTool", Tool.ToolType.PaintingCan, Tool.ToolFeature.Fill, "Color"),
+            };
+            manager.currentTool = manager.tools[0];
+
+            var sizes = new[] { ("Thin", 0.1f), ("Medium", 0.2f), ("Thick", 0.4f) }.Select(size =>
+                (ThicknessSize)CreateView(typeof(ThicknessSize), size.Item1, managerObject.transform, view => ((ThicknessSize)view).value = size.Item2)).ToArray();
+            manager.thicknessSizeImages = sizes.Select(size => size.gameObject.AddComponent<UnityEngine.UI.Image>()).ToArray();
+            manager.currentThickness = sizes[1];
+            History.undoButton = (UnityEngine.UI.Button)CreateView(typeof(UnityEngine.UI.Button), "Undo", managerObject.transform);
         }
 
         private static void Add(CocoSceneID sceneID, string module, string manager)

@@ -44,6 +44,11 @@ namespace ZenmeNia
             return rectTransform.rect.height;
         }
 
+        public static void SetSize(this RectTransform rectTransform, Vector2 size)
+        {
+            rectTransform.sizeDelta = size;
+        }
+
         public static void SetWidth(this RectTransform rectTransform, float width)
         {
             rectTransform.sizeDelta = new Vector2(width, rectTransform.sizeDelta.y);

@@ -1,5 +1,6 @@
-// Stand-in for the Etcetera device plug-in (EtceteraAndroid, EtceteraAndroidManager): this machine has
-// no photo album, so a prompt for a picture is cancelled at once; a texture is read from a file.
+// Stand-in for the Etcetera device plug-in (EtceteraAndroid, EtceteraAndroidManager): the photo album is
+// the Album folder of the app's data; a prompt for a picture is cancelled at once; a texture is read
+// from a file; a toast prints one line.
 using System;
 using System.IO;
 using UnityEngine;
@@ -21,6 +22,28 @@ public static class EtceteraAndroid
     public static void promptForPictureFromAlbum(string name)
     {
         EtceteraAndroidManager.AlbumChooserCancelled();
+    }
+
+    /// <summary>Copies the image into the album as title.png; false if it cannot be written there.</summary>
+    public static bool saveImageToGallery(string pathToPhoto, string title)
+    {
+        try
+        {
+            string album = Path.Combine(Application.persistentDataPath, "Album");
+            Directory.CreateDirectory(album);
+            File.Copy(pathToPhoto, Path.Combine(album, title + ".png"), true);
+            return true;
+        }
+        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+        {
+            Debug.LogError("saveImageToGallery: " + e.Message);
+            return false;
+        }
+    }
+
+    public static void showToast(string text, bool useShortDuration)
+    {
+        Engine.Print("[toast] " + text);
     }
 
     /// <summary>A texture of the image file at the path (null if there is none).</summary>
