@@ -186,12 +186,12 @@ public class MapJobsTests
             game.GlobalData.insSceneEntered = true;
             game.Run("wait 3.5", "tap Show");
             Assert.False(game.Printed("[popup] Map_ShowLImitPopup shown"));
-            Assert.True(game.Printed("[scene] Show is not available yet"));
+            Assert.True(game.Printed("[scene] Show entered"));
         }
         using (var game = AtGuideStep(2))
         {
             game.Run("wait 3.5", "tap Show");
-            Assert.True(game.Printed("[scene] Show is not available yet"));
+            Assert.True(game.Printed("[scene] Show entered"));
         }
     }
 

@@ -12,6 +12,18 @@ namespace ZenmeNia
             return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
+        /// <summary>True or false, each half of the time.</summary>
+        public static bool RandomBool
+        {
+            get { return UnityEngine.Random.Range(0, 2) == 0; }
+        }
+
+        /// <summary>The world point of the UI under a screen point (the UI camera's view).</summary>
+        public static Vector3 GetScreenToUIWorldPos(Vector3 screenPos)
+        {
+            return CocoMainController.UICamera.ScreenToWorldPoint(screenPos);
+        }
+
         /// <summary>The screen point where a world point of the UI shows.</summary>
         public static Vector3 GetUIToScreenPos(Vector3 uiWorldPos)
         {

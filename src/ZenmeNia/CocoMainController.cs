@@ -103,11 +103,14 @@ namespace ZenmeNia
             CocoRoot.BindValue<IBackButtonService>(backButton);
             CocoRoot.BindValue(backButton);
             CocoRoot.BindValue<IRateUsService>(new RateUsService());
-            CocoRoot.BindValue(new GameRecordStateModel());
+            var recordStateModel = new GameRecordStateModel();
+            recordStateModel.SetData("sessionNumber", recordStateModel.GetInt("sessionNumber") + 1);
+            CocoRoot.BindValue(recordStateModel);
             CocoRoot.BindValue(new CommonVideoStateModel());
             CocoRoot.Bind<LocationShownSignal>();
             CocoRoot.Bind<LocationClosedSignal>();
-            CocoRoot.Bind<CocoGlobalRecordModel>();
+            CocoRoot.Bind<CocoSceneInitFinishSignal>();
+            CocoRoot.BindValue(new CocoGlobalRecordModel { SessionNumber = recordStateModel.GetInt("sessionNumber") });
             CocoRoot.Bind<CommonRvStateModel>();
             CocoRoot.Bind<CocoDressStateModel>();
             CocoRoot.Bind<UpdateRvStatusSignal>();
@@ -162,6 +165,7 @@ namespace ZenmeNia
                 go.AddComponent<BoxCollider>();
                 go.AddComponent<GameBathBubbleItem>();
             });
+            Resources.RegisterPrefab("Panel_PuasePop", go => go.AddComponent<GamePausePopup>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)
@@ -197,6 +201,7 @@ namespace ZenmeNia
 
             globalData.FrontSceneID = globalData.CurSceneID;
             globalData.CurSceneID = sceneID;
+            CocoRoot.GetInstance<CocoGlobalRecordModel>().FunnelSceneCount++;
             Engine.Print("[scene] " + sceneID + " entered");
             Engine.LoadScene(sceneID.ToString(), () =>
             {

@@ -39,7 +39,7 @@ namespace ZenmeNia
             Add(CocoSceneID.Coloring, "Game.GameColoringSceneModule", "Game.GameColoringSceneManager");
             Add(CocoSceneID.Learn, "Game.GameLearnSceneModule", "Game.GameLearnSceneManager");
             Add(CocoSceneID.RecordingStudio, "RecordingStudioSceneModule", "Game.RecordingStudioSceneManager");
-            Add(CocoSceneID.Show, "ZenmeNia.CocoSceneModuleBase", "Game.GameShowSceneManage");
+            Add(CocoSceneID.Show, "Game.GameShowSceneModule", "Game.GameShowSceneManage");
             Add(CocoSceneID.Collection, "Game.GameCollectionSceneModule", "Game.GameCollectionSceneManage");
             Add(CocoSceneID.Photo, "Game.GamePhotoStudioSceneModule", "Game.GamePhotoStudioSceneManager");
 
@@ -47,6 +47,7 @@ namespace ZenmeNia
             entries[CocoSceneID.Learn].views.Add(LearnSceneViews.Create);
             entries[CocoSceneID.Map].views.Add(LearnSceneViews.CreateMapTeaser);
             entries[CocoSceneID.Bath].views.Add(AddBathViews);
+            entries[CocoSceneID.Show].views.Add(ShowSceneViews.Create);
             entries[CocoSceneID.Map].views.Add(managerObject =>
             {
                 var uiParent = ((MapSceneManager)managerObject.GetComponent(typeof(MapSceneManager))).uiParent;

@@ -80,7 +80,8 @@ namespace UnityEngine
 
     /// <summary>An animator's state machine asset: for each state, the state it goes on to when it ends, read
     /// from resources/animator_controllers.json under the controller's name when first asked. A state with
-    /// no entry, with null or with its own name stays (holds or loops).</summary>
+    /// no entry, with null or with its own name stays (holds or loops). An asset loaded without a type is a
+    /// controller when the data names it.</summary>
     public class RuntimeAnimatorController : Object
     {
         protected RuntimeAnimatorController() { }
@@ -102,6 +103,13 @@ namespace UnityEngine
                             : (kv.Value.GetString(), 1f);
             }
             return states.TryGetValue(state, out var s) ? s : (null, 1f);
+        }
+
+        /// <summary>Whether resources/animator_controllers.json names a controller of this name.</summary>
+        internal static bool Listed(string name)
+        {
+            var file = Resources.Load<TextAsset>("animator_controllers");
+            return file != null && System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, System.Text.Json.JsonElement>>(file.text).ContainsKey(name);
         }
         internal string NextState(string state) => State(state).next;
         internal float Length(string state) => State(state).length;
