@@ -31,6 +31,9 @@ namespace Game
         public CocoAssetControl cocoAssetControl { get; set; }
 
         [Inject]
+        public CocoStoreControl storeControl { get; set; }
+
+        [Inject]
         public CocoUIButtonClickSignal buttonClickSignal { get; set; }
 
         [Inject]
@@ -58,6 +61,17 @@ namespace Game
         public GameGlobalData GlobalData
         {
             get { return gameGlobalData; }
+        }
+
+        protected CocoMainController m_MainController
+        {
+            get { return mainController; }
+        }
+
+        /// <summary>The app-wide record of this session.</summary>
+        protected CocoGlobalRecordModel GlobalRecordModel
+        {
+            get { return CocoRoot.GetInstance<CocoGlobalRecordModel>(); }
         }
 
         /// <summary>Closes the newest popup.</summary>
@@ -128,6 +142,8 @@ namespace Game
         protected virtual void initCharacter()
         {
             m_Roles = roleControl.GetRoles();
+            // The scene works on the current bear, as this scene's role of it.
+            roleControl.CurRole = roleControl.GetRole(gameGlobalData.curRoleId);
         }
 
         protected virtual void cleanCharacter()
@@ -188,6 +204,26 @@ namespace Game
 
         /// <summary>What showed over the scene has closed.</summary>
         protected virtual void ProcessLocationCloseEvent()
+        {
+        }
+
+        private void OnApplicationPause(bool pauseStatus)
+        {
+            Pause(pauseStatus);
+        }
+
+        /// <summary>The app went to the background (true) or came back (false).</summary>
+        protected virtual void Pause(bool isPause)
+        {
+        }
+
+        private void OnApplicationQuit()
+        {
+            SendAppClosed();
+        }
+
+        /// <summary>The app is closing in this scene.</summary>
+        protected virtual void SendAppClosed()
         {
         }
 

@@ -55,6 +55,15 @@ namespace ZenmeNia
 
         public bool TouchEnable { get; set; } = true;
 
+        /// <summary>
+        /// Whether a touch on the screen is taken by the UI: the mask of a popup that shows. The UI's
+        /// own buttons get their pointer events from the host directly.
+        /// </summary>
+        public bool IsUITouched
+        {
+            get { return isPopupShowing; }
+        }
+
         public CocoSceneModuleBase CurrentModule { get; private set; }
 
         public GameGenericSceneBase CurrentScene { get; private set; }
@@ -94,11 +103,14 @@ namespace ZenmeNia
             CocoRoot.BindValue<IBackButtonService>(backButton);
             CocoRoot.BindValue(backButton);
             CocoRoot.BindValue<IRateUsService>(new RateUsService());
-            CocoRoot.BindValue(new GameRecordStateModel());
+            var recordStateModel = new GameRecordStateModel();
+            recordStateModel.SetData("sessionNumber", recordStateModel.GetInt("sessionNumber") + 1);
+            CocoRoot.BindValue(recordStateModel);
             CocoRoot.BindValue(new CommonVideoStateModel());
             CocoRoot.Bind<LocationShownSignal>();
             CocoRoot.Bind<LocationClosedSignal>();
-            CocoRoot.Bind<CocoGlobalRecordModel>();
+            CocoRoot.Bind<CocoSceneInitFinishSignal>();
+            CocoRoot.BindValue(new CocoGlobalRecordModel { SessionNumber = recordStateModel.GetInt("sessionNumber") });
             CocoRoot.Bind<CommonRvStateModel>();
             CocoRoot.Bind<CocoDressStateModel>();
             CocoRoot.Bind<UpdateRvStatusSignal>();
@@ -148,6 +160,31 @@ namespace ZenmeNia
             {
                 Resources.RegisterPrefab(item.modelPath, go => go.AddComponent<BoxCollider>().size = new Vector3(0.07f, 0.08f, 0.07f));
             }
+            Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Category", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("CategoryUis/Instruments_Btn_Item", go => go.AddComponent<ComBtnView>());
+            Resources.RegisterPrefab("NoteItem", go => go.AddComponent<GameLearnNoteItemView>());
+            Resources.RegisterPrefab("KeyEffectItem", go => go.AddComponent<GameLearnKeyEffectItemView>());
+            Resources.RegisterPrefab("Panel_LearnEnd", go => LearnSceneViews.SetField(go.AddComponent<GameLearnEndView>(), "txtContents",
+                new[] { "txtAmazing", "txtVeryNice", "txtNiceTry", "txtTryAgain" }.Select(name => go.transform.Find(name).gameObject).ToArray()));
+            // A leaf on the bear's head: the leaf holds its thorn, and the brush's collider sits below it.
+            for (int i = 1; i <= 6; i++)
+            {
+                Resources.RegisterPrefab("Prop/Bath_Leaf_0" + i, go =>
+                {
+                    var leaf = new GameObject("leaf");
+                    leaf.transform.SetParent(go.transform, false);
+                    var collider = new GameObject("collider");
+                    collider.transform.SetParent(leaf.transform, false);
+                    collider.AddComponent<BoxCollider>();
+                    collider.AddComponent<BathItemColliderObj>().itemId = BathItemId.Brush;
+                });
+            }
+            Resources.RegisterPrefab("Bath_Bubble", go =>
+            {
+                go.AddComponent<BoxCollider>();
+                go.AddComponent<GameBathBubbleItem>();
+            });
+            Resources.RegisterPrefab("Panel_PuasePop", go => go.AddComponent<GamePausePopup>());
         }
 
         public static void EnterScene(CocoSceneID sceneID)
@@ -183,6 +220,7 @@ namespace ZenmeNia
 
             globalData.FrontSceneID = globalData.CurSceneID;
             globalData.CurSceneID = sceneID;
+            CocoRoot.GetInstance<CocoGlobalRecordModel>().FunnelSceneCount++;
             Engine.Print("[scene] " + sceneID + " entered");
             Engine.LoadScene(sceneID.ToString(), () =>
             {

@@ -44,14 +44,20 @@ namespace ZenmeNia
             return rectTransform.rect.height;
         }
 
+        public static void SetSize(this RectTransform rectTransform, Vector2 size)
+        {
+            rectTransform.sizeDelta = size;
+        }
+
         public static void SetWidth(this RectTransform rectTransform, float width)
         {
             rectTransform.sizeDelta = new Vector2(width, rectTransform.sizeDelta.y);
         }
 
-        public static void SetSize(this RectTransform rectTransform, Vector2 size)
+        public static void SetLocal_X(this Transform transform, float x)
         {
-            rectTransform.sizeDelta = size;
+            Vector3 position = transform.localPosition;
+            transform.localPosition = new Vector3(x, position.y, position.z);
         }
 
         public static void SetLocal_Y(this Transform transform, float y)

@@ -91,7 +91,7 @@ namespace UnityEngine
             main.transform.SetParent(rig.transform, false);
             main.transform.localPosition = new Vector3(0, 0, -10);
             main.AddComponent<Camera>();
-            var ui = new GameObject("UICamera");
+            var ui = new GameObject("UICamera") { tag = "UICamera" };
             ui.AddComponent<Camera>().orthographic = true;
             build?.Invoke();
         }
@@ -324,6 +324,7 @@ namespace UnityEngine
         {
             foreach (var f in AllFields(from.GetType()))
             {
+                if (f.DeclaringType == typeof(MonoBehaviour)) continue; // its coroutines and invocations are its own
                 bool engineOwned = f.DeclaringType.Namespace != null && f.DeclaringType.Namespace.StartsWith("UnityEngine");
                 if (!engineOwned && !Serialized(f)) continue;
                 object v = f.GetValue(from);
