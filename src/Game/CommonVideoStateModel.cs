@@ -43,6 +43,19 @@ namespace Game
             File.WriteAllBytes(Path.Combine(Application.persistentDataPath, fileName + ".png"), texture.EncodeToPNG());
         }
 
+        /// <summary>The screenshot saved under this name, or null when there is none.</summary>
+        public Texture2D GetScreenShot(string fileName)
+        {
+            string path = Path.Combine(Application.persistentDataPath, fileName + ".png");
+            if (!File.Exists(path))
+            {
+                return null;
+            }
+            Texture2D texture = new Texture2D(2, 2);
+            texture.LoadImage(File.ReadAllBytes(path));
+            return texture;
+        }
+
         /// <summary>The cameras render in order into one screen-sized texture, which is read back.</summary>
         public Texture2D GetVideoScreenShot(params Camera[] cameras)
         {

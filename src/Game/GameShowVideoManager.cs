@@ -26,7 +26,7 @@ namespace Game
 		[Inject] public IBackButtonService backButtonService{ get; set; }
 		[Inject] public CommonVideoStateModel videoStateModel { get; set; }
 
-		private GameShowData showData;
+		private GameShowData showData = GameShowData.Instance;
 		private GameShowVideoData videoData;
 
 		public GameObject btnPause;
@@ -330,6 +330,7 @@ namespace Game
     /// </summary>
     void OnClosePopup()
     {
+			isPlaying = false;
 			if(isPopupFrame)
 			{
 				globalData.EnableVideoPopup (false);

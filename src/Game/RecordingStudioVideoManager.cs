@@ -147,8 +147,6 @@ namespace Game
 
             locationShownSignal.AddListener(LocationShownEvent);
             locationClosedSignal.AddListener(LocationClosedEvent);
-            globalData.signalVideoPopupClose.AddListener(CloseVideoPopup);
-            buttonClickSignal.AddListener(OnButtonClick);
 
             StartCoroutine(StartInitVideo());
         }
@@ -183,17 +181,17 @@ namespace Game
                 yield break;
             }
 
-            rsVideoData = JsonMapper.ToObject<RSVideoData>(globalData.curVideoJson, false);
+            rsVideoData = JsonMapper.ToObject<RSVideoData>(globalData.curVideoJson);
             // Writes the updated isNew flag back into the first saved video with the same
             // videoName. If no name matches, the list stays unchanged.
             rsVideoData.isNew = isPopupVideo;
 
             for (int i = 0; i < videoStateModel.recordVideoList.Count; i++)
             {
-                string videoName = JsonMapper.ToObject<CommonVideoData>(videoStateModel.recordVideoList[i], false).videoName;
+                string videoName = JsonMapper.ToObject<CommonVideoData>(videoStateModel.recordVideoList[i]).videoName;
                 if (rsVideoData.videoName == videoName)
                 {
-                    videoStateModel.SetVideoByIndex(i, JsonMapper.ToJson(rsVideoData, false));
+                    videoStateModel.SetVideoByIndex(i, JsonMapper.ToJson(rsVideoData));
                     break;
                 }
             }
@@ -268,6 +266,8 @@ namespace Game
                 sceneTransition.TransitionOut(() => Destroy(loadingUi));
             }
 
+            globalData.signalVideoPopupClose.AddListener(CloseVideoPopup);
+            buttonClickSignal.AddListener(OnButtonClick);
             StartCoroutine(PlayRecordVideo());
         }
 

@@ -166,6 +166,7 @@ namespace ZenmeNia
                 go.AddComponent<GameBathBubbleItem>();
             });
             Resources.RegisterPrefab("Panel_PuasePop", go => go.AddComponent<GamePausePopup>());
+            VideoPrefabViews.Register();
         }
 
         public static void EnterScene(CocoSceneID sceneID)

@@ -192,16 +192,25 @@ namespace ZenmeNia
         /// </summary>
         private static void AddRecordingStudioViews(GameObject managerObject)
         {
-            Transform audios = managerObject.transform.Find("MusicAudioParent");
+            AddStudioAudios(managerObject.transform.Find("MusicAudioParent"));
+            AddStudioControls(((RecordingStudioSceneManager)managerObject.GetComponent(typeof(RecordingStudioSceneManager))).musicCamera.transform);
+        }
+
+        /// <summary>The studio's sources, through its mixer (the pitch); the two claps keep their cheers.</summary>
+        internal static void AddStudioAudios(Transform audios)
+        {
             var mixerGroup = Resources.Load<AudioMixerGroup>("RecordingStudioMixer");
             foreach (var source in new[] { "MusicClap", "MusicClapCheer", "MusicPiano", "MusicGuitar", "MusicTrumpet", "MusicDrums", "MusicLeftDisk", "MusicRightDisk", "MusicPlayer", "MusicBg" })
             {
-                audios.Find(source).GetComponent<AudioSource>().outputAudioMixerGroup = mixerGroup;
+                CocoLoad.GetOrAddComponent<AudioSource>(audios.Find(source).gameObject).outputAudioMixerGroup = mixerGroup;
             }
             audios.Find("MusicClap").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/button_click_cheering_01");
             audios.Find("MusicClapCheer").GetComponent<AudioSource>().clip = Resources.Load<AudioClip>("Sounds/button_click_cheering_02");
+        }
 
-            Transform musicCamera = ((RecordingStudioSceneManager)managerObject.GetComponent(typeof(RecordingStudioSceneManager))).musicCamera.transform;
+        /// <summary>The clap and the two turntables, under the camera that shows them.</summary>
+        internal static void AddStudioControls(Transform musicCamera)
+        {
             CreateView(typeof(RecordingStudioClapControl), "RecordClap", musicCamera);
             CreateView(typeof(RecordingStudioDiskControl), "LeftDisk", musicCamera, view => ((RecordingStudioDiskControl)view).isLeftDisk = true);
             CreateView(typeof(RecordingStudioDiskControl), "RightDisk", musicCamera);

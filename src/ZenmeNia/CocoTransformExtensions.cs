@@ -66,5 +66,14 @@ namespace ZenmeNia
             position.y = y;
             transform.localPosition = position;
         }
+
+        /// <summary>Destroys every child of the transform.</summary>
+        public static void RemoveAllChildren(this Transform transform)
+        {
+            for (int i = transform.childCount - 1; i >= 0; i--)
+            {
+                Object.Destroy(transform.GetChild(i).gameObject);
+            }
+        }
     }
 }

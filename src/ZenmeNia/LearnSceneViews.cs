@@ -16,7 +16,19 @@ namespace ZenmeNia
     {
         public static void Create(GameObject managerObject)
         {
-            Transform root = managerObject.transform;
+            CreateKeys(managerObject.transform, false);
+
+            var manager = (GameLearnSceneManager)managerObject.GetComponent(typeof(GameLearnSceneManager));
+            Engine.FillPlaceholders(manager.guideView);
+            SetField(manager.guideView, "HandSprites", new[] { Resources.Load<Sprite>("learn_hand_01"), Resources.Load<Sprite>("learn_hand_02") });
+        }
+
+        /// <summary>
+        /// A key per NoteKey, the key focus and the next-note marker: in the lesson a key is pressed
+        /// through its event trigger; in a replay (isVideo) the recorded presses play it.
+        /// </summary>
+        public static void CreateKeys(Transform root, bool isVideo)
+        {
             foreach (NoteKey key in Enum.GetValues(typeof(NoteKey)))
             {
                 if (key == NoteKey.None)
@@ -25,6 +37,9 @@ namespace ZenmeNia
                 {
                     var keyView = (GameLearnKeyItemView)view;
                     keyView.key = key;
+                    keyView.isUseVideoKeyClick = isVideo;
+                    if (isVideo)
+                        return;
                     var trigger = view.gameObject.AddComponent<EventTrigger>();
                     foreach (bool isPress in new[] { true, false })
                     {
@@ -34,12 +49,8 @@ namespace ZenmeNia
                     }
                 });
             }
-            CocoSceneTable.CreateView(typeof(GameLearnBgFocusView), "KeyFocus", root);
-            CocoSceneTable.CreateView(typeof(GameLearnNoteTipView), "NoteTip", root);
-
-            var manager = (GameLearnSceneManager)managerObject.GetComponent(typeof(GameLearnSceneManager));
-            Engine.FillPlaceholders(manager.guideView);
-            SetField(manager.guideView, "HandSprites", new[] { Resources.Load<Sprite>("learn_hand_01"), Resources.Load<Sprite>("learn_hand_02") });
+            CocoSceneTable.CreateView(typeof(GameLearnBgFocusView), "KeyFocus", root, view => ((GameLearnBgFocusView)view).isUseVideo = isVideo);
+            CocoSceneTable.CreateView(typeof(GameLearnNoteTipView), "NoteTip", root, view => ((GameLearnNoteTipView)view).isUseVideo = isVideo);
         }
 
         public static void CreateMapTeaser(GameObject managerObject)

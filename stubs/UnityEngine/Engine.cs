@@ -44,8 +44,9 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines(Phase.Update);
             foreach (var mb in Live()) if (mb.started && mb.isActiveAndEnabled) Call(mb, "LateUpdate");
-            RunCoroutines(Phase.EndOfFrame);
             foreach (var d in delayedDestroy.Where(d => d.at <= Time.time + 1e-4f).ToList()) { delayedDestroy.Remove(d); destroyQueue.Add(d.obj); }
+            FlushDestroyed(); // before rendering, so a destroyed object's coroutine does not reach the end of the frame
+            RunCoroutines(Phase.EndOfFrame);
             FlushDestroyed();
             Input.EndFrame();
         }
