@@ -28,55 +28,63 @@ public class GameHost
         if (words.Length == 0)
             return true;
         float Number(int i) => float.Parse(words[i], CultureInfo.InvariantCulture);
-        switch (words[0])
+        // As in the engine, an exception in an input handler is printed and the frame goes on.
+        try
         {
-            case "quit":
-                return false;
-            case "wait":
-                Engine.Update(Number(1));
-                return true;
-            case "click":
-                Click(words[1]);
-                break;
-            case "tap":
-                if (words.Length > 1) Pointer(words[1], (h, e) => { (h as IPointerDownHandler)?.OnPointerDown(e); (h as IPointerUpHandler)?.OnPointerUp(e); (h as IPointerClickHandler)?.OnPointerClick(e); });
-                else ScreenTouch(Vector2.zero);
-                break;
-            case "drag":
-                if (words.Length > 3) Drag(words[1], new Vector2(Number(2), Number(3)));
-                else ScreenTouch(new Vector2(Number(1), Number(2)));
-                break;
-            case "pinch":
-                CocoRoot.GetInstance<GameFingerGestureControl>().Pinch(Number(1));
-                break;
-            case "pan":
-                CocoRoot.GetInstance<GameFingerGestureControl>().TwoFingerDrag(new Vector2(Number(1), Number(2)));
-                break;
-            case "down":
-            case "move":
-            case "up":
-                var phase = words[0] == "down" ? TouchPhase.Began : words[0] == "move" ? TouchPhase.Moved : TouchPhase.Ended;
-                Input.QueuePointer(phase, new Vector2(Number(1), Number(2)));
-                break;
-            case "key":
-                var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-                Input.QueueKey(key);
-                if (key == KeyCode.Escape) CocoRoot.GetInstance<BackButtonService>().HandleBackButton();
-                break;
-            case "scene":
-                CocoMainController.EnterScene((CocoSceneID)Enum.Parse(typeof(CocoSceneID), words[1], true));
-                break;
-            case "ad":
-                var result = new TabTale.Publishing.LocationResult { success = true };
-                if (words[1] == "shown") CocoRoot.GetInstance<LocationShownSignal>().Dispatch(result);
-                else CocoRoot.GetInstance<LocationClosedSignal>().Dispatch(result);
-                break;
-            case "tree":
-                Engine.Print(Engine.Tree().TrimEnd());
-                return true;
-            default:
-                Engine.Print("unknown command: " + words[0]);
-                return true;
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    Engine.Update(Number(1));
+                    return true;
+                case "click":
+                    Click(words[1]);
+                    break;
+                case "tap":
+                    if (words.Length > 1) Pointer(words[1], (h, e) => { (h as IPointerDownHandler)?.OnPointerDown(e); (h as IPointerUpHandler)?.OnPointerUp(e); (h as IPointerClickHandler)?.OnPointerClick(e); });
+                    else ScreenTouch(Vector2.zero);
+                    break;
+                case "drag":
+                    if (words.Length > 3) Drag(words[1], new Vector2(Number(2), Number(3)));
+                    else ScreenTouch(new Vector2(Number(1), Number(2)));
+                    break;
+                case "pinch":
+                    CocoRoot.GetInstance<GameFingerGestureControl>().Pinch(Number(1));
+                    break;
+                case "pan":
+                    CocoRoot.GetInstance<GameFingerGestureControl>().TwoFingerDrag(new Vector2(Number(1), Number(2)));
+                    break;
+                case "down":
+                case "move":
+                case "up":
+                    var phase = words[0] == "down" ? TouchPhase.Began : words[0] == "move" ? TouchPhase.Moved : TouchPhase.Ended;
+                    Input.QueuePointer(phase, new Vector2(Number(1), Number(2)));
+                    break;
+                case "key":
+                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+                    Input.QueueKey(key);
+                    if (key == KeyCode.Escape) CocoRoot.GetInstance<BackButtonService>().HandleBackButton();
+                    break;
+                case "scene":
+                    CocoMainController.EnterScene((CocoSceneID)Enum.Parse(typeof(CocoSceneID), words[1], true));
+                    break;
+                case "ad":
+                    var result = new TabTale.Publishing.LocationResult { success = true };
+                    if (words[1] == "shown") CocoRoot.GetInstance<LocationShownSignal>().Dispatch(result);
+                    else CocoRoot.GetInstance<LocationClosedSignal>().Dispatch(result);
+                    break;
+                case "tree":
+                    Engine.Print(Engine.Tree().TrimEnd());
+                    return true;
+                default:
+                    Engine.Print("unknown command: " + words[0]);
+                    return true;
+            }
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
         }
         Engine.Step();
         return true;
