@@ -84,7 +84,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => Engine.Print("[exception] " + e);
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0) { }
-        public static void Assert(bool condition, string message = null) { if (!condition) LogError("Assertion failed: " + message); }
     }
 
     public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor, WebGLPlayer }
