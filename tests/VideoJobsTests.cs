@@ -100,6 +100,8 @@ public class VideoJobsTests
         game.Run("click btnShowVideoClose", "wait 0.1");
         Assert.Null(game.Find<GameShowVideoManager>());
         Assert.Null(game.GlobalData.curVideoJson);
+        game.Run("key Escape", "scene Show", "wait 0.5");
+        Assert.Equal(GameShowData.Instance.musicInfos[0], GameShowData.Instance.curSelectMusic);
         Assert.DoesNotContain(game.Output, l => l.StartsWith("[exception]"));
     }
 

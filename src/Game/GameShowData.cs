@@ -248,7 +248,6 @@ namespace Game
 			curSelectModels.Add (StageDesignType.Light, 0);
 
 			curSelectModels.Add (StageDesignType.Music, 0);
-			curSelectMusic = musicInfos [curSelectModels [StageDesignType.Music]];
 
 		}
 		/// <summary>

@@ -91,6 +91,7 @@ namespace Game
         protected override void initScene()
         {
             base.initScene();
+            showData.curSelectMusic = showData.musicInfos[showData.curSelectModels[StageDesignType.Music]];
             // The false and true dispatches bracket scene setup, so listeners see the scene as
             // unfinished until the clips are loaded.
             m_SceneInitFinishSignal.Dispatch(false);
