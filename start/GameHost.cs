@@ -17,6 +17,8 @@ public class GameHost
     public void Boot()
     {
         Engine.Reset();
+        // The game runs as the Android phone it is made for, so its device branches call the plug-in.
+        Application.platform = RuntimePlatform.Android;
         CocoMainController.Boot();
         Engine.Step();
     }

@@ -124,16 +124,7 @@ public class CollectionJobsTests
         foreach (var scene in new[] { "Collection", "Photo" })
         {
             using var game = new GameSession();
-            game.Run("scene " + scene, "wait 1");
-            Application.platform = RuntimePlatform.Android;
-            try
-            {
-                game.Run("click Photo_ScreenShot", "wait 2");
-            }
-            finally
-            {
-                Application.platform = RuntimePlatform.LinuxPlayer;
-            }
+            game.Run("scene " + scene, "wait 1", "click Photo_ScreenShot", "wait 2");
             Assert.True(game.Printed("[popup] UIPrefabs/PhotoStudio_Photo_Prefab shown"));
             string shot = Directory.GetFiles(Application.temporaryCachePath, "shot_*.png").Single();
             Assert.Equal(File.ReadAllBytes(shot), File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));

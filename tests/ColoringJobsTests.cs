@@ -124,15 +124,7 @@ public class ColoringJobsTests
         Assert.Equal(Color.white, game.Find("Body").GetComponent<SpriteRenderer>().color);
         Assert.False(game.Find("Undo").GetComponent<Button>().interactable);
 
-        Application.platform = RuntimePlatform.Android;
-        try
-        {
-            game.Run("click Coloring_Save", "click Paintint_Save_Select");
-        }
-        finally
-        {
-            Application.platform = RuntimePlatform.LinuxPlayer;
-        }
+        game.Run("click Coloring_Save", "click Paintint_Save_Select");
         string shot = Directory.GetFiles(Application.temporaryCachePath, "shot_*.png").Single();
         Assert.Equal(File.ReadAllBytes(shot), File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "Album", Path.GetFileName(shot))));
         Assert.True(game.Printed("[toast] Saved to your photos."));
@@ -176,7 +168,6 @@ public class ColoringJobsTests
     {
         using var game = AtPicture("Picture1");
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "Album"), "");
-        Application.platform = RuntimePlatform.Android;
         try
         {
             game.Run("click Coloring_Save", "click Paintint_Save_Select", "click Coloring_Save", "click Paintint_Save_Select");
@@ -184,7 +175,7 @@ public class ColoringJobsTests
             Assert.Contains("[toast] The picture could not be saved.\n", game.Output);
             Assert.Null(ZenmeNia.CocoMainController.TopPopup);
 
-            // Outside Android the save's own simulated result decides; on iPhone a failure asks for the album.
+            // On iPhone the save's own simulated result decides, and a failure asks for the album.
             Application.platform = RuntimePlatform.IPhonePlayer;
             for (int i = 0; i < 40 && ZenmeNia.CocoMainController.TopPopup?.popupName != "Request_Album_Permission"; i++)
             {
@@ -195,7 +186,7 @@ public class ColoringJobsTests
         }
         finally
         {
-            Application.platform = RuntimePlatform.LinuxPlayer;
+            Application.platform = RuntimePlatform.Android;
         }
         Assert.Equal("Request_Album_Permission", ZenmeNia.CocoMainController.TopPopup.popupName);
         game.Run("click Popup_Close", "wait 0.1");

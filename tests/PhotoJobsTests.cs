@@ -91,33 +91,28 @@ public class PhotoJobsTests
     }
 
     [Fact]
-    public void AlbumPickJoinsTheListAtTheCentreAsAlbum()
+    public void TheAlbumPickShowsTheNewestAlbumPictureAtTheCentreAndAnEmptyAlbumAddsNothing()
     {
         using var game = InPhoto();
         game.Run("click Photo_Album", "wait 1.5");
+        Assert.Equal(5, GamePhotoStudioData.Instance.listPhotoImageData.Count);
+        Assert.Equal(0, game.GlobalData.curAlbumImageIndex);
+
+        string album = System.IO.Path.Combine(Application.persistentDataPath, "Album");
+        System.IO.Directory.CreateDirectory(album);
+        string older = System.IO.Path.Combine(album, "older.png");
+        System.IO.File.WriteAllBytes(older, new Texture2D(4, 4).EncodeToPNG());
+        System.IO.File.SetLastWriteTimeUtc(older, System.DateTime.UtcNow.AddDays(-1));
+        game.Run("click Photo_ScreenShot", "wait 2", "tap mCloseBtnImage", "wait 1", "click Photo_Album", "wait 0.1");
         var list = GamePhotoStudioData.Instance.listPhotoImageData;
         Assert.Equal(6, list.Count);
         Assert.Equal(PhotoAssetsType.Album, list[1].type);
-        Assert.EndsWith("/CocoCommon/CommonTools/Textures/texture_loading_indicator.png", list[1].imgPath);
+        Assert.Equal(Application.persistentDataPath + "/albumtexture_0.png", list[1].imgPath);
         Assert.Same(list[1], Centre(game).cocoAssetData);
-        Assert.Contains(game.Output, l => l.StartsWith("[warning] www error : Couldn't open file"));
-    }
-
-    [Fact]
-    public void OnTheDeviceTheEmptyAlbumCancelsAndAddsNothing()
-    {
-        using var game = InPhoto();
-        Application.platform = RuntimePlatform.Android;
-        try
-        {
-            game.Run("click Photo_Album", "wait 1.5");
-        }
-        finally
-        {
-            Application.platform = RuntimePlatform.LinuxPlayer;
-        }
-        Assert.Equal(5, GamePhotoStudioData.Instance.listPhotoImageData.Count);
-        Assert.Equal(0, game.GlobalData.curAlbumImageIndex);
+        var shot = new Texture2D(2, 2);
+        shot.LoadImage(System.IO.File.ReadAllBytes(System.IO.Directory.GetFiles(Application.temporaryCachePath, "shot_*.png").Single()));
+        Assert.Equal(shot.width, Centre(game).GetComponent<UnityEngine.UI.RawImage>().texture.width);
+        Assert.DoesNotContain(game.Output, l => l.StartsWith("[warning] www error"));
     }
 
     [Fact]

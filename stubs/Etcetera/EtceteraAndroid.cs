@@ -1,14 +1,20 @@
 // Stand-in for the Etcetera device plug-in (EtceteraAndroid, EtceteraAndroidManager): the photo album is
-// the Album folder of the app's data; a prompt for a picture is cancelled at once; a texture is read
-// from a file; a toast prints one line.
+// the Album folder of the app's data; a prompt for a picture picks the newest one there, or is cancelled
+// when the album is empty; a texture is read from a file; a toast prints one line.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class EtceteraAndroidManager
 {
     public static event Action<string> albumChooserSucceededEvent;
     public static event Action albumChooserCancelledEvent;
+
+    internal static void AlbumChooserSucceeded(string imagePath)
+    {
+        albumChooserSucceededEvent?.Invoke(imagePath);
+    }
 
     internal static void AlbumChooserCancelled()
     {
@@ -18,10 +24,17 @@ public static class EtceteraAndroidManager
 
 public static class EtceteraAndroid
 {
-    /// <summary>Opens the album chooser; with no album to pick from, the choice is cancelled.</summary>
+    /// <summary>Opens the album chooser: the newest picture in the album is picked; an empty album cancels.</summary>
     public static void promptForPictureFromAlbum(string name)
     {
-        EtceteraAndroidManager.AlbumChooserCancelled();
+        string album = Path.Combine(Application.persistentDataPath, "Album");
+        string newest = Directory.Exists(album)
+            ? new DirectoryInfo(album).GetFiles("*.png").OrderBy(f => f.LastWriteTimeUtc).Select(f => f.FullName).LastOrDefault()
+            : null;
+        if (newest == null)
+            EtceteraAndroidManager.AlbumChooserCancelled();
+        else
+            EtceteraAndroidManager.AlbumChooserSucceeded(newest);
     }
 
     /// <summary>Copies the image into the album as title.png; false if it cannot be written there.</summary>
