@@ -182,6 +182,15 @@ public class ShowJobsTests
     }
 
     [Fact]
+    public void ATouchInTheLuckBagsFirstSecondStillLetsADragOpenIt()
+    {
+        using var game = InShow(3);
+        Perform(game);
+        game.Run("wait 58.5", "click Popup_Close", "wait 5.25", "tap", "wait 2", "drag 0 150", "wait 8");
+        Assert.True(game.Printed("[scene] Collection entered"));
+    }
+
+    [Fact]
     public void PauseStopsThePerformanceUntilPlayOrClose()
     {
         using var game = InShow();

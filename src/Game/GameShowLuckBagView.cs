@@ -49,7 +49,6 @@ namespace Game
         private bool isCanOpenBag;
         private bool isCanFlyBear;
         private bool isStopHandTip;
-        private Coroutine handTipCoroutine;
         private Coroutine showBearCoroutine;
 
         [Inject]
@@ -76,7 +75,7 @@ namespace Game
             tipLine.SetActive(false);
 
             UICamera = GameObject.FindGameObjectWithTag("UICamera").GetComponent<Camera>();
-            handTipCoroutine = StartCoroutine(ShowHandTip());
+            StartCoroutine(ShowHandTip());
 
             soundManager.PlaySound(new List<string> { "button_click_011" }, SoundLayer.Main);
             
@@ -150,7 +149,7 @@ namespace Game
         
             isStopHandTip = true;
             handTipHideSignal.Dispatch(3);
-            StopCoroutine(handTipCoroutine);
+            StopCoroutine(ShowHandTip());
         }
 
         private void ProcessDragGesture(DragGesture pGesture)
