@@ -136,9 +136,15 @@ public class DressupJobsTests
         game.Run("pinch 10", "pinch 10", "pinch 10");
         Assert.True(camera.localPosition.z < farZ - 0.02f);
         float y = camera.position.y;
-        game.Find<DressupSceneManager>().bgUIParnet.transform.position = new Vector3(-0.0184f, 0.0413f, 0);
         game.Run("down 512 384", "move 512 394", "move 512 404", "up 512 404", "wait 0.1");
         Assert.True(camera.position.y < y);
+        // The pan stops where the zoomed view's edge meets the far view's: it never passes the limit.
+        float panned = camera.position.y;
+        for (int i = 0; i < 20; i++)
+            game.Run("down 512 384", "move 512 404", "up 512 404");
+        float stopped = camera.position.y;
+        game.Run("down 512 384", "move 512 404", "up 512 404");
+        Assert.True(stopped < panned && stopped == camera.position.y);
         float nearZ = camera.localPosition.z;
         game.Run("pinch -10");
         Assert.True(camera.localPosition.z > nearZ);

@@ -85,6 +85,8 @@ namespace ZenmeNia
                 manager.roleColliderTrans.gameObject.AddComponent<BoxCollider>();
                 manager.bgUIParnet.AddComponent<BoxCollider>();
                 manager.bgUIParnet.layer = LayerMask.NameToLayer("Background");
+                // Where the far camera's forward ray meets the background on entry.
+                manager.bgUIParnet.transform.position = new Vector3(-0.0184f, 0.0413f, 0);
                 manager.nextButton.AddComponent<CocoUINormalButton>().ButtonID = CocoUIButtonID.Common_Ok;
                 manager.nextButton.SetActive(false);
             });
