@@ -94,6 +94,7 @@ public class FixInstrumentJobsTests
         using var game = Enter();
         game.Run("click " + item, "wait 1");
         var tools = Part(game, item + "Room").GetComponentsInChildren<RepairBasicItem>();
+        Assert.All(tools, t => Assert.False(t.finishObj.activeSelf));
         game.Run(Work[item]);
         Assert.True(game.Printed("[sound] " + sound));
         Assert.True(game.Printed("[sound] " + laterSound));

@@ -84,7 +84,7 @@ namespace ZenmeNia
             return CocoSceneTable.CreateView(typeof(RepairShopRoom), id + "Room", parent, room => ((RepairShopRoom)room).itemId = id).transform;
         }
 
-        /// <summary>A tool of the room's item; its target object has a head, the point it works at.</summary>
+        /// <summary>A tool of the room's item; its target object has a head, the point it works at; its done mark is hidden.</summary>
         private static void Tool<T>(Transform room, string name, Action<T> configure) where T : RepairBasicItem
         {
             CocoSceneTable.CreateView(typeof(T), name, room, view =>
@@ -94,6 +94,7 @@ namespace ZenmeNia
                 // The stand-in camera looks along z, so the tool follows the pointer on a z plane.
                 tool.isScreenVerticalY = false;
                 Blank("Head", tool.targetObj.transform);
+                tool.finishObj.SetActive(false);
                 configure(tool);
             });
         }
