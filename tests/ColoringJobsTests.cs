@@ -164,6 +164,24 @@ public class ColoringJobsTests
     }
 
     [Fact]
+    public void NextAndPreviousShowThePicturesOwnBackground()
+    {
+        using var game = AtPicture("Picture1");
+        var image = Manager(game).drawingAreaImage;
+        game.Run("tap PaintingCanTool", "tap Red");
+        Press(game, Background);
+        game.Run("click Coloring_Select", "click Next", "click Picture2");
+        Assert.Equal(Color.white, image.color);
+        Assert.Equal(-3, image.sortingOrder);
+        game.Run("tap Blue");
+        Press(game, Background);
+        Assert.Equal(Colour("Blue"), image.color);
+        game.Run("click Coloring_Select", "click Previous");
+        Assert.Equal(Colour("Red"), image.color);
+        Assert.Equal(1, image.sortingOrder);
+    }
+
+    [Fact]
     public void AFailedSaveFreesTheSaveAndOnIPhoneAsksForTheAlbum()
     {
         using var game = AtPicture("Picture1");

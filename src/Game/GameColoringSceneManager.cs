@@ -1073,6 +1073,9 @@ namespace Game
             else
                 Character.currentCharacterIndex++;
 
+            drawingAreaImage.color = this.getBgColor(Character.currentCharacterIndex);
+            drawingAreaImage.sortingOrder = this.getBgColorCurrOrder(Character.currentCharacterIndex);
+
             LoadCurrentCharacter();
         }
 
@@ -1118,6 +1121,9 @@ namespace Game
                 Character.currentCharacterIndex = CharactersCanvas.instance.characters.Count - 1;
             else
                 Character.currentCharacterIndex--;
+
+            drawingAreaImage.color = this.getBgColor(Character.currentCharacterIndex);
+            drawingAreaImage.sortingOrder = this.getBgColorCurrOrder(Character.currentCharacterIndex);
 
             LoadCurrentCharacter();
         }
