@@ -81,6 +81,19 @@ public class LearnJobsTests
     }
 
     [Fact]
+    public void WhileTheGuideHoldsTheFirstNoteTheNotesBehindItHoldToo()
+    {
+        using var game = InLesson("Song3", guideSeen: false);
+        game.Run("wait 2.3");
+        Assert.True(Guide.activeSelf);
+        var heights = Notes.Select(n => n.transform.localPosition.y).OrderBy(y => y).ToArray();
+        Assert.Equal(4, heights.Length);
+        game.Run("wait 3");
+        Assert.Equal(heights, Notes.Select(n => n.transform.localPosition.y).OrderBy(y => y));
+        Assert.Empty(Ratings);
+    }
+
+    [Fact]
     public void TheEndSavesTheVideoAndOkChoosesAgainWhileCloseGoesToTheMap()
     {
         using var game = InLesson("Song3");

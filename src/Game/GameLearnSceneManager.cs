@@ -158,6 +158,7 @@ namespace Game
             if (isShow)
             {
                 guideView.transform.position = CocoMainController.UICamera.ScreenToWorldPoint(learnData.guidePos);
+                learnData.noteTiplist.ForEach(note => LeanTween.pause(note));
             }
         }
 
