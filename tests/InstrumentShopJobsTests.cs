@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CocoPlay;
 using Game;
 using UnityEngine;
@@ -29,6 +30,10 @@ public class InstrumentShopJobsTests
         game.Find("bearBtnsParent").GetComponentsInChildren<Transform>(true).Where(t => t.name == "Com_Complete(Clone)");
 
     private static string InstrumentOf(GameSession game, string roleId) => game.GlobalData.getRoleData(roleId).instrumentId;
+
+    /// <summary>Every draw is 0.5: a pick restarts "show" only above 0.75, so the instrument copies the bear's state, and the
+    /// standby loop's draws play "show".</summary>
+    private sealed class HalfRandom : System.Random { protected override double Sample() => 0.5; }
 
     [Fact]
     public void EntryBuildsTheCategoriesTheInstrumentsAndTheBadgesAndMovesTheGuideOn()
@@ -106,6 +111,26 @@ public class InstrumentShopJobsTests
         game.Run("click Common_Back", "wait 4", "tap Show");
         Assert.False(game.Printed("[popup] Map_ShowLImitPopup shown"));
         Assert.StartsWith("[scene] Show", game.Output.Last(l => l.StartsWith("[scene]")));
+    }
+
+    [Fact]
+    public void AfterTheSecondPickTheBearGoesOnInItsStandbyLoopAndReplaysShow()
+    {
+        var rng = typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);
+        var saved = rng.GetValue(null);
+        rng.SetValue(null, new HalfRandom());
+        try
+        {
+            using var game = EnterShop();
+            game.Run("tap CategoryBtn_trumpet", "wait 1", "tap trumpet_001_003", "wait 1", "tap trumpet_001_004", "wait 0.1");
+            Assert.True(Player("Harmoney").GetCurrentAnimatorStateInfo(0).IsName("standby"));
+            Assert.True(Instrument(game, "Harmoney").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("standby"));
+            game.Run("wait 2.3");
+            Assert.True(Player("Harmoney").GetCurrentAnimatorStateInfo(0).IsName("show"));
+            game.Run("wait 1");
+            Assert.True(Player("Harmoney").GetCurrentAnimatorStateInfo(0).IsName("standby"));
+        }
+        finally { rng.SetValue(null, saved); }
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the engine's animation components: Animator (current state per layer and a normalizedTime
-// that grows 1 per state length (1 s unless the controller's data says otherwise) of scaled time since Play; the controller's data names the state that follows) and the legacy Animation with its AnimationStates
+// that grows 1 per state length (1 s unless the controller's data says otherwise) of scaled time since Play; the controller's data names the state that follows,
+// and the default state that a controller enters when it is set or rebound) and the legacy Animation with its AnimationStates
 // (clips of 1 s unless the clip says otherwise). Times are worked out from Time.time when asked.
 using System;
 using System.Collections;
@@ -29,7 +30,8 @@ namespace UnityEngine
     }
 
     /// <summary>Plays named states: a state lasts until the next Play, or, once it has run (a state is 1 s
-    /// long unless the controller's data gives its length), until the controller sends it on; its normalizedTime grows by speed per second of scaled time.</summary>
+    /// long unless the controller's data gives its length), until the controller sends it on; its normalizedTime grows by speed per second of scaled time. A controller that
+    /// is set or rebound enters its default state.</summary>
     public class Animator : Behaviour
     {
         sealed class Layer
@@ -108,10 +110,10 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(NameOf(stateNameHash), layer, normalizedTime);
         /// <summary>Moves every layer on by deltaTime seconds (times speed).</summary>
         public void Update(float deltaTime) { foreach (var l in Layers) l.normalizedAtAnchor += deltaTime * speedValue / Length(l.state); }
-        /// <summary>Back to no state at time 0, parameters cleared.</summary>
+        /// <summary>Back to the controller's default state (no state without one) at time 0, parameters cleared.</summary>
         public void Rebind()
         {
-            layers.Set(this, new[] { new Layer() });
+            layers.Set(this, new[] { new Layer { state = controller?.NextState("default") ?? "" } });
             parameters.Set(this, new Dictionary<int, object>());
         }
         /// <summary>Holds every layer at its time until the next Play (the older engine call).</summary>

@@ -80,8 +80,8 @@ namespace UnityEngine
 
     /// <summary>An animator's state machine asset: for each state, the state it goes on to when it ends, read
     /// from resources/animator_controllers.json under the controller's name when first asked. A state with
-    /// no entry, with null or with its own name stays (holds or loops). An asset loaded without a type is a
-    /// controller when the data names it.</summary>
+    /// no entry, with null or with its own name stays (holds or loops); the entry "default" names the state that
+    /// the controller enters when it is set or rebound. An asset loaded without a type is a controller when the data names it.</summary>
     public class RuntimeAnimatorController : Object
     {
         protected RuntimeAnimatorController() { }
