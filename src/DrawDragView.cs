@@ -113,15 +113,14 @@ public class DrawDragView : GameView
                     // Allows half the extra width from zoom, e.g. width 1000 at scale 1.5 gives
                     // ±250; at scale 1 the limit is 0.
                     float x1 = Mathf.Abs((scaleObj.transform.localScale.x - 1) * GetComponent<BoxCollider>().size.x / 2);
-                    // The clamp is applied only in the current direction of movement; a zero delta
-                    // leaves the position unclamped.
+                    // A position past a limit is clamped to the limit on its own side.
                     if (Mathf.Abs(posTrans.transform.localPosition.x) >= x1)
                     {
-                        if (pGesture.DeltaMove.x > 0)
+                        if (posTrans.transform.localPosition.x > 0)
                         {
                             posTrans.transform.localPosition = new Vector3(x1, posTrans.transform.localPosition.y, posTrans.transform.localPosition.z);
                         }
-                        else if (pGesture.DeltaMove.x < 0)
+                        else if (posTrans.transform.localPosition.x < 0)
                         {
                             posTrans.transform.localPosition = new Vector3(-x1, posTrans.transform.localPosition.y, posTrans.transform.localPosition.z);
                         }
@@ -129,11 +128,11 @@ public class DrawDragView : GameView
                     float y1 = Mathf.Abs((scaleObj.transform.localScale.y - 1) * GetComponent<BoxCollider>().size.y / 2);
                     if (Mathf.Abs(posTrans.transform.localPosition.y) >= y1)
                     {
-                        if (pGesture.DeltaMove.y > 0)
+                        if (posTrans.transform.localPosition.y > 0)
                         {
                             posTrans.transform.localPosition = new Vector3(posTrans.transform.localPosition.x, y1, posTrans.transform.localPosition.z);
                         }
-                        else if (pGesture.DeltaMove.y < 0)
+                        else if (posTrans.transform.localPosition.y < 0)
                         {
                             posTrans.transform.localPosition = new Vector3(posTrans.transform.localPosition.x, -y1, posTrans.transform.localPosition.z);
                         }

@@ -106,6 +106,10 @@ public class ColoringJobsTests
         game.Run("tap PaintingCanTool", "pinch 40", "pan 76.8 0");
         Assert.True(scaleObj.localScale.x > 1.3f);
         Assert.Equal(1f, scaleObj.localPosition.x, 2);
+        // Past the left limit after a pinch out, a small pan right stops at that limit.
+        game.Run("pan -7680 0", "pinch -40", "pan 1 0");
+        float limit = (scaleObj.localScale.x - 1) * game.Find<DrawDragView>().GetComponent<BoxCollider>().size.x / 2;
+        Assert.Equal(-limit, scaleObj.localPosition.x, 2);
         game.Run("tap StampTool", "wait 0.5");
         Assert.Equal(Vector3.one, scaleObj.localScale);
         Assert.Equal(Vector3.zero, scaleObj.localPosition);
