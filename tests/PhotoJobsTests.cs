@@ -116,6 +116,26 @@ public class PhotoJobsTests
     }
 
     [Fact]
+    public void ANewAlbumPictureOnAPanelTakesItsOwnCropAndFreesTheOldOne()
+    {
+        using var game = InPhoto();
+        string album = System.IO.Path.Combine(Application.persistentDataPath, "Album");
+        System.IO.Directory.CreateDirectory(album);
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(album, "wide.png"), new Texture2D(32, 2).EncodeToPNG());
+        System.IO.File.SetLastWriteTimeUtc(System.IO.Path.Combine(album, "wide.png"), System.DateTime.UtcNow.AddDays(-1));
+        game.Run("click Photo_Album", "wait 0.1");
+        var image = Centre(game).GetComponent<UnityEngine.UI.RawImage>();
+        var wide = image.texture;
+        Assert.Equal(32, wide.width);
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(album, "tall.png"), new Texture2D(2, 8).EncodeToPNG());
+        game.Run("click Photo_Album", "wait 0.1");
+        Assert.Equal(8, image.texture.height);
+        Assert.Equal(0f, image.uvRect.x);
+        Assert.Equal(1f, image.uvRect.width);
+        Assert.True(wide == null);
+    }
+
+    [Fact]
     public void TheScreenshotButtonOpensThePhotoPopup()
     {
         using var game = InPhoto();

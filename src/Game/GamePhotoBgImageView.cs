@@ -36,6 +36,9 @@ namespace Game
 
         private int moveDir;
 
+        // The last album texture shown, destroyed when a newer one replaces it.
+        private Texture2D albumTexture;
+
         public PhotoAssetsData cocoAssetData { get; set; }
 
         [Inject]
@@ -149,7 +152,7 @@ namespace Game
             // Aspect-fill crop, centred. Example: a 1000x1000 texture in 1366x768 is taller, so
             // pOriganWidth = 1366, rect.height ≈ 0.562 and rect.y ≈ 0.219.
             bool changeWidth = (((float)selfImage.texture.height) / (float)selfImage.texture.width) > (imageHeight / imageWidth);
-            Rect rect = selfImage.uvRect;
+            Rect rect = new Rect(0f, 0f, 1f, 1f);
             if (changeWidth) {
                 float pOriganWidth = imageWidth / selfImage.texture.width * selfImage.texture.height; 
                 rect.height = imageHeight / pOriganWidth;
@@ -297,6 +300,7 @@ namespace Game
         private IEnumerator ProcessDownloadImageByAlbum()
         {
             Texture2D pTexture = null;
+            PhotoAssetsData pAssetData = cocoAssetData;
             string pHeadString = Application.platform == RuntimePlatform.Android ? "file://" : "file://";
             string pIconPath = pHeadString + cocoAssetData.imgPath;
             WWW www = new WWW(pIconPath);
@@ -310,10 +314,17 @@ namespace Game
                 pTexture = www.texture;
             }
 
-            // selfImage is null if the view unregistered while the file was loading.
-            if (pTexture != null && selfImage != null) {
+            // selfImage is null if the view unregistered while the file was loading, and
+            // cocoAssetData differs if the panel has moved on to another image meanwhile.
+            if (pTexture != null && selfImage != null && pAssetData == cocoAssetData) {
+                if (albumTexture != null) {
+                    Destroy(albumTexture);
+                }
+                albumTexture = pTexture;
                 selfImage.texture = pTexture;
                 InitShowTexUv();
+            } else if (pTexture != null) {
+                Destroy(pTexture);
             }
 
             // Frees the request's native resources once the texture has been taken.
