@@ -367,6 +367,7 @@ namespace Game
             // current.
             List<CocoRoleDressItemHolder> pItemHolderList = cocoAssetControl.ConfigHolder.GetRoleDressHolder("Cheer").GetSceneHolder("common").CategoryItemHolderDic[pData.buttonName];
             pItemHolderList = pItemHolderList.OrderBy(item => item.order).ToList();
+            int pBtnCount = 0;
             for (int i = 0; i < pItemHolderList.Count; i++)
             {
                 // Items with no sprites get no button.
@@ -377,14 +378,15 @@ namespace Game
                 pItemGO.transform.localScale = Vector3.one;
                 pItemGO.transform.name = pItemHolderList[i].id;
                 comData.intItemBtnSignal.Dispatch(pItemHolderList[i]);
+                pBtnCount++;
             }
 
             Vector3 pLocalPos = this.itemBtnsParent.transform.localPosition;
             GridLayoutGroup pGride = this.itemBtnsParent.GetComponent<GridLayoutGroup> ();
             pGride.cellSize = GetGrideSizeByCategory(pData.buttonName);
-            // Positions the list from the item count, e.g. 5 suit items (cell height 185) with
+            // Positions the list from the button count, e.g. 5 suit buttons (cell height 185) with
             // spacing 10 give -925 - 40 - 150 = -1115.
-            pLocalPos.y = -pGride.cellSize.y * pItemHolderList.Count - pGride.spacing.y * (pItemHolderList.Count - 1) - 150;
+            pLocalPos.y = -pGride.cellSize.y * pBtnCount - pGride.spacing.y * (pBtnCount - 1) - 150;
             this.itemBtnsParent.transform.localPosition = pLocalPos;
 
         }

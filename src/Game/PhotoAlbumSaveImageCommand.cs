@@ -99,6 +99,7 @@ namespace Game
             ShowPromptMessage(msg, 1.5f);
             GamePhotoStudioData.Instance.processSaveImage = false;
             SaveDone(res);
+            Release();
         }
 
         private void PhotoAlbumSaveImageSucceed()

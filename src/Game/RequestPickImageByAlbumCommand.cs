@@ -96,7 +96,7 @@ namespace Game
             }
 
             // The result is always dispatched: a copied path on success, and an empty path on
-            // cancel.
+            // cancel or when the picked file cannot be read.
             cocoAssetData.type = PhotoAssetsType.Album;
             cocoAssetData.imgPath = targetImagePath;
             OnPickImageFinished();
@@ -120,6 +120,12 @@ namespace Game
             mProcessResult = ProcessResult.ProcessSucceed;
 
             Texture2D _tex2d =EtceteraAndroid.textureFromFileAtPath(targetImagePath);
+            if (_tex2d == null)
+            {
+                targetImagePath = string.Empty;
+                mProcessResult = ProcessResult.ProcessFailed;
+                return;
+            }
 
             // The copy is named by curAlbumImageIndex, for example index 3 gives
             // albumtexture_3.png. The index is then increased so the next pick does not overwrite
@@ -127,6 +133,7 @@ namespace Game
             targetImagePath = Application.persistentDataPath + "/albumtexture_" + globalData.curAlbumImageIndex + ".png";
             globalData.curAlbumImageIndex++;
             byte[] _timg = _tex2d.EncodeToPNG();
+            Object.Destroy(_tex2d);
             System.IO.File.WriteAllBytes(targetImagePath,_timg);
 
         }
