@@ -27,6 +27,9 @@ public class BathBrushTip : MonoBehaviour {
 		}
 		arrowObj.SetActive (true);
 		arrowObj.transform.localPosition = initPos;
+		if (tipCoroutine != null) {
+			StopCoroutine (tipCoroutine);
+		}
 		tipCoroutine = StartCoroutine (StartTip ());
 	}
 

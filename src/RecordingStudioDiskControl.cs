@@ -14,6 +14,7 @@ public class RecordingStudioDiskControl : GameView, IBeginDragHandler, IDragHand
     RecordingStudioData rsData { get; set; }
     bool isDrag = false;
     bool enableRecording = false;
+    bool isRecording = false;
     Camera uiCamera;
 
     public bool isLeftDisk;
@@ -65,6 +66,7 @@ public class RecordingStudioDiskControl : GameView, IBeginDragHandler, IDragHand
     void EnableRecording(bool pEnable)
     {
         enableRecording = pEnable;
+        isRecording = pEnable;
         // Each toggle restarts the spin at full speed.
         rotateSpeed = norlmalSpeed;
     }
@@ -104,7 +106,7 @@ public class RecordingStudioDiskControl : GameView, IBeginDragHandler, IDragHand
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        enableRecording = true;
+        enableRecording = isRecording;
         
         RSInsOperateData operateData = new RSInsOperateData();
         operateData.operationType = diskType;
@@ -120,7 +122,9 @@ public class RecordingStudioDiskControl : GameView, IBeginDragHandler, IDragHand
             operateData.animParaName = audioName;
         }
 
-		rsData.EnableLoopMusic(RSInsType.rightDisk,false);
+		if (diskType == RSInsType.rightDisk) {
+			rsData.EnableLoopMusic(RSInsType.rightDisk,false);
+		}
         rsData.recordUiOperateSignal.Dispatch(operateData);
     }
 

@@ -100,11 +100,17 @@ public class BathJobsTests
     }
 
     [Fact]
-    public void BrushFliesALeafAwayPerStrokeAndTheLastCompletesIt()
+    public void BrushTipsEachLeafWhilePressedFliesALeafAwayPerStrokeAndTheLastCompletesIt()
     {
         using var game = EnterBath();
         var head = Role("Harmoney").Body.GetBone(CocoRoleBoneID.Head);
         Assert.Equal(4, head.childCount);
+        var brush = game.Find<GameBathSceneManager>().transform.Find("Brush").GetComponent<BathBrushButton>();
+        var e = new PointerEventData(EventSystem.current);
+        brush.OnPointerDown(e);
+        Assert.Equal(4, brush.tipObjs.Count(t => t.GetComponent<BathBrushTip>().arrowObj.activeSelf));
+        brush.OnPointerUp(e);
+        Assert.DoesNotContain(brush.tipObjs, t => t.GetComponent<BathBrushTip>().arrowObj.activeSelf);
         Use(game, "Brush", 3);
         Assert.Contains(BathItemId.Brush, ToDo("Harmoney"));
         Use(game, "Brush", 1);

@@ -31,9 +31,9 @@ namespace Game {
 		{
 			base.AddListeners ();
 			bearLeafObjDic = new Dictionary<string, List<GameObject>>( );
+			tipDic = new Dictionary<BathItemColliderObj, GameObject> ();
 			bathData.addLeafSignal.AddListener (GenerateLeafObj);
 			GenerateLeafObj ();
-			tipDic = new Dictionary<BathItemColliderObj, GameObject> ();
 		}
 
 		protected override void RemoveListeners ()
