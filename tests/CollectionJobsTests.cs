@@ -190,4 +190,22 @@ public class CollectionJobsTests
             Assert.Equal("1/15", again.Find("txtProgress").GetComponent<UnityEngine.UI.Text>().text);
         }
     }
+
+    [Fact]
+    public void BackOpensTheBagAndPutsTheBearAwayAndLaterGesturesGrantNoMoreBears()
+    {
+        using var game = new GameSession();
+        StoreService.MarkPurchasedForTest("FullVersion");
+        game.Run("scene Collection", "wait 1", "tap luckBag", "wait 1", "key Escape", "wait 4");
+        Assert.Equal(1, Data.GetToatalCollectionTypeCount());
+        game.Run("key Escape", "wait 1.5");
+        Assert.Equal(BearStatus.Hide, Data.bearStatus);
+        int returns = game.Output.Count(l => l == "[sound] bear_return");
+        game.Record.luckBagTime = System.DateTime.MinValue;
+        game.Run("drag 5 0", "wait 4");
+        TapWall(game, Enumerable.Range(0, 15).First(i => Data.GetCollectionCount(i) == 0));
+        Assert.Equal(1, Enumerable.Range(0, 15).Sum(Data.GetCollectionCount));
+        Assert.Equal(returns, game.Output.Count(l => l == "[sound] bear_return"));
+        Assert.Equal(System.DateTime.MinValue, game.Record.luckBagTime);
+    }
 }

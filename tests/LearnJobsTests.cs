@@ -208,4 +208,22 @@ public class LearnJobsTests
             Assert.Contains("txt_miss", Ratings);
         }
     }
+
+    [Fact]
+    public void ASongEndsOnTimeWhereTheDecimalSeparatorIsAComma()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            typeof(GameLearnData).GetField("_this", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            using var game = InLesson("Song3");
+            game.Run("wait 21.5");
+            Assert.True(game.Printed("[popup] Panel_LearnEnd shown"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }

@@ -172,6 +172,7 @@ public class ShowJobsTests
         Assert.True(game.Printed("[event] FirstTimeFlow_9b_Show_Collectible_Opened"));
         Assert.Equal(1, GameCollectionData.Instance.GetToatalCollectionTypeCount());
         Assert.Equal(1, game.Record.showCompletedTimes);
+        Assert.DoesNotContain(Object.FindObjectsOfType<Transform>(), t => t.parent == null && t.name.StartsWith("player@achievementX3"));
         Assert.Contains("\"addIndex\":" + GameCollectionData.Instance.recordData.addIndex, game.Record.GetString(GameCollectionData.KEY_COLLECTION));
         game.Run("wait 7");
         Assert.Equal(ShowState.Over, Data.state);

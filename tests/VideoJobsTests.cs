@@ -148,4 +148,20 @@ public class VideoJobsTests
         Assert.Null(RecordingStudioData.curRsData);
         Assert.DoesNotContain(game.Output, l => l.StartsWith("[exception]"));
     }
+
+    [Fact]
+    public void ALessonSavedWithNoOperateRecordsStillEndsWithTheSong()
+    {
+        using var game = new GameSession(seed: r => r.SetData("KEY_LEARN_GUIDE", true));
+        game.Run("scene Learn", "wait 1", "click Song3", "wait 21.5", "click btnLearnEndClose", "wait 1");
+        JsonData saved = JsonMapper.ToObject(Videos[0]);
+        saved["operateRecordList"] = null;
+        Videos[0] = saved.ToJson();
+        OpenTv(game);
+        game.Run("click Learn_0", "wait 1.5");
+        var manager = game.Find<GameLearnVideoManager>();
+        Assert.True(manager);
+        game.Run("wait 23");
+        Assert.False(manager);
+    }
 }

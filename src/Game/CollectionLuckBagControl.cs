@@ -430,6 +430,13 @@ namespace Game
         IEnumerator StartShowRewardBear()
         {
             bgBtn.transform.parent.gameObject.SetActive(false);
+            // A drag or a back press reveals the bear, so the bag's click and drag listeners go for both.
+            bgBtn.onClick.RemoveListener(StartHideLuckBag);
+            if (isAddDragListener)
+            {
+                fingerGestureControl.RemoveDragListener(ProcessDragGesture);
+                isAddDragListener = false;
+            }
             bagStatus = BagStatus.Animing;
             CommonHandTip.hideComHandTipSignal.Dispatch(20);
             lightEffect.SetActive(false);
@@ -532,6 +539,7 @@ namespace Game
         IEnumerator StartHideBear()
         {
             bagStatus = BagStatus.Animing;
+            fingerGestureControl.RemoveTapListener(ProcessTapGesture);
 
             CommonHandTip.hideComHandTipSignal.Dispatch(20);
 

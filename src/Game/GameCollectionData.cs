@@ -259,7 +259,7 @@ namespace Game
 		
 		public TallenorRoleEntity CreateBear(CollectItemData item, bool isNeedCollider)
 		{
-			GameObject role = TallenorLoad.InstantiateOrCreate("player@achievementX3");
+			GameObject role = TallenorLoad.Load("player@achievementX3");
 			
 			TallenorRoleControl roleControl = TallenorRoot.GetInstance<TallenorRoleControl>();
 			TallenorRoleEntity entity = roleControl.CreateTempRole(item.bearName, item.bearName, null);

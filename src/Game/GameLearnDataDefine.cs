@@ -113,7 +113,7 @@ namespace Game
                 song.noteList = new List<MusicNote>();
                 // duration is cast to string before parsing, so the JSON must store it as a
                 // string.
-                song.duration = float.Parse((string)rootJson["duration"]);
+                song.duration = float.Parse((string)rootJson["duration"], System.Globalization.CultureInfo.InvariantCulture);
 
                 for (int i = 0; i < notes.Count; i++)
                 {

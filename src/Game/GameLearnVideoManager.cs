@@ -212,14 +212,14 @@ namespace Game
 		/// </summary>
 		private void Update()
 		{
-			if(videoData == null || videoData.operateRecordList == null)
+			if(videoData == null)
 			{
 				return;
 			}
 
 			float curTime = Time.time - learnData.beginTime;
 
-			if(videoData.operateRecordList.Count > 0)
+			if(videoData.operateRecordList != null && videoData.operateRecordList.Count > 0)
 			{
 				LearnVideoOperateData operateData = videoData.operateRecordList[0];
 
