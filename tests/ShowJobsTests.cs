@@ -191,6 +191,18 @@ public class ShowJobsTests
     }
 
     [Fact]
+    public void ATapAfterTheRevealSendsTheBearToTheCollectionAtOnce()
+    {
+        using var game = InShow(3);
+        Perform(game);
+        game.Run("wait 58.5", "click Popup_Close", "wait 6.5", "key Escape", "wait 1.5", "tap", "wait 0.6");
+        Assert.Equal(ShowState.Over, Data.state);
+        game.Run("wait 5");
+        Assert.Equal(1, game.Output.Count(l => l == "[sound] button_click_09_firework"));
+        Assert.Equal(1, game.Record.showCompletedTimes);
+    }
+
+    [Fact]
     public void PauseStopsThePerformanceUntilPlayOrClose()
     {
         using var game = InShow();

@@ -71,14 +71,21 @@ public class VideoJobsTests
         }
     }
 
-    [Fact]
-    public void AShowReplaysItsStageBearsAndEffectsPausesAndCloses()
+    /// <summary>A show performed with effects 2 and 4 and saved, in a new session.</summary>
+    private static GameSession RecordShow()
     {
-        using var game = new GameSession(seed: r => r.guideIndex = 5);
+        var game = new GameSession(seed: r => r.guideIndex = 5);
         game.Run("scene Show", "wait 0.5", "click Common_Ok", "wait 0.5");
         for (int i = 0; i < 5; i++)
             game.Run("drag ArrangeBear" + i + " 0 200");
         game.Run("wait 0.1", "click btnArrangeOK", "wait 5.7", "click BtnEffect2", "wait 0.5", "click BtnEffect4", "wait 58", "click Popup_Close");
+        return game;
+    }
+
+    [Fact]
+    public void AShowReplaysItsStageBearsAndEffectsPausesAndCloses()
+    {
+        using var game = RecordShow();
         var saved = Saved<GameShowVideoData>(0);
         OpenTv(game);
         game.Run("click Show_0", "wait 0.5");
@@ -146,6 +153,17 @@ public class VideoJobsTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(game.Find<RecordingStudioVideoManager>());
         Assert.Null(RecordingStudioData.curRsData);
+        Assert.DoesNotContain(game.Output, l => l.StartsWith("[exception]"));
+    }
+
+    [Fact]
+    public void AShowReplayClosedBeforeItsRecordingIsReadCloses()
+    {
+        using var game = RecordShow();
+        OpenTv(game);
+        game.Run("click Show_0", "click btnShowVideoClose", "wait 0.1");
+        Assert.Null(game.Find<GameShowVideoManager>());
+        Assert.Null(game.GlobalData.curVideoJson);
         Assert.DoesNotContain(game.Output, l => l.StartsWith("[exception]"));
     }
 }

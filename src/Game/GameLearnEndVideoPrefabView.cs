@@ -27,8 +27,8 @@ namespace Game
 
             float width_img = Screen.width * (mPhotoImage.rectTransform.GetHeight() / Screen.height);
             // The 34-unit border is scaled by the ratio of the new width to the current width.
-            mPhotoImage.rectTransform.SetWidth(width_img + 34 * (width_img / mPhotoImage.rectTransform.GetWidth()));
             mFlyImage.rectTransform.SetWidth(width_img + 34 * (width_img / mPhotoImage.rectTransform.GetWidth()));
+            mPhotoImage.rectTransform.SetWidth(width_img + 34 * (width_img / mPhotoImage.rectTransform.GetWidth()));
         }
 
         protected override void Start()

@@ -153,6 +153,10 @@ namespace Game{
 				if (!btnOK.transform.GetChild (0).gameObject.activeSelf)
 				{
 					LeanTween.cancel(btnOK);
+					// The cancelled pop-in never completes, so its particle is removed here.
+					if (this.pEffect != null) {
+						Destroy (this.pEffect);
+					}
 					handTipHideSignal.Dispatch(5);
 					btnOK.transform.localScale = Vector3.one;
 					btnOK.transform.GetChild (0).gameObject.SetActive (true);

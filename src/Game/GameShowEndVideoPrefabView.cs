@@ -29,8 +29,8 @@ namespace Game
 			var imgwidth = Screen.width * (mPhotoImage.rectTransform.GetHeight () / Screen.height);
 			// Adds 34 units scaled by the ratio of new to current width. For example, current 800
 			// and new 960 add 40.8.
-			mPhotoImage.rectTransform.SetWidth (imgwidth + 34 * (imgwidth / mPhotoImage.rectTransform.GetWidth ()));
 			mFlyImage.rectTransform.SetWidth (imgwidth + 34 * (imgwidth / mPhotoImage.rectTransform.GetWidth ()));
+			mPhotoImage.rectTransform.SetWidth (imgwidth + 34 * (imgwidth / mPhotoImage.rectTransform.GetWidth ()));
 
 		}
 		protected override void Start ()

@@ -89,8 +89,8 @@ namespace Game
 
         /// <summary>
         /// Opening is only allowed one second after start. When showTimes is 1 the hint is shown
-        /// once and left up. Otherwise it cycles: hide, wait 5 s, show, wait 5.2 s, until
-        /// isStopHandTip is set.
+        /// once and left up, unless a touch came first. Otherwise it cycles: hide, wait 5 s, show,
+        /// wait 5.2 s, until isStopHandTip is set.
         /// </summary>
         IEnumerator ShowHandTip()
         {
@@ -99,7 +99,7 @@ namespace Game
             isCanOpenBag = true;
             tipLine.SetActive(true);
 
-            if (recordStateModel.showTimes == 1)
+            if (recordStateModel.showTimes == 1 && !isStopHandTip)
             {
                 handTipShowSignal.Dispatch(3, true, new Vector3[] { new Vector3(-180, 140, 0), new Vector3(210, 125, 0) });
             }
@@ -136,15 +136,15 @@ namespace Game
         }
 
         /// <summary>
-        /// A tap after the reveal skips the remaining wait. CreateBear returns early once a bear
-        /// exists, so the bear is still counted only once.
+        /// A tap after the reveal skips the remaining wait: the bear flies to the collection button
+        /// at once.
         /// </summary>
         public void OnPointerDown(FingerDownEvent eventData)
         {
             if(isCanFlyBear)
             {
                 isCanFlyBear = false;
-                showBearCoroutine = StartCoroutine(ShowBear());
+                StartCoroutine(BearToBtn());
             }
         
             isStopHandTip = true;
@@ -346,7 +346,7 @@ namespace Game
             else if (isCanFlyBear)
             {
                 isCanFlyBear = false;
-                showBearCoroutine = StartCoroutine(ShowBear());                
+                StartCoroutine(BearToBtn());                
             }
 
             return true;

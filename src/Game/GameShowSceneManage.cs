@@ -410,8 +410,8 @@ namespace Game
         {
             // The total lead-in before the track starts is 0.1 + 0.25 + 0.25 + 3 = 3.6 seconds.
             // Touch comes back 0.6 s in, when the countdown appears.
-            yield return new WaitForSeconds(0.1f);
             showData.isCanTouchUI = false;
+            yield return new WaitForSeconds(0.1f);
             showData.state = ShowState.Game;
             EndShowSceneDuration(bearPlacementStepName);
             StartFlurry(miniGameStepName);

@@ -104,6 +104,12 @@ namespace Game
 			yield return new WaitForEndOfFrame ();
 			if (string.IsNullOrEmpty (globalData.curVideoJson)) {
 				Debug.LogError ("globalData.curVideoJson empty ");
+				if(sceneTransition!=null)
+				{
+					sceneTransition.TransitionOut (()=>{
+						Destroy(loadingUi);
+					});
+				}
 				yield break;
 			}
 			showData = GameShowData.Instance;
