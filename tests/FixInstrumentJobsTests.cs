@@ -113,6 +113,31 @@ public class FixInstrumentJobsTests
         Assert.Contains(game.Output, l => l.StartsWith("[hand tip] 2 shown"));
     }
 
+    private sealed class ZeroRandom : System.Random { protected override double Sample() => 0; }
+
+    [Fact]
+    public void PaintHandTipPointsOnlyAtScratchesLeft()
+    {
+        using var game = Enter();
+        game.Run("click Piano", "wait 1");
+        // Scratch 1 and 2 and their tips lie away from Scratch 0, under which the tool is dragged.
+        foreach (var name in new[] { "Scratch1", "ScratchTip1", "Scratch2", "ScratchTip2" })
+            Part(game, "PianoRoom/" + name).transform.localPosition = Vector3.right * (name.EndsWith("1") ? 100 : -100);
+        game.Run(Work[RepairShopItemId.Piano]);
+        Assert.Single(game.Output, l => l == "[sound] button_click_08_star");
+        var rng = typeof(UnityEngine.Random).GetField("rng", BindingFlags.NonPublic | BindingFlags.Static);
+        var saved = rng.GetValue(null);
+        rng.SetValue(null, new ZeroRandom());
+        try
+        {
+            Part(game, "PianoRoom/Paint").GetComponent<RepairDrumPaintItem>().OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null));
+            game.Run("wait 0.6");
+            Vector3 tip = CocoRay.ConvertCameraPos(Part(game, "PianoRoom/ScratchTip1/Hand").transform.position, Camera.main, CocoMainController.UICamera);
+            Assert.Equal("[hand tip] 1 shown at " + new Vector3(tip.x - 1, tip.y - 1, tip.z), game.Output.Last(l => l.StartsWith("[hand tip] 1 shown")));
+        }
+        finally { rng.SetValue(null, saved); }
+    }
+
     [Fact]
     public void ADrumIsRepairedOnlyWhenAllItsToolsAre()
     {

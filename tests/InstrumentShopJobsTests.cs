@@ -164,6 +164,20 @@ public class InstrumentShopJobsTests
     }
 
     [Fact]
+    public void ItemTipStaysOnTheTopItemWhenNoFreeItemFollowsIt()
+    {
+        using var game = new GameSession();
+        game.Run("scene InstrumentShop", "wait 0.03");
+        Assert.DoesNotContain(game.Output, l => l.StartsWith("[hand tip] 0 shown"));
+        // The list is scrolled to its end, so its last (locked) item is the one nearest the top.
+        var list = game.Find("itemBtnsParent").transform;
+        var last = game.Find("singing_003_005").transform;
+        list.localPosition += Vector3.up * (list.parent.TransformPoint(Vector3.up * 250f).y - last.position.y);
+        game.Run("wait 1");
+        Assert.Equal("[hand tip] 0 shown at " + last.position, game.Output.Last(l => l.StartsWith("[hand tip] 0 shown")));
+    }
+
+    [Fact]
     public void TheChosenInstrumentsAreReadByTheMapAndOnTheNextRun()
     {
         string dir;

@@ -69,6 +69,7 @@ namespace Game
 		{
 			insData.itemClickedSignal.RemoveListener (ItemClickedEvent);
 			insData.addInstrumentSignal.RemoveListener (OnAddInstruments);
+			comData.comBtnSelectSignal.RemoveListener (OnCategoryBtnSelect);
 			base.RemoveListeners ();
 		}
 
@@ -617,7 +618,8 @@ namespace Game
 				}
 				pIndex++;
 			}
-			pPos = itemBtnsParent.transform.GetChild (pIndex).position;
+			if (pIndex < itemBtnsParent.transform.childCount)
+				pPos = itemBtnsParent.transform.GetChild (pIndex).position;
 			CommonHandTip.showComHandTipSignal.Dispatch (0, false, pPos, pPos);
 		}
 		#endregion

@@ -223,10 +223,11 @@ namespace Game
 		
 		private IEnumerator ShowHandTip() {
 			yield return new WaitForSeconds(cameraMoveTime);
-			if(tipObj.Length == 0) {
+			GameObject[] liveTipObj = System.Array.FindAll(tipObj, tip => tip != null);
+			if(liveTipObj.Length == 0) {
 				yield break;
 			}
-			randomHandIndex = UnityEngine.Random.Range(0, tipObj.Length);
+			randomHandIndex = System.Array.IndexOf(tipObj, liveTipObj[UnityEngine.Random.Range(0, liveTipObj.Length)]);
 			Vector3 uiPos = TallenorRay.ConvertCameraPos(tipObj[randomHandIndex].transform.GetChild(0).position,
 			                                         Camera.main, TallenorMainController.UICamera);
 			// Shows the hand moving from the tool to the chosen tip twice, 0.8 s apart.

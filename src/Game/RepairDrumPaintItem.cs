@@ -33,7 +33,7 @@ namespace Game
 				// Each move over a scratch lowers its alpha; the clear particles spawn once it
 				// reaches zero.
 				float v = item.ReduceAlpha();
-				if(v == 0) {
+				if(v == 0 && !finishItem.Contains(item)) {
 					GameObject go = TallenorLoad.Instantiate("DrumPaintItemClearPar", item.transform, TallenorLoad.TransStayOption.Non);
 					go.transform.localPosition = new Vector3(0, 0.003f, 0);
 					go.transform.localEulerAngles = new Vector3(-90, 0, 0);
@@ -120,10 +120,11 @@ namespace Game
 		
 		private IEnumerator ShowHandTip() {
 			yield return new WaitForSeconds(cameraMoveTime);
-			if(tipObj.Length == 0) {
+			GameObject[] liveTipObj = System.Array.FindAll(tipObj, tip => tip != null);
+			if(liveTipObj.Length == 0) {
 				yield break;
 			}
-			randomHandIndex = UnityEngine.Random.Range(0, tipObj.Length);
+			randomHandIndex = System.Array.IndexOf(tipObj, liveTipObj[UnityEngine.Random.Range(0, liveTipObj.Length)]);
 			Vector3 uiPos = TallenorRay.ConvertCameraPos(tipObj[randomHandIndex].transform.GetChild(0).position,
 			                                         Camera.main, TallenorMainController.UICamera);
 			for(int i = 0; i < 2; i++) {
