@@ -178,6 +178,10 @@ namespace Game
             if (string.IsNullOrEmpty(globalData.curVideoJson))
             {
                 Debug.LogError("globalData.curVideoJson empty ");
+                if (sceneTransition != null)
+                {
+                    sceneTransition.TransitionOut(() => Destroy(loadingUi));
+                }
                 yield break;
             }
 
